@@ -1,0 +1,8 @@
+public class LevBattle_Resp : CmdResponse
+{
+	public LevBattle_Resp()
+		: base(60016)
+	{
+
+	}
+}

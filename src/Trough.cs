@@ -1,0 +1,8 @@
+using UnityEngine;
+
+//眼睛
+public class Trough
+{
+    public UITexture icon;
+    public int id;
+}
