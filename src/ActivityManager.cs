@@ -49,7 +49,7 @@ public class ActivityManager : ISystem
             return null;
         }
 
-        if (activityUI == null)
+        if (activityUI == null && flag)
         {
             activityUI = UIBase.CreateUI<ActivityUI>("Prefabs/UI/ActivityUI");
             activityUI.OnUIClosed += OnUIClosed;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using SGF;
 
 /// <summary>
 /// Client-side owner of the player's roster, currencies, formations and dungeon state, filled from

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SGF;
 
 /// <summary>
 /// Arena state: current points, group, rank, energy and rage, plus the fight records collected into

@@ -709,14 +709,13 @@ public class AutoOnLineManager : ISystem
     [UICommandHandlerAttribute("ShowSetUpPanel")]
     private UIBase ShowSetUpPanel(bool flag)
     {
-        // A false flag closes an open panel; a false flag with no panel still opens one.
         if (!flag && (setUpPanel != null))
         {
             setUpPanel.Close();
             setUpPanel = null;
             return null;
         }
-        if (setUpPanel == null)
+        if (setUpPanel == null && flag)
         {
             setUpPanel = UIBase.CreateUI<SetUpPanel>("Prefabs/UI/SetUpPanel");
 			

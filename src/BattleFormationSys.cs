@@ -92,8 +92,8 @@ public class BattleFormationSys : ISystem
             }
             if (formationUI)
             {
-                formationUI.SetButtonEnable(SetType.Study, true);
-                formationUI.SetButtonEnable(SetType.Upgrade, true);
+                formationUI.SetButtonEnable((int)ButtonStudyType.FightButton, true);
+                formationUI.SetButtonEnable((int)ButtonStudyType.UpgradeButton, true);
             }
             ErrorTips.Instance.ShowErrorInfo(resp.errno);
             return;

@@ -282,10 +282,20 @@ public class BossSystem : ISystem
     [UICommandHandler("ShowBoss")]
     private UIBase ShowBossInfo(bool flag)
     {
-        bossEnter = UIBase.CreateUI<EnterBoss>("Prefabs/UI/EnterBoss");
-        bossEnter.OnUIClosed += this.ClosedBossInfo;
-        // Returns the health-bar item, not the entry dialog that was just created.
-        return bossInfo;
+        if (!flag)
+        {
+            if (bossEnter != null)
+            {
+                bossEnter.Close();
+            }
+            return null;
+        }
+        if (bossEnter == null)
+        {
+            bossEnter = UIBase.CreateUI<EnterBoss>("Prefabs/UI/EnterBoss");
+            bossEnter.OnUIClosed += this.ClosedBossInfo;
+        }
+        return bossEnter;
     }
 
     private void ClosedBossInfo(UIBase ui)

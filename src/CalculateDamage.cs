@@ -55,11 +55,11 @@ public class CalculateDamage
             {
                 damage = CalculateHitDamage(cbData, hd.target);
             }
-            else if (skillInfo.skillType == (int)SkillType.Cast)
+            else if (skillInfo.skillType == (int)SkillTypeEnum.Cast)
             {
                 damage = CalculateCastDamage(cbData, hd.target);
             }
-            else if (skillInfo.skillType == (int)SkillType.Perform)
+            else if (skillInfo.skillType == (int)SkillTypeEnum.Perform)
             {
                 damage = CalculatePerformDamage(cbData, hd.target);
             }

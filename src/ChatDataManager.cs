@@ -259,9 +259,7 @@ public class ChatDataManager : ISystem
                 chatdata = AddAllianceMsg(resp.name, resp.content, resp.fuin.ToString(), resp.intelligence);
             }
 
-            // chatdata stays null for a type that no branch handles, and the dialog still receives
-            // it.
-            if (chatDialogUI != null)
+            if (chatDialogUI != null && chatdata != null)
             {
                 chatDialogUI.AddMsg(chatdata, resp.type);
             }
@@ -494,7 +492,7 @@ public class ChatDataManager : ISystem
                     msgPlayerList.Add(tip);
                     break;
                 case (int)ChatType.MSG_PRIVATE:
-                    if (msgPlayerList.Count > maxLine)
+                    if (msgPriList.Count > maxLine)
                     {
                         msgPriList.RemoveAt(0);
                     }

@@ -379,6 +379,11 @@ public static class Codec
 			fs = list.ToArray ();
 		}
 
+		// The tables are stored before the fields are walked, so a type that contains itself stops here.
+		unabrMap [t] = map;
+		Dictionary<string, string> abr = new Dictionary<string, string> ();
+		abrMap [t] = abr;
+
 		for (int i = 0; i < fs.Length; i++)
 		{
 			FieldInfo f = fs [i];
@@ -399,13 +404,12 @@ public static class Codec
 			if (current.IsArray)
 				current = current.GetElementType();
 
-			// A type that contains itself, directly or through an array, recurses without end here
-			// because the map is never stored.
 			if (!current.IsPrimitive && !current.Equals(typeof(string)))
 				LookUp(current, flag);
 		}
 
-		// Only prints source text; neither map is changed here.
+		foreach (var kvp in map)
+			abr [kvp.Value] = kvp.Key;
 		Show (t, map);
 
 		if (flag == false)

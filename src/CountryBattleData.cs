@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Utils;
 /// <summary>
 /// 国战数据类
 /// </summary>

@@ -251,7 +251,7 @@ public class CountryBattleManager : ISystem
 			enterUI = null;
 			return null;
 		}
-		bool flag = enterUI == null;
+		bool flag = enterUI == null && bflag;
 		if (flag)
 		{
 			enterUI = UIBase.CreateUI<EnterCountryBattle>("Prefabs/UI/EnterCountryBattle");

@@ -30,15 +30,13 @@ public class DecompositionSys : ISystem
             return null;
         }
         
-        if (decompositionUI == null)
+        if (decompositionUI == null && flag)
         {
             decompositionUI = UIBase.CreateUI<DecompositionItem>("Prefabs/UI/DecompositionUI");
 			
 			decompositionUI.OnUIClosed += OnUIClosed;
+			decompositionUI.OnDecon += ReqDecom; 
         }
-		// This runs on every Show(true), including when the window already exists, so ReqDecom may
-		// be subscribed more than once.
-		decompositionUI.OnDecon += ReqDecom; 
         return decompositionUI;
     }
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using PWars;
-using ProtoBuf;
 
 public delegate void OnDropItem(ItemDrop[] items);
 
@@ -210,7 +208,7 @@ public class DropManager : ISystem
                 }
                 find.exercise = curprac.prac;
             }
-            ntype[len - 1] = (int)DropType.Practice;
+            ntype[len - 1] = (int)DropType.Excrise;
             num[len - 1] = p;
         }
         AddAnimate(ntype, num);

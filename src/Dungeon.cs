@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using PWars;
-using ProtoBuf;
 
 /// <summary>
 /// Tracks dungeon progress: bid is the chosen dungeon (-1 means none) and CurNpcId is the next NPC

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
-using Module.Log;
 
 
 /// <summary>
@@ -448,11 +446,11 @@ public class EscortSys : ISystem
         {
             return;
         }
-        tempData.sendState = true;
         // Plot 7 is the end of the route; beyond it the search timer is stopped. While a request
         // is pending, a timer tick does nothing.
         if (tempData.curplot < 7)
         {          
+            tempData.sendState = true;
             FindEnemy_Req req = new FindEnemy_Req();
             // The server is asked about the next plot, so the local curplot advances only when the
             // reply succeeds.

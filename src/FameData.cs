@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Protocol;
 using UnityEngine;
-using Module.Log;
 
 /// <summary>
 /// Ranking and duel state for fame PK; worldRanklist is expected to be ordered by rank so that

@@ -32,6 +32,7 @@ public class FameManager : ISystem
         SocketClient.Instance.AddListener(new FamePk_Resp(), RspFamePk);
         SocketClient.Instance.AddListener(new FameSpeed_Resp(), RspFameSpeedUp);
         SocketClient.Instance.AddListener(new FameCol_Resp(), RspFameCollect);
+        SocketClient.Instance.AddListener(new FameRival_Resp(), RspFetchRival);
 
         CmdTable.RegisterCommand("showRegister", ShowRegister);
         CmdTable.RegisterCommand("showfameui", ShowFameUI);
@@ -57,15 +58,13 @@ public class FameManager : ISystem
     [UICommandHandler("ShowFameUI")]
     public UIBase Show(bool flag)
     {
-        // A close request with no open UI falls through, so Show(false) opens the screen when none
-        // exists.
         if (!flag && fameUI != null)
         {
             fameUI.Close();
             fameUI = null;
             return null;
         }
-        if (fameUI == null)
+        if (fameUI == null && flag)
         {
             // While the fight scene is loaded, only a message box is shown and returned in place
             // of the ranking UI.

@@ -179,6 +179,7 @@ public class FrameWork : MonoBehaviour {
         CmdTable.RegisterCommand("ShutDown", ShutDown);
         CmdTable.RegisterCommand("ListSystem", ListSystem);
         CmdTable.RegisterCommand("Testcc", Test);
+        CmdTable.RegisterCommand("StartCoding", StartCoding);
     }
 
     private void Test(params string[] args) {
@@ -281,7 +282,7 @@ public class FrameWork : MonoBehaviour {
         long memory = UnGfx.ProfileMemoryBegin();
         foreach (var o in systemList) {
             string name = o.GetType().FullName;
-            if (name.ToLower() == args[1]) {
+            if (name.ToLower() == args[1].ToLower()) {
                 o.ShutDown();
                 systemList.Remove(o);
                 break;
@@ -382,7 +383,7 @@ public class FrameWork : MonoBehaviour {
     private IEnumerator KickOff(string str) {
         MessageBox box = MessageBox.Create(MsgBoxBtn.Single);
         box.Text = str;
-        while (box.status == MsgBoxStatus.running) {
+        while (box.status == MsgBoxClick.None) {
             yield return null;
         }
         beKick = false;

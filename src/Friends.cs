@@ -489,9 +489,8 @@ public class FriendManager : ISystem
     public void ReqAddFriend(uint fuin,string fname)
     {
       
-        // The limit is checked against the current page list only. The add button is turned back
-        // on so the player can try again.
-        if (friendData.friendlist.Count >= FriendData.maxFriend)
+        // The add button is turned back on so the player can try again.
+        if (friendData.totalfriend >= FriendData.maxFriend)
         {
             MessageBox msg = MessageBox.Create(MsgBoxBtn.Single);
             msg.Text = "好友人数达到上限";
@@ -672,6 +671,7 @@ public class FriendManager : ISystem
         //所有好友
         if (res.page == -1)
         {
+            friendData.allfiendList.Clear();
             foreach (FriendInfo info in res.friends)
             {
                 friendData.allfiendList.Add(info);
@@ -819,7 +819,7 @@ public class FriendManager : ISystem
                 // If the removal dropped a whole page, for example going from 9 entries to 8 turns
                 // 2 pages into 1, the current page moves back. Otherwise it would point past the
                 // end.
-                if (prepages - friendData.blackPages == 1)
+                if (prepages - friendData.blackPages == 1 && friendData.curblackPage > friendData.blackPages)
                 {
                     --friendData.curblackPage;
                 }
@@ -838,7 +838,7 @@ public class FriendManager : ISystem
 
         friendData.RemoveBlack(res.fuin);
         friendData.CalcBlackPageData(--friendData.totalblack);
-        if (prepages - friendData.blackPages == 1)
+        if (prepages - friendData.blackPages == 1 && friendData.curblackPage > friendData.blackPages)
         {
             --friendData.curblackPage;
         }

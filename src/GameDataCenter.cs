@@ -51,7 +51,6 @@ public class GameDataCenter {
                     File.Delete(xmlFile);
                     saveInfo.actorData = null;
                     saveInfo.packageData = null;
-                    return;
                 }
             }
         } else {

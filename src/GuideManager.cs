@@ -98,7 +98,7 @@ public class GuideManager : ISystem
 
         foreach (var info in TaskManager.Instance.taskDataList)
         {
-            if (info.taskPrimaryType == (int)TaskPrimaryType.Master)
+            if (info.taskPrimaryType == (int)TaskPrimaryType.MainLine)
             {
                 // Indexes the main-line dictionary directly, so a current task id that is missing
                 // from it throws.
@@ -159,7 +159,7 @@ public class GuideManager : ISystem
     {
         foreach (var info in TaskManager.Instance.taskDataList)
         {
-            if (info.taskPrimaryType == (int)TaskPrimaryType.Master)
+            if (info.taskPrimaryType == (int)TaskPrimaryType.MainLine)
             {
                 TaskInfo tInfo = TaskManager.Instance.mainLineTaskDic[info.curTaskID];
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GoodLuck;
 
 /// <summary>
 /// Holds a pair of hero ids named hire and fire.

@@ -104,7 +104,7 @@ public class HeroSystemUI : UIBase
     {
         switch (ntype)
         {
-            case TabType.hero:
+            case TabType.tavern:
 
                 foreach (Herolist hero in herolist)
                 {
@@ -473,7 +473,7 @@ public class HeroSystemUI : UIBase
         }
 
         SetRefreshButtonEnable(0, false);
-        lbtime.text = val.ConvertoStringTime();
+        lbtime.text = UnixTime.ConvertoStringTime(val);
 
     }
 

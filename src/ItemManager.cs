@@ -654,6 +654,10 @@ public class ItemManager : ISystem
     /// </summary>
     public void SetAddtionalPy(EquipmentItemWrap equipt, EquiptItem_Resp resp)
     {
+        if (resp.extras == null)
+        {
+            resp.extras = equipt.extras = new AdProperty[0];
+        }
         if (resp.extras.Length > 0)
         {
             equipt.extras = new AdProperty[resp.extras.Length];
@@ -705,7 +709,7 @@ public class ItemManager : ISystem
                     equipt.stones[i].icon = goods.icon;
                     equipt.stones[i].isBind = true;
                     equipt.stones[i].name = goods.name;
-                    equipt.stones[i].nType = (FunctionType)goods.baseType;
+                    equipt.stones[i].nType = (FunctionType)goods.cType;
                     equipt.stones[i].num = 1;
                     equipt.stones[i].price = goods.price;
                     equipt.stones[i].pValue = stone.pValue;

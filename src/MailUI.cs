@@ -146,7 +146,7 @@ public class MailUI : UIBase
 			typecolor.Append("[-]");
 			mailbar.type.text = typecolor.ToString();
 			mailbar.title.text = mailhead.title;
-			mailbar.sender.text = id.ToString();
+			mailbar.sender.text = mailhead.fname;
 			mailbar.time.text = ctime.ToString("yyyy-MM-dd ");
 			mailbar.deleteNode.data = id;
 			mailbar.deleteNode.target = this.gameObject;

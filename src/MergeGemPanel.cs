@@ -1,11 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Pathfinding.Serialization.JsonFx;
 using System;
-using Pathfinding.RVO;
-using Holoville.HOTween;
  
-using PBItemData;
 
 /// <summary>
 /// Panel state lives in three lists: backPackStoneList (copies of bag gems), mergeStoneList (what

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Text;
-using PBCSMergeStoneData;
 
 public class MergeSelectPanel : UIBase {
 

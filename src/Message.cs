@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Utils;
 using Object = System.Object;
 
 /// <summary>

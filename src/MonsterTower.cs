@@ -436,6 +436,10 @@ public class MonsterTower : UIBase {
 		SetResmueVisible(b);			
 	}
 
+	private void OnResume() {
+		OnReqFull ();
+	}
+
 	private void OnAutoBattle() {
 		SetButtonEnable(6, false);
 		OnTowerAutoDef ();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Snake.Unity;
 
 /// <summary>
 ///物品开孔、镶嵌宝石系统类
@@ -31,10 +30,6 @@ public class MosaicSys : ISystem
         SocketClient.Instance.AddListener(new RemoveStone_Resp(), RspRemoveStone);
     }
 
-    /// <summary>
-    /// Each call with a UI present adds the three request handlers again, so repeated calls can
-    /// make one click send several requests.
-    /// </summary>
     [UICommandHandler("ShowMosaic")]
     UIBase Show(bool flag)
     {
@@ -53,10 +48,10 @@ public class MosaicSys : ISystem
         {
             MosaicUI = UIBase.CreateUI<MosaicItem>("Prefabs/UI/MosaicItemUI");
             MosaicUI.OnUIClosed += OnUIClosed;
+            MosaicUI.OnTackOff += ReqRemoveStone;
+            MosaicUI.OnPutOn += ReqAddStone;
+            MosaicUI.OnOpenHole += ReqOpenHole;
         }
-        MosaicUI.OnTackOff += ReqRemoveStone;
-        MosaicUI.OnPutOn += ReqAddStone;
-        MosaicUI.OnOpenHole += ReqOpenHole;
         return MosaicUI;
     }
 

@@ -1,15 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// One country's ranking data; country is taken as 1-based, since lookups subtract 1.
-/// </summary>
-public class RankWenWu {
-    public int country;
-    public List<RankItemData> rankWen;
-    public List<RankItemData> rankWu;
-}
-
 public class OfficalRank : UIBase {
 
     public System.Action<int> ReqRankLevelData;

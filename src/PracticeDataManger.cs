@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Training session manager; pLTime holds the seconds left and is counted down once a second by
 /// practiceProc.
 /// </summary>
-public class PracticeDataManger
+public class PracticeDataManger : ISystem
 {
     private static PracticeDataManger instance = null;
     public static PracticeDataManger Instance
@@ -218,9 +218,7 @@ public class PracticeDataManger
                 {
                     if (id == p.id)
                     {
-                        // XOR clears the bit only if it is set; eType stays 0 when no training
-                        // entry is found, leaving the status unchanged.
-                        p.status ^= eType;
+                        p.status &= ~eType;
                     }
                 }
             }

@@ -595,7 +595,7 @@ public class PracticeItem
 
 		SkillBookInfo info=skillBooks.Find(s=>s.id==currentPlayer.equiptBooks[n]);
 
-		skillId=info!=null?info.id:0;
+		skillId=info!=null?info.skillId:0;
 		
 		OnRemoveBook(n,skillId,currentPlayer,info.id);
 	}

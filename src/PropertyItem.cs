@@ -955,16 +955,16 @@ public class PropertyItem : UIBase
     /// </summary>
     private float[] GetAddPyArray()
     {
-        pys[0] = currentPlayer.strength - currentPlayer.originalPy[(int)PropertyTypes.Strength];
-        pys[1] = currentPlayer.endurance - currentPlayer.originalPy[(int)PropertyTypes.endurance];
-        pys[2] = currentPlayer.agile - currentPlayer.originalPy[(int)PropertyTypes.agile];
-        pys[3] = currentPlayer.spirit - currentPlayer.originalPy[(int)PropertyTypes.spirit];
-        pys[5] = currentPlayer.speed - currentPlayer.originalPy[(int)PropertyTypes.speed];
-        pys[4] = currentPlayer.will - currentPlayer.originalPy[(int)PropertyTypes.will];
-        pys[8] = currentPlayer.damage - currentPlayer.originalPy[(int)PropertyTypes.damage];
-        pys[11] = currentPlayer.spellDamage - currentPlayer.originalPy[(int)PropertyTypes.spell_damage];
-        pys[9] = currentPlayer.defense - currentPlayer.originalPy[(int)PropertyTypes.defense];
-        pys[12] = currentPlayer.spellDefense - currentPlayer.originalPy[(int)PropertyTypes.spell_defense];
+        pys[0] = currentPlayer.strength - currentPlayer.originalPy[(int)PropertyType.Strength];
+        pys[1] = currentPlayer.endurance - currentPlayer.originalPy[(int)PropertyType.Endurance];
+        pys[2] = currentPlayer.agile - currentPlayer.originalPy[(int)PropertyType.Agile];
+        pys[3] = currentPlayer.spirit - currentPlayer.originalPy[(int)PropertyType.Spirit];
+        pys[5] = currentPlayer.speed - currentPlayer.originalPy[(int)PropertyType.Speed];
+        pys[4] = currentPlayer.will - currentPlayer.originalPy[(int)PropertyType.Will];
+        pys[8] = currentPlayer.damage - currentPlayer.originalPy[(int)PropertyType.Damage];
+        pys[11] = currentPlayer.spellDamage - currentPlayer.originalPy[(int)PropertyType.SpellDamage];
+        pys[9] = currentPlayer.defense - currentPlayer.originalPy[(int)PropertyType.Defense];
+        pys[12] = currentPlayer.spellDefense - currentPlayer.originalPy[(int)PropertyType.SpellDefense];
         pys[15] = currentPlayer.crinumber;
         pys[16] = currentPlayer.ignoreArmor;
         pys[13] = currentPlayer.spellResistance;

@@ -392,7 +392,7 @@ public class TradeEquipmentItem
 {
 	public int uId;
 	public int goodId;
-	public AdditionalProperty[] extras;
+	public AdProperty[] extras;
 	public int[] stones;
 	public int hole;
 	public int strongLevel;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using MsgPack.Serialization;
-using MsgPack.Serialization.DefaultSerializers;
 using UnityEngine;
 
 /// <summary>
@@ -124,15 +122,14 @@ public class RankSys : ISystem
     [UICommandHandler("ShowRank")]
     UIBase Show(bool flag)
     {
-        // A close request with no open window falls through and opens the window anyway.
         if (!flag)
         {
             if (rankUI != null)
             {
                 rankUI.Close();
                 rankUI = null;
-                return null;
             }
+            return null;
         }
         if (rankUI == null)
         {

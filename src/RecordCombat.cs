@@ -290,9 +290,7 @@ public class RecordCombat : ISystem
             hurtData.rebound = bData.hurtDatas[i].rebound;
             hurtData.mpNum = bData.hurtDatas[i].mpnum;
             combatData.hurtDatas[i] = hurtData;
-            // This overwrites the attacker id set above, so after the loop uin holds the last
-            // target's id (or the attacker's if there are no targets).
-            combatData.uin = targetId;
+            hurtData.uin = targetId;
             if (bData.hurtDatas[i].damage2 != null)
             {
                 int d2Length = bData.hurtDatas[i].damage2.Length;

@@ -20,7 +20,7 @@ public class SendMail : UIBase
         Close();
         if (parentType == UIMailType.UIReveive)
         {
-            CreateUI<SendMail>("Prefabs/UI/UIRevMail");
+            CreateUI<ReceiveMail>("Prefabs/UI/UIRevMail");
         }
         else if (parentType == UIMailType.UIMain)
         {

@@ -161,7 +161,7 @@ public class SignInSys : ISystem {
         signInfomation.canContinue = resp.canColConRew;
         signInfomation.canTotal = resp.canColtotRew;
         signInfomation.continueCount = resp.continueSign;
-        signInfomation.totalCount = resp.continueSign;
+        signInfomation.totalCount = resp.totalSignCount;
 
 		signInfomation.cardId = resp.cardId;
        

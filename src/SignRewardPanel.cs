@@ -51,20 +51,19 @@ public class SignRewardPanel : UIBase
         System.Random r1 = new System.Random(DateTime.Now.Day);
         System.Random r2 = new System.Random(DateTime.Now.Day);
         System.Random r3 = new System.Random(DateTime.Now.Day);
-        // Keys drawn run from 1 to count minus 2, since Next's upper bound is exclusive; each loop
-        // keeps drawing until it finds an entry of the wanted type, so each type must have an
-        // entry in that range.
-        int indexGood = r1.Next(1, dic.Values.Count - 1);
-        int indexBad = r2.Next(1, dic.Values.Count - 1);
-        int indexOther = r3.Next(1, dic.Values.Count - 1);
+        // Keys drawn run from 1 to count; each loop keeps drawing until it finds an entry of the
+        // wanted type, so each type must have an entry.
+        int indexGood = r1.Next(1, dic.Values.Count + 1);
+        int indexBad = r2.Next(1, dic.Values.Count + 1);
+        int indexOther = r3.Next(1, dic.Values.Count + 1);
         while (dic[indexGood].type != (int)AlmanacType.Good)
-            indexGood = r1.Next(1, dic.Values.Count - 1);
+            indexGood = r1.Next(1, dic.Values.Count + 1);
 
         while (dic[indexBad].type != (int)AlmanacType.Bad)
-            indexBad = r2.Next(1, dic.Values.Count - 1);
+            indexBad = r2.Next(1, dic.Values.Count + 1);
 
         while (dic[indexOther].type != (int)AlmanacType.Other)
-            indexOther = r3.Next(1, dic.Values.Count - 1);
+            indexOther = r3.Next(1, dic.Values.Count + 1);
 
         goodDo.text = dic[indexGood].info;
         badDo.text = dic[indexBad].info;

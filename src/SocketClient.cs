@@ -67,8 +67,8 @@ public class SocketClient
             int unit = 1;
             if (args.Length > 1)
             {
-                if (args[2] == "-mb") unit = 1024 * 1024;
-                else if (args[2] == "-kb") unit = 1024;
+                if (args[1] == "-mb") unit = 1024 * 1024;
+                else if (args[1] == "-kb") unit = 1024;
             }
 
             Debugger.Log("Server ip is {0} port is {1}", ip, port.ToString());

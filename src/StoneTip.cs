@@ -72,11 +72,11 @@ public class StoneTip : UIBase
             if (hole.btnHole.data > 1)
             {
                 SetUITexIcon(icon, "UI/Icon/icon_th_dakongshi");
-                itemName.text = "打孔石";
+                itemName.text = "高级打孔石";
             }
             else {
                 SetUITexIcon(icon, "UI/Icon/icon_th_dakongshi");
-                itemName.text = "高级打孔石";
+                itemName.text = "打孔石";
             }
             num.text = "0";
         }

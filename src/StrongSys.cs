@@ -35,11 +35,8 @@ public class StrongSys : ISystem
         {
             StrongUI = UIBase.CreateUI<StrongItem>("Prefabs/UI/StrongItemUI");
             StrongUI.OnUIClosed += OnUIClosed;
+            StrongUI.OnStrong += ReqStrong;
         }
-
-        // This runs on every show, so each call to Show adds another ReqStrong handler to the same
-        // panel.
-        StrongUI.OnStrong += ReqStrong;
 
         return StrongUI;
     }

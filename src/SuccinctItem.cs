@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Net;
 
 /// <summary>
 /// Reroll (succinct) screen: lists the player's equipment in pages of nine, shows the selected
@@ -306,7 +305,7 @@ public class SuccinctItem : UIBase
 
     public void ClearItem()
     {
-        goodsTroughs.Clear();
+        curEquips.Clear();
     }
 
     /// <summary>

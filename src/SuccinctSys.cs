@@ -35,11 +35,8 @@ public class SuccinctSys : ISystem
         {
             SuccinctUI = UIBase.CreateUI<SuccinctItem>("Prefabs/UI/SuccinctItemUI");
             SuccinctUI.OnUIClosed += OnUIClosed;
+            SuccinctUI.OnSuccinctData += ReqSuccinct;
         }
-
-        // This runs on every show, so each call to Show adds another ReqSuccinct handler to the
-        // same panel.
-        SuccinctUI.OnSuccinctData += ReqSuccinct;
 
         return SuccinctUI;
     }

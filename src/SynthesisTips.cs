@@ -91,6 +91,7 @@ public class SynthesisTips : ItemTips {
             MessageBox mbox = MessageBox.Create(MsgBoxBtn.Single);
             mbox.Text = "碎片已经分解完！";
             Close();
+            return;
         }
 
         //碎片数量

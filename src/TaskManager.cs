@@ -853,14 +853,13 @@ public class TaskManager : ISystem
                 }
 
                 // Progress is clamped to targetNumber. Example: target 5, progress 3 and 4
-                // matching kills gives status CompleteUnSubmit and progress 5. The break then
-                // stops crediting any later entries in this batch.
+                // matching kills gives status CompleteUnSubmit and progress 5.
                 if (killCount + btask.taskProgress >= curTask.targetNumber)
                 {
                     btask.taskStatus = (int)TaskStatusState.CompleteUnSubmit;
                     btask.taskProgress = curTask.targetNumber;
 
-                    break;
+                    continue;
                 }
 
                 btask.taskProgress += killCount;

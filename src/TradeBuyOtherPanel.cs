@@ -34,8 +34,7 @@ public class TradeBuyOtherPanel : UIBase
             itemNumber.text = itemData.num.ToString();
             itemPrice.text = itemData.price.ToString();
             // Coin listings are priced per 10000 units; e.g. 50000 units for 100 gives 20.00.
-            // Fewer than 10000 units makes the divisor zero.
-            int value = itemData.num/10000;
+            float value = itemData.num/10000f;
             float tmp = (float)itemData.price/(float)value;
             singlePrice.text = tmp.ToString("f2");
         }

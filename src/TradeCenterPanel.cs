@@ -520,6 +520,10 @@ public class TradeCenterPanel : UIBase
     {
         for (int i = 0; i < tabMaxNumber; i++)
         {
+            if (this.tabBtnItems[i] == null)
+            {
+                continue;
+            }
             if (curTabIndex == lastTabIndex)
             {
                 if (curTabIndex == i)

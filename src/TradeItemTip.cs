@@ -41,7 +41,7 @@ public class TradeItemTip : UIBase {
         // KeyNotFoundException.
         int curItemID = itemData.goodId;
         Goods good = TradeCenterManager.Instance.goodDic[curItemID];
-        EquipmentItem equipItem = TradeCenterManager.Instance.equipmentDic[curItemID];
+        EquipmentItem equipItem = TradeCenterManager.Instance.equipmentDic[good.logicid];
         StringBuilder text = new StringBuilder();
         StringBuilder bottomText = new StringBuilder();
         this.lblName.text = good.name;
@@ -50,7 +50,7 @@ public class TradeItemTip : UIBase {
         text.Append("( 装备后绑定 )");
         text.Append(string.Format("\n物品等级：{0}", equipItem.needLevel));
         text.Append(string.Format("\n职业：{0}", ActorManager.Instance.GetCareerName((CareerType)equipItem.career)));
-        AdditionalProperty[] addps = null;
+        AdProperty[] addps = null;
         int[] effs = equipItem.effect;
         int[] pvs = equipItem.pValue;
         // effect and pValue are parallel arrays, so pValue must be at least as long as effect.
@@ -67,10 +67,10 @@ public class TradeItemTip : UIBase {
             // from there.
             Dictionary<int, EquipmentItemWrap> equipMap = ItemManager.Instance.GetItemData().equipmentMap;
             EquipmentItemWrap wrap = equipMap[itemData.uId];
-            addps = new AdditionalProperty[wrap.extras.Length];
+            addps = new AdProperty[wrap.extras.Length];
             for(int l = 0; l < wrap.extras.Length; l++)
             {
-                addps[l] = new AdditionalProperty();
+                addps[l] = new AdProperty();
                 addps[l].type = wrap.extras[l].type;
                 addps[l].value = wrap.extras[l].value;
             }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Config;
-using proto.message;
 using System.Collections.Generic;
 
 /// <summary>
@@ -147,7 +145,7 @@ public class TreasureHuntSys : ISystem
 		treasure.treasurePoint = 0;
 		treasure.mapPoints = null;
 		treasure.leftTime = 0;
-		treasure.treasurePoint = 0;
+		treasure.coldTime = 0;
 		canHunt = false;
 		isHunting = false;
 		if(huntTip != null)

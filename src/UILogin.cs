@@ -31,10 +31,6 @@ public class UILogin : UIBase
 	    Fiber.Instance.StartCoroutine(DoClick());
     }
 
-    /// <summary>
-    /// Each byte is written with "X" and no padding, so bytes below 0x10 give one hex digit and the
-    /// result can be shorter than 32 characters.
-    /// </summary>
     public string Get32BitMd5(string str)
     {
         string value = str;
@@ -43,7 +39,7 @@ public class UILogin : UIBase
         byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(value));
         for (int i = 0; i < hash.Length; i++)
         {
-            sb.Append(hash[i].ToString("X"));
+            sb.Append(hash[i].ToString("X2"));
         }
         return sb.ToString();
     }

@@ -309,9 +309,7 @@ public class UIServer : UIBase
         tempServer = host;
         tempPort = port;
 
-        // Reconnect only when the host changes; the same host goes straight to ChooseServer even
-        // if the port differs.
-        if (SocketClient.Instance.ip != host)
+        if (SocketClient.Instance.ip != host || SocketClient.Instance.port != port)
         {
             FrameWork.Instance.ReConnectTo(host,port);
             client.dispatch.OnConnectedEvent += OnConnectedServer;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Config;
-using proto.message;
 
 /// <summary>
 /// VIP state mirrored from the server plus the privilege table keyed by VIP level.

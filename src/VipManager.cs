@@ -1,6 +1,4 @@
 using UnityEngine;
-using Config;
-using proto.message;
 using System;
 
 public delegate void OnBlinkVip(bool blink);

@@ -1,12 +1,4 @@
-using TorrivioACTBattle.Domain.Log;
 using UnityEngine;
-using TorrivioACTBattle.Core.Hurt;
-using TorrivioACTBattle.Core.Model;
-using TorrivioACTBattle.Domain.Character.System;
-using TorrivioACTBattle.Presenter.Plots;
-using TorrivioACTBattle.Presenter;
-using TorrivioACTBattle.Domain.Shop.Entitys;
-using TorrivioACTBattle.Domain;
 
 /// <summary>
 /// 巫师系统 用于开发时调试 游戏发布版本将关闭此系统 核心游戏代码中需要判断调试功能是否开启

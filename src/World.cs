@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using PA;
 
 /// <summary>
 /// Bridge to the Android activity: every native call goes through the static jo, so InitJNI must
@@ -308,7 +307,7 @@ public class World : MonoBehaviour
                     Timer.Instance.Remove(tp);
                 }
             };
-            tp.Set(time, func, true);
+            tp.Set(time, func, true, null);
             Timer.Instance.Add(tp);
         }
     }

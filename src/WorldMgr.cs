@@ -126,13 +126,11 @@ public class WorldMgr : ISystem
         }
 
         int count = 0;
-        MapNpcInfo[] info = curMapData.npc;
+        MapNpcInfo[] info = Array.FindAll(curMapData.npc, n => n != null);
         foreach (MapNpcInfo i in info)
         {
             if (i != null) count++;
         }
-        // Only non-null entries are counted, but the loop reads the first count entries by index,
-        // so null entries are expected only at the end of the array.
         NpcInfo[] list = new NpcInfo[count];
         for (int i = 0; i < list.Length; i++)
         {
@@ -267,10 +265,9 @@ public class WorldMgr : ISystem
         int mapId = MapId;
 
         int teleMask = 1 << 30;
-        // Packs map, teleport flag and origin: map 3 from lastMap 207 gives 300 + (1<<30) + 207,
-        // read back as map 5, spawn "teleport:7". This holds only while lastMap % 100 matches the
-        // slot in the packed value.
-        int curValue = mapId * 100 + teleMask + lastMap;
+        // Packs map, teleport flag and origin slot: map 3 from lastMap 207 gives 300 + (1<<30) + 7,
+        // read back as map 3, spawn "teleport:7".
+        int curValue = mapId * 100 + teleMask + lastMap % 100;
 
         SendMapChange(curValue);
         OnTelport(mapId);

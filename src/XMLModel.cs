@@ -1,5 +1,4 @@
 using System;
-using MiniJSON;
 using System.Xml.Serialization;
 
 public class ActorResource

@@ -10,6 +10,7 @@ using UnityEngine;
 public static class MgLib {
 
 	public delegate void MgLibLog(string str, int lv);
+	private static readonly MgLibLog logCallback = Log;
 	[DllImport("mgLib")]
 	private static extern int Init(MgLibLog log);
 
@@ -50,7 +51,7 @@ public static class MgLib {
 	/// </summary>
 	public static void Start()
 	{
-		Init(Log);
+		Init(logCallback);
 		Debugger.Log("MgLib Start");
 	}
 

@@ -353,8 +353,8 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			try
 			{
-				t.Abort();
 				end = true;
+				t.Abort();
 				Debugger.Log ("abort");
 			}catch(Exception e)
 			{
@@ -439,6 +439,7 @@ namespace HutongGames.PlayMaker.Actions
 				Debugger.Log ("file name isn't exists error");
 				errorType = ErrorType.Net;
 				error = true;
+				return;
 			}
 			if (File.Exists (saveName)) {
 				Debugger.Log ("delete savename is {0}", saveName);
@@ -556,7 +557,7 @@ namespace HutongGames.PlayMaker.Actions
 				msgStr.Value = "系统错误，请重新下载";
 				break;
 			}
-			Fsm.Event ("DownloadFail");
+			Fsm.Event (downloadFail);
 		}
 	}
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 using MsgPack;
 using System;
-using MsgPack.Unity;
 using System.Xml.Serialization;
 
 namespace HutongGames.PlayMaker.Actions

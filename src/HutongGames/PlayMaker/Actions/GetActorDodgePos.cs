@@ -41,7 +41,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			Vector3 pos = go.transform.position;
 
-			this.dodgePos = pos;
+			this.dodgePos.Value = pos;
 		}
     }
 }

@@ -55,6 +55,8 @@ namespace HutongGames.PlayMaker.Actions
 			if (data == null)
 			{
 				Debugger.LogError("GetCombatData CombatData is null");
+				base.Finish();
+				return;
 			}
 
 			UnGfx.Assert((object)data.attack, "GetCombatData data.attack is null");

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using UnityEngine;
 using MsgPack;
-using MsgPack.Serialization;
 
 namespace HutongGames.PlayMaker.Actions
 {

@@ -30,7 +30,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             // Without Wi-Fi, any button press moves status away from None and ends the action. The
             // chosen button is not checked.
-            if (box != null && box.status != MessageBox.Status.None)
+            if (box != null && box.status != MsgBoxClick.None)
             {
                 Finish();
             }

@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Root of Xml/MainMenu.
+/// </summary>
+[Serializable]
+public class MainMenu
+{
+    public MenuItemData[] menuItem;
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Listener of one server message; msg is the unpacked response object.
+/// </summary>
+public delegate void MsgDelegate(object msg);

@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised by UILogin when the remember box changes, with its new state.
+/// </summary>
+public delegate void OnRember(bool isChecked);

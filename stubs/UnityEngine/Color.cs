@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine's Color: RGBA floats in 0..1 with the named colours and arithmetic.
+namespace UnityEngine
+{
+    public struct Color
+    {
+        public float r, g, b, a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
+
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+
+        public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
+        public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
+        public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
+        public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
+        public static Color operator *(float d, Color x) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
+        public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
+        public static bool operator !=(Color x, Color y) { return !(x == y); }
+        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+        public override bool Equals(object o) { return o is Color c && this == c; }
+        public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
+        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+    }
+}
