@@ -69,15 +69,14 @@ public class BigMapSys : ISystem
 
     private void DownloadTexture()
     {
-        // Only starts a new load when there is no bundle yet. Reading assetBundle before the load
-        // finishes gives no texture.
+        // Only starts a new load when there is no bundle yet; the texture is taken from a finished load only.
         if (wwwMap == null || wwwMap.assetBundle == null)
         {
             Debugger.Log("load map texture");
             wwwMap = DownLoad.Load("map_all");
         }
 
-        if (bigMapUI != null)
+        if (bigMapUI != null && wwwMap != null && wwwMap.isDone)
         {
             bigMapUI.SetMap(wwwMap.assetBundle.mainAsset as Texture);
             if (tp != null)

@@ -20,13 +20,13 @@ public class CVSReader
     }
 
     /// <summary>
-    /// A missing resource throws FileNotFoundException.
+    /// A missing (or empty) resource throws FileNotFoundException.
     /// </summary>
     public void LoadText(string path, int headerRows)
     {
         rows.Clear();
         TextAsset ta = Resources.Load(path, typeof(TextAsset)) as TextAsset;
-        if (ta == null)
+        if (ta == null || ta.bytes.Length == 0)
         {
             throw new FileNotFoundException("table " + path + " does not exist");
         }

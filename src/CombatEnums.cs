@@ -11,18 +11,18 @@ public enum ActionType
 }
 
 /// <summary>
-/// 技能攻击范围 (SkillDetail.attactType)
+/// 技能攻击范围 (SkillBase.attactType)
 /// </summary>
 public enum AttactTypeEnum
 {
-	Point = 1, // 单体
-	Row = 2, // 一行
-	Column = 3, // 一列
-	All = 4, // 全体
+	Point = 0, // 单体
+	Row = 1, // 一行
+	Column = 2, // 一列
+	All = 3, // 全体
 }
 
 /// <summary>
-/// 附加效果 (SkillDetail.attactEffect); a larger value replaces a smaller one.
+/// 附加效果 (SkillBase.attactEffect); a larger value replaces a smaller one.
 /// </summary>
 public enum HurtEffect
 {

@@ -24,7 +24,7 @@ public class FameUI : UIBase
     public BoxCollider aclCollider;
     public Transform[] FameNode;
     public Transform[] FameSortNode;
-    public PageButton[] pageBtn;
+    public ButtonNode[] pageBtn;
 
     private SpawnPool worldfamePool;
     private SpawnPool chfamePool;

@@ -100,6 +100,7 @@ public class FrameWork : MonoBehaviour {
     }
 
     private void LoadAllSystem(Type[] ts) {
+        Codec.Start();
         Codec.Load(ts);
         Type[] types = FindSystemTypes(ts);
         foreach (var type in types) {

@@ -33,6 +33,7 @@ public class GameDataCenter {
         socket.AddListener(new ActorList_Resp(), OnGetActorList);
         socket.AddListener(new PackageData_Resp(), OnGetPackageData);
         useEncrypt = CVar.GetSafeCvar("encrypt", false);
+        if (FileName == string.Empty) FileName = LoginSystem.uin.ToString();
         LoadFile();
     }
 
@@ -64,6 +65,7 @@ public class GameDataCenter {
     private void SetCVars() {
         SetDefaultVars();
         if (saveInfo.cvars == null) {
+            CvarTable.IsCvarLoaded = true;
             return;
         }
         foreach (var cvar in saveInfo.cvars) {

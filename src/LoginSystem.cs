@@ -71,13 +71,13 @@ public class LoginSystem : ISystem
 
         uint saved = (uint)PlayerPrefs.GetInt("Account", 0);
         savedPwd = PlayerPrefs.GetString("Password", string.Empty);
-        rember = saved != 0;
-        uiLogin.rember.isChecked = rember;
         if (saved != 0)
         {
+            uiLogin.rember.isChecked = true;
             uiLogin.account.text = saved.ToString();
             uiLogin.accInput.text = saved.ToString();
         }
+        rember = uiLogin.rember.isChecked;
     }
 
     private void ShowServer()

@@ -195,7 +195,7 @@ public class MainLineTaskPanel : UIBase {
             // name and data still use the uniqueId read before the call.
             if (info.uniqueId == 0 && info.taskPrimaryType != 2)
             {
-                TaskManager.Instance.AcceptTaskByID(AcceptType.MainLine, info.curTaskID);
+                TaskManager.Instance.AcceptTaskByID(TaskPrimaryType.MainLine, info.curTaskID);
             }
 
             GameObject btnObj = Instantiate(btnInitObj) as GameObject;

@@ -130,7 +130,7 @@ public class PracticeTaskPanel : UIBase
 		for (int i = tasksize - 1; i >= 0; i--) {
 			BaseTaskInfo task = TaskManager.Instance.nationTaskArray [i];
 			if (task != null && task.tempId == nextTaskID) {
-				TaskManager.Instance.AcceptTaskByID (AcceptType.Practice, task.curTaskID); 
+				TaskManager.Instance.AcceptTaskByID (TaskPrimaryType.Practice, task.curTaskID); 
 				// Clearing the slot keeps the accepted task out of the next rebuild.
 				TaskManager.Instance.nationTaskArray [i] = null;
 				TaskManager.Instance.dailyTaskCount++;

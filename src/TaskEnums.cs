@@ -28,12 +28,3 @@ public enum TaskStatus
     Convertible = 1,    //可交付
     Finish = 2,         //已交付
 }
-
-/// <summary>
-/// Which list an accepted quest belongs to; sent as AcceptTask_Req.exertask.
-/// </summary>
-public enum AcceptType
-{
-    MainLine = 1,   //主线
-    Practice = 2,   //历练
-}

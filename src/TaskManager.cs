@@ -331,7 +331,7 @@ public class TaskManager : ISystem
         }
     }
 
-    public void AcceptTaskByID(AcceptType type, int id)
+    public void AcceptTaskByID(TaskPrimaryType type, int id)
     {
         AcceptTask_Req req = new AcceptTask_Req();
         req.taskid = id;
@@ -383,7 +383,7 @@ public class TaskManager : ISystem
                 // automatically.
                 if (btask.uniqueId == 0)
                 {
-                    AcceptTaskByID(AcceptType.MainLine, btask.curTaskID);
+                    AcceptTaskByID(TaskPrimaryType.MainLine, btask.curTaskID);
                 }
             }
 
@@ -621,7 +621,7 @@ public class TaskManager : ISystem
 
                 if (btask1.uniqueId == 0)
                 {
-                    AcceptTaskByID(AcceptType.MainLine, btask1.curTaskID);
+                    AcceptTaskByID(TaskPrimaryType.MainLine, btask1.curTaskID);
                 }
             }
         }

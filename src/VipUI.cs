@@ -42,9 +42,11 @@ public class VipUI : UIBase
         int lv = vipdata.vipLv;
         lblVipLv.text = "VIP" + lv;
         int nextlv = lv < VipData.maxLv ? lv + 1 : lv;
-        VipPrivilege next = vipdata.viplvMap.GetMapValue(nextlv);
+        VipPrivilege next = null;
+        VipPrivilege cur = null;
+        vipdata.viplvMap.TryGetValue(nextlv, out next);
+        vipdata.viplvMap.TryGetValue(lv, out cur);
         lblPoint.text = next != null ? string.Format("{0}/{1}", vipdata.vipPoint, next.money) : vipdata.vipPoint.ToString();
-        VipPrivilege cur = vipdata.viplvMap.GetMapValue(lv);
         lblCurPrivilege.text = cur != null ? cur.content : string.Empty;
         lblNextPrivilege.text = next != null && nextlv != lv ? next.content : string.Empty;
         if (OnCalcPointPrecent != null)

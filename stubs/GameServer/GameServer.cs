@@ -1,12 +1,14 @@
 // Stand-in for the game server: listens on 127.0.0.1 and answers the game's requests with the game's own message classes.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Xml.Serialization;
 
 /// <summary>
 /// Accepts one TCP socket per client. Each request is answered with its paired reply (request code
@@ -24,6 +26,9 @@ public class GameServer
     static readonly object typeLock = new object();
     static Dictionary<int, Type> reqTypes;
     static Dictionary<int, Type> respTypes;
+    static Dictionary<string, string> headerCodes;
+    static int abrCount;
+    static int unabrCount;
 
     readonly List<Session> sessions = new List<Session>();
     TcpListener listener;
@@ -69,7 +74,6 @@ public class GameServer
     public void Start(int port)
     {
         LoadTypes();
-        PrepareCodec();
         listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -297,13 +301,29 @@ public class GameServer
     }
 
     /// <summary>
+    /// The reply's starting values from the data file Replies/&lt;reply type&gt;.xml (the reply in
+    /// XmlSerializer's form), or null when there is none.
+    /// </summary>
+    static CmdResponse FromData(Type t)
+    {
+        string file = t == null ? null : Path.Combine(AppContext.BaseDirectory, "Replies", t.Name + ".xml");
+        if (file == null || !File.Exists(file)) return null;
+        using (FileStream f = File.OpenRead(file))
+        {
+            CmdResponse r = (CmdResponse)new XmlSerializer(t).Deserialize(f);
+            r.errno = 0;
+            return r;
+        }
+    }
+
+    /// <summary>
     /// The paired reply of req: code + 50000, errno ok, fields of the same name copied; a list
     /// field nothing fills is sent empty.
     /// </summary>
     internal static CmdResponse Reply(CmdRequest req)
     {
         int cmd = req.cmd + 50000;
-        CmdResponse resp = NewResponse(ResponseType(cmd), cmd);
+        CmdResponse resp = FromData(ResponseType(cmd)) ?? NewResponse(ResponseType(cmd), cmd);
         foreach (FieldInfo f in req.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             if (f.Name == "cmd" || f.Name == "errno") continue;
@@ -328,13 +348,14 @@ public class GameServer
     /// <summary>
     /// Loads the game's field-name tables (Xml/Abr) unless the game in this process already did,
     /// and fills the directions the server needs: requests are read with the codes the client
-    /// writes them with, replies written with the codes the client reads them with.
+    /// writes them with, replies written with the codes the client reads them with. Runs when data
+    /// arrives, so a game started in the same process has loaded its tables by then.
     /// </summary>
     internal static void PrepareCodec()
     {
         lock (typeLock)
         {
-            if (Codec.abrMap.ContainsKey(typeof(CmdResponse)))
+            if (Codec.abrMap.Count > 0 && Codec.abrMap.Count == abrCount && Codec.unabrMap.Count == unabrCount)
             {
                 return;
             }
@@ -342,7 +363,6 @@ public class GameServer
             {
                 Codec.Load(typeof(CmdRequest).Assembly.GetTypes());
             }
-            Codec.Start();
             foreach (KeyValuePair<Type, Dictionary<string, string>> kv in Codec.unabrMap.ToArray())
             {
                 if (!Codec.abrMap.ContainsKey(kv.Key))
@@ -350,19 +370,31 @@ public class GameServer
                     Codec.abrMap[kv.Key] = Invert(kv.Value);
                 }
             }
+            Dictionary<string, string> header = new Dictionary<string, string>();
             foreach (KeyValuePair<Type, Dictionary<string, string>> kv in Codec.abrMap.ToArray())
             {
                 if (!Codec.unabrMap.ContainsKey(kv.Key))
                 {
                     Codec.unabrMap[kv.Key] = Invert(kv.Value);
                 }
+                if (header.Count == 0 && !typeof(CmdResponse).IsAssignableFrom(kv.Key) && typeof(CmdRequest).IsAssignableFrom(kv.Key))
+                {
+                    foreach (string field in new string[] { "svr", "cmd", "uin", "seq" })
+                    {
+                        string code;
+                        if (kv.Value.TryGetValue(field, out code)) header[code] = field;
+                    }
+                }
             }
+            headerCodes = header;
+            abrCount = Codec.abrMap.Count;
+            unabrCount = Codec.unabrMap.Count;
         }
     }
 
     /// <summary>
-    /// Field name of a request's code: the header codes of every request are the reply header's
-    /// first four (svr, cmd, uin, seq).
+    /// Field name of a request's code; the header (svr, cmd, uin, seq) has the same codes in every
+    /// request.
     /// </summary>
     internal static string DecodeRequestField(Type t, string code)
     {
@@ -370,11 +402,12 @@ public class GameServer
         string name;
         if (t == typeof(CmdRequest))
         {
-            Codec.unabrMap.TryGetValue(typeof(CmdResponse), out map);
-            if (map != null && map.TryGetValue(code, out name) && name != "errno") return name;
-            return code;
+            map = headerCodes;
         }
-        Codec.unabrMap.TryGetValue(t, out map);
+        else
+        {
+            Codec.unabrMap.TryGetValue(t, out map);
+        }
         return map != null && map.TryGetValue(code, out name) ? name : code;
     }
 

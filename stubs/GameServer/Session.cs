@@ -144,10 +144,18 @@ public class Session
             byte[] data = null;
             int length = 0;
             int offset = 0;
-            while (sendBuff.GetDatas(ref length, ref data, ref offset))
+            try
             {
-                int n = sock.Send(data, offset, length, SocketFlags.None);
-                sendBuff.ReadMove(n);
+                while (sendBuff.GetDatas(ref length, ref data, ref offset))
+                {
+                    int n = sock.Send(data, offset, length, SocketFlags.None);
+                    sendBuff.ReadMove(n);
+                }
+            }
+            catch (Exception)
+            {
+                sendBuff.ClearDatas();
+                Close();
             }
         }
     }

@@ -82,7 +82,7 @@ namespace UnityEngine
             return done();
         }
 
-        // Sends OnApplicationQuit to every live script.
+        // Sends OnApplicationQuit to every live script (once, also when the game quit itself).
         public static void Quit() { EngineLoop.SendQuit(); }
 
         public static void Reset() { EngineLoop.Reset(); }
@@ -92,6 +92,7 @@ namespace UnityEngine
     {
         internal static bool buildingAsset;
         internal static bool quitRequested;
+        static bool quitSent;
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
@@ -379,8 +380,11 @@ namespace UnityEngine
             }
         }
 
+        // Once per run: Application.Quit and the host's Quit together send it a single time.
         internal static void SendQuit()
         {
+            if (quitSent) return;
+            quitSent = true;
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
                 if (mb.destroyed || !mb.go.InScene) continue;
@@ -402,6 +406,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             pendingLevel = null;
             quitRequested = false;
+            quitSent = false;
             buildingAsset = false;
             lastFrameSeconds = frameClock.Elapsed.TotalSeconds;
             Time.ResetClock();

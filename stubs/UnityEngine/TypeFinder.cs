@@ -19,9 +19,27 @@ namespace UnityEngine
             return 3;
         }
 
+        // The game's referenced assemblies (plug-ins) are loaded on first use of one of their types;
+        // a lookup by name loads them first.
+        static bool referencesLoaded;
+
+        static void LoadGameReferences()
+        {
+            if (referencesLoaded) return;
+            Assembly game = EngineHost.GameAssembly();
+            if (game == null) return;
+            referencesLoaded = true;
+            foreach (AssemblyName n in game.GetReferencedAssemblies())
+            {
+                try { Assembly.Load(n); }
+                catch (Exception) { }
+            }
+        }
+
         internal static Type Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
+            LoadGameReferences();
             Type found;
             lock (cache)
             {

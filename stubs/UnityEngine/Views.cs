@@ -1,4 +1,4 @@
-// Stand-in for the engine's prefab loading: builds a GameObject template from a view file (<path>.prefab, XML), sets the fields it names and fills unset engine/plug-in fields with blank objects.
+// Stand-in for the engine's prefab loading: builds a GameObject template from a view file (<path>.prefab, XML), sets the fields it names (refs, prefabs, values, lists, and <Object> for a plain serialized class) and fills unset engine/plug-in fields with blank objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,7 +37,7 @@ namespace UnityEngine
                 List<KeyValuePair<Component, XElement>> parts = new List<KeyValuePair<Component, XElement>>();
                 GameObject root = Build(doc.Root, null, parts, resourcePath);
                 foreach (KeyValuePair<Component, XElement> p in parts) SetFields(p.Key, p.Value, root, resourcePath);
-                foreach (KeyValuePair<Component, XElement> p in parts) FillBlanks(p.Key, 0);
+                foreach (KeyValuePair<Component, XElement> p in parts) FillBlanks(p.Key);
                 return root;
             }
             finally { EngineLoop.buildingAsset = before; }
@@ -71,17 +71,25 @@ namespace UnityEngine
             return go;
         }
 
-        static void SetFields(Component c, XElement e, GameObject root, string view)
+        static void SetFields(object target, XElement e, GameObject root, string view)
         {
             foreach (XElement f in e.Elements("Field"))
             {
                 string name = Attr(f, "name");
                 Type memberType;
-                Action<object> set = Setter(c, name, out memberType);
-                if (set == null) { Debug.LogError("View " + view + ": " + c.GetType().Name + " has no field " + name); continue; }
+                Action<object> set = Setter(target, name, out memberType);
+                if (set == null) { Debug.LogError("View " + view + ": " + target.GetType().Name + " has no field " + name); continue; }
                 try { set(Value(f, memberType, root, view)); }
-                catch (Exception ex) { Debug.LogError("View " + view + ": field " + c.GetType().Name + "." + name + ": " + ex.Message); }
+                catch (Exception ex) { Debug.LogError("View " + view + ": field " + target.GetType().Name + "." + name + ": " + ex.Message); }
             }
+        }
+
+        // <Object> holds the fields of a value of a plain serialized class, as Unity saves such fields inline.
+        static object PlainObject(XElement o, Type type, GameObject root, string view)
+        {
+            object value = Cloner.CreateInstance(type);
+            SetFields(value, o, root, view);
+            return value;
         }
 
         static Action<object> Setter(object target, string name, out Type memberType)
@@ -106,16 +114,25 @@ namespace UnityEngine
             string value = Attr(f, "value");
             if (value != null) return Parse(value, type);
             Type et = ElementType(type);
-            if (et == null) return null;
-            List<object> items = new List<object>();
-            foreach (XElement i in f.Elements())
+            if (et == null)
             {
-                string path = Attr(i, "path");
-                if (i.Name.LocalName == "Ref") items.Add(Ref(root, path, et, view));
-                else if (i.Name.LocalName == "Prefab") items.Add(Prefab(path, et));
-                else items.Add(Parse(Attr(i, "value"), et));
+                if (f.Element("Field") != null) return PlainObject(f, type, root, view);
+                XElement o = f.Element("Object");
+                return o == null ? null : PlainObject(o, type, root, view);
             }
+            List<object> items = new List<object>();
+            foreach (XElement i in f.Elements()) items.Add(Item(i, et, root, view));
             return MakeCollection(type, et, items);
+        }
+
+        // One element of a list: <Ref path>, <Prefab path>, or an element with ref/prefab/value
+        // attributes or with <Field> children (a plain serialized class).
+        static object Item(XElement i, Type et, GameObject root, string view)
+        {
+            string path = Attr(i, "path");
+            if (i.Name.LocalName == "Ref" && path != null) return Ref(root, path, et, view);
+            if (i.Name.LocalName == "Prefab" && path != null) return Prefab(path, et);
+            return Value(i, et, root, view);
         }
 
         static Type ElementType(Type type)
@@ -189,13 +206,15 @@ namespace UnityEngine
         }
 
         // Unset serialized fields of engine or plug-in types get blank objects, as a prefab's placeholders
-        // would be; arrays and lists of them become empty. Fields of the game's own types stay as the view set them.
-        static void FillBlanks(Component c, int depth)
+        // would be; arrays and lists of them become empty. Fields of the game's own types stay as the view set
+        // them, and so do the fields of engine and plug-in classes themselves, where null has a meaning
+        // (e.g. a message target that is null means the object itself).
+        static void FillBlanks(Component c)
         {
             foreach (FieldInfo f in Serial.Fields(c.GetType()))
             {
                 Type ft = f.FieldType;
-                if (f.GetValue(c) != null) continue;
+                if (IsEngineOrPlugin(f.DeclaringType) || f.GetValue(c) != null) continue;
                 Type et = ElementType(ft);
                 if (et != null)
                 {
@@ -205,12 +224,12 @@ namespace UnityEngine
                 }
                 if (!typeof(Object).IsAssignableFrom(ft) || !IsEngineOrPlugin(ft) || ft == typeof(Object) || ft == typeof(Component)) continue;
                 if (ft.IsAssignableFrom(c.GetType())) continue;
-                object blank = Blank(c.transform, f.Name, ft, depth);
+                object blank = Blank(c.transform, f.Name, ft);
                 if (blank != null) f.SetValue(c, blank);
             }
         }
 
-        static object Blank(Transform holder, string name, Type type, int depth)
+        static object Blank(Transform holder, string name, Type type)
         {
             if (type == typeof(GameObject) || type == typeof(Transform) || typeof(Component).IsAssignableFrom(type))
             {
@@ -220,9 +239,7 @@ namespace UnityEngine
                 go.tr.AttachTo(holder);
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform)) return go.tr;
-                Component c = go.AddComponentInternal(concrete, false);
-                if (depth < 2) FillBlanks(c, depth + 1);
-                return c;
+                return go.AddComponentInternal(concrete, false);
             }
             return Placeholder(type, name);
         }
@@ -251,9 +268,7 @@ namespace UnityEngine
                 try
                 {
                     GameObject go = new GameObject(name);
-                    Component c = concrete == typeof(Transform) ? go.tr : go.AddComponentInternal(concrete, false);
-                    FillBlanks(c, 1);
-                    return c;
+                    return concrete == typeof(Transform) ? go.tr : go.AddComponentInternal(concrete, false);
                 }
                 finally { EngineLoop.buildingAsset = before; }
             }

@@ -83,8 +83,9 @@ namespace UnityEngine
         {
             get
             {
-                if (bundle == null && download.IsCompleted && failure == null)
-                    bundle = AssetBundle.FromBytes(download.Result, address);
+                if (bundle != null || !download.IsCompleted || failure != null) return bundle;
+                try { bundle = AssetBundle.FromBytes(download.Result, address); }
+                catch (InvalidDataException e) { Debug.LogError("The asset bundle " + address + " can't be loaded: " + e.Message); }
                 return bundle;
             }
         }
