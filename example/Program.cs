@@ -9,18 +9,51 @@ using UnityEngine;
 public static class LoginScene
 {
     /// <summary>
-    /// The Login scene's root objects: the UI root, the cameras the code finds by tag, FrameWork with
-    /// the console, and the "World"-tagged LoginWorld, which shows the login screen.
+    /// The Login scene's root objects: FrameWork with the console and the FPS label (kept across
+    /// levels), then what every level holds. Each level the game loads later gets its own roots.
     /// </summary>
     public static void Create()
     {
-        Tagged("UIRoot", "UIRoot");
-        Tagged("GUI Camera", "GUI Camera").AddComponent<Camera>();
-        Tagged("CameraRoot", "CameraRoot");
+        EngineHost.LevelLoaded -= CreateLevel;
+        EngineHost.LevelLoaded += CreateLevel;
         GameObject frameWork = new GameObject("FrameWork");
         frameWork.AddComponent<FrameWork>();
-        Tagged("World", "World").AddComponent<LoginWorld>();
+        CreateLevel("Login");
         frameWork.AddComponent<ConsoleMgr>();
+        UnGfx.Attach(frameWork.transform, UnGfx.CreateGameObjectFromPrefab("Prefabs/UI/ShowFps").transform);
+    }
+
+    /// <summary>
+    /// A level's root objects, as its scene would hold them: the UI root with its "Right" anchor,
+    /// the cameras the code finds by tag, and the "World"-tagged world of the level.
+    /// </summary>
+    static void CreateLevel(string level)
+    {
+        Tagged("UIRoot", "UIRoot");
+        Tagged("Right", "Untagged");
+        GameObject gui = Tagged("GUI Camera", "GUI Camera");
+        gui.AddComponent<Camera>();
+        gui.AddComponent<UICamera>();
+        Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
+        Tagged("CameraRoot", "CameraRoot");
+        GameObject world = Tagged("World", "World");
+        world.SetActive(false);
+        if (level == "Login")
+            world.AddComponent<LoginWorld>();
+        else if (level == "RegionalMap")
+            world.AddComponent<RegionWorld>().fsm = world.AddComponent<PlayMakerFSM>();
+        else if (level == "Dungeon")
+        {
+            DungeonWorld dungeon = world.AddComponent<DungeonWorld>();
+            dungeon.fsm = world.AddComponent<PlayMakerFSM>();
+            dungeon.fsmCamera = world.AddComponent<PlayMakerFSM>();
+        }
+        else if (level == "FightingZone")
+        {
+            world.AddComponent<FightingWorld>().fsm = world.AddComponent<PlayMakerFSM>();
+            world.AddComponent<FightingDataProxy>().fsm = world.GetComponent<PlayMakerFSM>();
+        }
+        world.SetActive(true);
     }
 
     static GameObject Tagged(string name, string tag)

@@ -50,11 +50,11 @@ public class FrameworkJobTests
         SocketClient.Instance.dispatch.DispatchMsg(actors.cmd, actors);
         SocketClient.Instance.dispatch.DispatchMsg(package.cmd, package);
         string data = Application.persistentDataPath;
-        Assert.True(File.Exists(Path.Combine(data, "0.xml")));
+        Assert.True(File.Exists(Path.Combine(data, LoginSystem.uin + ".xml")));
         EngineHost.Quit();
 
         Game.Boot();
-        File.Copy(Path.Combine(data, "0.xml"), Path.Combine(Application.persistentDataPath, "0.xml"));
+        File.Copy(Path.Combine(data, LoginSystem.uin + ".xml"), Path.Combine(Application.persistentDataPath, LoginSystem.uin + ".xml"));
         FrameWork.Instance.OnLogin();
         Assert.True(CvarTable.IsCvarLoaded);
         Assert.False(CVar.GetCvar("music").Boolean);
@@ -120,7 +120,7 @@ public class FrameworkJobTests
     public void CorruptProfileIsDroppedAndDefaultCvarsStillLoad()
     {
         Game.Boot();
-        string save = Path.Combine(Application.persistentDataPath, "0.xml");
+        string save = Path.Combine(Application.persistentDataPath, LoginSystem.uin + ".xml");
         File.WriteAllText(save, "not a profile");
         FrameWork.Instance.OnLogin();
         Assert.False(File.Exists(save));

@@ -8,22 +8,60 @@ using Xunit;
 /// <summary>
 /// Boots the game as the start does: a fresh engine, a persistent data folder of its own holding the
 /// example's settings, the Login scene's root objects, and a few frames. Log lines are kept in Log.
+/// Login also starts the server stand-in in this process and logs the known account in.
 /// </summary>
 public static class Game
 {
     public static StringWriter Log = new StringWriter();
+    public static GameServer Server;
 
     public static void Boot()
+    {
+        Boot(GameServer.DefaultPort);
+    }
+
+    static void Boot(int port)
     {
         EngineHost.Reset();
         string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
-            File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+            File.WriteAllText(Path.Combine(data, Path.GetFileName(f)),
+                File.ReadAllText(f).Replace(GameServer.DefaultPort.ToString(), port.ToString()));
         EngineHost.PersistentDataPath = data;
         Log = new StringWriter();
         Console.SetOut(Log);
         LoginScene.Create();
         EngineHost.RunFrames(3);
+    }
+
+    /// <summary>
+    /// Logs account 12345678 in through the login screen and the server list, and waits until the
+    /// regional map has its roster and package.
+    /// </summary>
+    public static void Login()
+    {
+        if (Server != null)
+            Server.Stop();
+        Server = new GameServer();
+        Server.Start(0);
+        Boot(Server.Port);
+        LoginScene.Type("Login 12345678 123456");
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("Advice/Advice1") != null, 150), Log.ToString());
+        EngineHost.RunFrames(3);
+        LoginScene.Type("click Advice/Advice1");
+        EngineHost.RunFrames(3);
+        LoginScene.Type("click Ok");
+        Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "RegionalMap"
+            && ActorManager.Instance.GetMainPlayer() != null && Log.ToString().Contains("Get Backpack data ok"), 300), Log.ToString());
+        EngineHost.RunFrames(10);
+    }
+
+    /// <summary>
+    /// Runs frames until the log holds text (replies arrive on the socket between frames).
+    /// </summary>
+    public static void WaitFor(string text)
+    {
+        Assert.True(EngineHost.RunUntil(() => Log.ToString().Contains(text), 150), "no \"" + text + "\" in:\n" + Log);
     }
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
     public sealed class Application
     {
         // Scenes are not written; only their names and indices are kept. Names not in the list are appended.
-        static readonly List<string> levels = new List<string> { "Login", "RegionalMap" };
+        static readonly List<string> levels = new List<string> { "Login", "RegionalMap", "FightingZone", "Dungeon" };
         static string levelName = "Login";
         static int levelIndex;
 

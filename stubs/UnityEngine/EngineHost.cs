@@ -60,6 +60,14 @@ namespace UnityEngine
             return AppContext.BaseDirectory.TrimEnd('/', '\\');
         }
 
+        // Scenes are not written: the host puts a loaded level's root objects in place here.
+        public static event Action<string> LevelLoaded;
+
+        internal static void OnLevelLoaded(string name)
+        {
+            if (LevelLoaded != null) LevelLoaded(name);
+        }
+
         public static void Step() { EngineLoop.Step(); }
 
         public static void RunFrames(int n)
@@ -99,7 +107,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly Stopwatch frameClock = Stopwatch.StartNew();
-        static double lastFrameSeconds;
+        static double lastFrameSeconds = -1;
         static PendingLevel pendingLevel;
 
         class InvokeEntry
@@ -321,7 +329,7 @@ namespace UnityEngine
 
         static float RealTimeDelta(double now)
         {
-            if (!EngineHost.RealTime) return 1f / 30f;
+            if (!EngineHost.RealTime || lastFrameSeconds < 0) return 1f / 30f;
             double d = now - lastFrameSeconds;
             return (float)(d <= 0 ? 1e-4 : d);
         }
@@ -372,6 +380,7 @@ namespace UnityEngine
                 Application.SetLoadedLevel(lv.name, lv.index);
             }
             lv.op.Finish();
+            EngineHost.OnLevelLoaded(lv.name);
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
                 if (mb.destroyed || !mb.go.InScene || !mb.go.activeInHierarchy) continue;
@@ -408,7 +417,7 @@ namespace UnityEngine
             quitRequested = false;
             quitSent = false;
             buildingAsset = false;
-            lastFrameSeconds = frameClock.Elapsed.TotalSeconds;
+            lastFrameSeconds = -1;
             Time.ResetClock();
             Application.ResetState();
             Resources.ClearCache();
