@@ -29,13 +29,15 @@ public static class LoginScene
     /// </summary>
     static void CreateLevel(string level)
     {
-        Tagged("UIRoot", "UIRoot");
-        Tagged("Right", "Untagged");
+        Transform uiRoot = Tagged("UIRoot", "UIRoot").transform;
+        UnGfx.Attach(uiRoot, new GameObject("Right").transform);
         GameObject gui = Tagged("GUI Camera", "GUI Camera");
         gui.AddComponent<Camera>();
         gui.AddComponent<UICamera>();
-        Tagged("Main Camera", "MainCamera").AddComponent<Camera>();
-        Tagged("CameraRoot", "CameraRoot");
+        gui.AddComponent<AudioSource>();
+        GameObject mainCamera = Tagged("Main Camera", "MainCamera");
+        mainCamera.AddComponent<Camera>();
+        UnGfx.Attach(Tagged("CameraRoot", "CameraRoot").transform, mainCamera.transform);
         GameObject world = Tagged("World", "World");
         world.SetActive(false);
         if (level == "Login")

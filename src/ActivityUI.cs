@@ -70,11 +70,12 @@ public class ActivityUI : FuncUI
     }
 
     /// <summary>
-    /// The bar runs up to the last chest's energy; a chest can be opened once the energy reaches
-    /// it and its bit in chest is not yet set.
+    /// Redraws the activity lines, then the bar, which runs up to the last chest's energy; a chest
+    /// can be opened once the energy reaches it and its bit in chest is not yet set.
     /// </summary>
     public void SetProgressBar()
     {
+        SetCurActivity();
         int maxHuoli = 0;
         ActivityReward last;
         if (activityData.Activityreward.TryGetValue(activityData.maxBoxID, out last))

@@ -74,6 +74,7 @@ public class BufferSys : ISystem
 
     public void Start()
     {
+        FrameWork.Instance.OnLevelLoad += name => { if (name == "RegionalMap") CreateUI(); };
     }
 
     /// <summary>

@@ -21,6 +21,7 @@ public class ChargeCollectSystem : ISystem {
 
     public void ShutDown()
     {
+        World.OnRecharge -= OnRecharge;
         Instance = null;
     }
 
@@ -61,7 +62,7 @@ public class ChargeCollectSystem : ISystem {
         SocketClient.Instance.AddListener(new Charge_Resp(), new MsgDelegate(ChargeRsp));
 
         // Recharge events from World are turned into a Charge_Req carrying the gold amount.
-        World.GetWorld().OnRecharge += OnRecharge;
+        World.OnRecharge += OnRecharge;
         ActorManager.Instance.OnCreatePlayerOver += OnCreatePlayerOver;
     }
 

@@ -51,6 +51,9 @@ public static class DownLoad
 
 		CmdTable.RegisterCommand("ShowXmlVer", ShowXmlVersion);
 
+		if (File.Exists(FilePath))
+			SetFDCollection();
+
 		Debugger.Log("DownLoad Construct");
 	}
 
@@ -67,8 +70,7 @@ public static class DownLoad
 	}
 
 	/// <summary>
-	/// The path argument is unused. The list is always read from mainTa, which must be set before
-	/// SetFDCollection is called.
+	/// Reads the list from mainTa when it is set, else from the file at path.
 	/// </summary>
 	static FDCollection LoadXML(string path)
 	{
@@ -77,7 +79,7 @@ public static class DownLoad
 
 		// try to get a stream.
 		TextAsset ta = mainTa;
-		MemoryStream stream = new System.IO.MemoryStream(ta.bytes);
+		MemoryStream stream = new System.IO.MemoryStream(null == ta ? File.ReadAllBytes(path) : ta.bytes);
 
 		XmlSerializer xs = new XmlSerializer(type);
 		fdc = xs.Deserialize(stream) as FDCollection;
@@ -150,9 +152,9 @@ public static class DownLoad
     {
         foreach (var it in n2wMap)
         {
-            // Unloads each bundle together with the objects loaded from it. A WWW whose bundle
-            // failed to load leaves assetBundle null here.
-            it.Value.assetBundle.Unload(true);
+            // Unloads each bundle together with the objects loaded from it.
+            if (it.Value.assetBundle != null)
+                it.Value.assetBundle.Unload(true);
         }
         n2wMap.Clear();
     }
@@ -169,6 +171,7 @@ public static class DownLoad
         
         if (n2wMap.TryGetValue(name, out www))
         {
+            if (www.assetBundle != null)
                www.assetBundle.Unload(flag);
 			n2wMap.Remove(name);
         }

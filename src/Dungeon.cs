@@ -634,7 +634,7 @@ public class Dungeon : ISystem
         // The cooldown starts when the fight starts, not when it ends.
         ActorManager.Instance.killTime = FrameWork.Instance.ServerTime;
 
-        if (Application.loadedLevel == (int)GameLevel.RegionalMap)
+        if (Application.loadedLevel == (int)GameLevel.Dungeon)
         {
             FrameWork.Instance.backLevel = CurNpcId == -1 ? "RegionalMap" : "Dungeon";
             FrameWork.Instance.battleMap = "Dungeon";

@@ -329,16 +329,14 @@ public class FriendManager : ISystem
     [UICommandHandler("ShowFriendUI")]
     public UIBase Show(bool flag)
     {
-        // Show(false) closes an open window and returns null. If no window is open, it goes on to
-        // create one instead.
         if (!flag)
         {
             if (friendUI != null)
             {
                 friendUI.Close();
                 friendUI = null;
-                return null;
             }
+            return null;
         }
 
         if (friendUI == null)

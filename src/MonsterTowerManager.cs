@@ -96,7 +96,6 @@ public class MonsterTowerManager : ISystem {
     [UICommandHandler("ShowTower")]
     public UIBase Show(bool flag)
     {
-        // A false flag closes an open window; if none is open, it falls through and opens one.
         if (!flag && towerUI != null)
         {
             towerUI.Close();
@@ -104,7 +103,7 @@ public class MonsterTowerManager : ISystem {
             return null;	
         }
 
-        if (towerUI == null)
+        if (towerUI == null && flag)
         {
             // The tower window cannot open while the fighting scene is loaded; a notice box is
             // returned in its place.

@@ -43,6 +43,14 @@ public class RegionWorld : World
         SetScale();
         EventLoadScene();
         SetGroundTex();
+        MenuHandler.Instance.CreateHud();
+        ChatDataManager.Instance.CreateUI();
+        ArenaManager.Instance.OnHudCreate();
+        CountryBattleManager.Instance.OnHudCreate();
+        MonsterTowerManager.Instance.OnHudCreate();
+        FriendManager.Instance.OnHudCreate();
+        BossSystem.Instance.OnHudCreated();
+        ChargeCollectSystem.Instance.ShowEnterButton();
     }
 
     void OnDestroy()

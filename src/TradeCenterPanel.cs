@@ -372,9 +372,9 @@ public class TradeCenterPanel : UIBase
                 Goods good = TradeCenterManager.Instance.goodDic[info.goodid];
                 EquipmentItem equipItem = null;
                 // Only equipment has an entry here; other goods show level "1".
-                if (TradeCenterManager.Instance.equipmentDic.ContainsKey(info.goodid))
+                if (good.baseType == 3 && TradeCenterManager.Instance.equipmentDic.ContainsKey(good.logicid))
                 {
-                    equipItem = TradeCenterManager.Instance.equipmentDic[info.goodid];
+                    equipItem = TradeCenterManager.Instance.equipmentDic[good.logicid];
                 }
                 GameObject item = (GameObject)Instantiate(tradeItemObj);
                 UnGfx.Attach(tradeRightObject.transform, item.transform);

@@ -65,12 +65,7 @@ public class UILogin : UIBase
             MessageBox msgBox = MessageBox.Create(MsgBoxBtn.Single);
             msgBox.Text = account.text + "不是正确的QQ号，请使用正确的QQ号登录";
             yield return Fiber.Instance.StartCoroutine(msgBox.DoModel());
-            // Only an OK press stops the login; any other close status falls through and the login
-            // continues.
-            if (msgBox.status == MsgBoxClick.Ok)
-            {
-                yield break;
-            }
+            yield break;
         }
 
 
@@ -82,10 +77,7 @@ public class UILogin : UIBase
             MessageBox msgBox = MessageBox.Create(MsgBoxBtn.Single);
             msgBox.Text = "密码应由不小于6位不大于15位的字母数字下划线特殊符号组成";
             yield return Fiber.Instance.StartCoroutine(msgBox.DoModel());
-            if (msgBox.status == MsgBoxClick.Ok)
-            {
-                yield break;
-            }
+            yield break;
         }
         // Disable the button before raising the event so a second click cannot send a duplicate
         // login.

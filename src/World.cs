@@ -257,7 +257,7 @@ public class World : MonoBehaviour
         }
     }
 
-    public event System.Action<int> OnRecharge = delegate { };
+    public static event System.Action<int> OnRecharge = delegate { };
 
     /// <summary>
     /// money arrives as a decimal string; int.Parse throws on anything else. Gold is only credited

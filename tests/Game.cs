@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>
 /// Boots the game as the start does: a fresh engine, a persistent data folder of its own holding the
 /// example's settings, the Login scene's root objects, and a few frames. Log lines are kept in Log.
-/// Login also starts the server stand-in in this process and logs the known account in.
+/// The server stand-in runs in this process; Login logs the known account in.
 /// </summary>
 public static class Game
 {
@@ -17,17 +17,19 @@ public static class Game
 
     public static void Boot()
     {
-        Boot(GameServer.DefaultPort);
-    }
-
-    static void Boot(int port)
-    {
+        // One server a process: the game keeps the first data folder's Login.xml (Config), so
+        // every folder names the same port.
+        if (Server == null)
+        {
+            Server = new GameServer();
+            Server.Start(0);
+        }
         EngineHost.Reset();
         string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
             File.WriteAllText(Path.Combine(data, Path.GetFileName(f)),
-                File.ReadAllText(f).Replace(GameServer.DefaultPort.ToString(), port.ToString()));
+                File.ReadAllText(f).Replace(GameServer.DefaultPort.ToString(), Server.Port.ToString()));
         EngineHost.PersistentDataPath = data;
         Log = new StringWriter();
         Console.SetOut(Log);
@@ -41,11 +43,7 @@ public static class Game
     /// </summary>
     public static void Login()
     {
-        if (Server != null)
-            Server.Stop();
-        Server = new GameServer();
-        Server.Start(0);
-        Boot(Server.Port);
+        Boot();
         LoginScene.Type("Login 12345678 123456");
         Assert.True(EngineHost.RunUntil(() => GameObject.Find("Advice/Advice1") != null, 150), Log.ToString());
         EngineHost.RunFrames(3);

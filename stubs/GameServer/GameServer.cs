@@ -14,7 +14,7 @@ using System.Xml.Serialization;
 /// Accepts one TCP socket per client. Each request is answered with its paired reply (request code
 /// + 50000), errno ok and the fields of the same name copied from the request; the login chain,
 /// the actor list, the package and the heartbeat are filled from Accounts, and chat lines come
-/// back to every client as pushes.
+/// back as pushes: to every client, or to its target only for a private line.
 /// </summary>
 public class GameServer
 {
@@ -82,6 +82,7 @@ public class GameServer
         acceptThread.IsBackground = true;
         acceptThread.Name = "GameServer accept";
         acceptThread.Start();
+        FileServer.StartAtProxy(); // the update and CDN hosts: Files/ served at the loopback port the client's http_proxy names
     }
 
     /// <summary>

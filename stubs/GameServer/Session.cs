@@ -12,7 +12,7 @@ using MsgPack;
 /// MsgPackProtocol.UnPack: its first pass reads a reply header, whose fifth code is errno, while in
 /// a request that code is the request's first own field.
 /// </summary>
-public class Session
+public partial class Session
 {
     readonly GameServer server;
     readonly Socket sock;
@@ -174,6 +174,7 @@ public class Session
                 {
                     qq = r.qq;
                     lr.account = accounts.RolesOf(r.qq);
+                    KickOthers();
                 }
                 else
                 {
@@ -222,6 +223,27 @@ public class Session
                 ((HeatBeat_Resp)resp).time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 break;
             }
+            case Req.FETCH_MAP_PLAYERS_REQ: MapPlayers((Players_Req)req, (Players_Resp)resp); break;
+            case Req.ADDEXP_REQ: case Req.GOLD_REQ: case Req.HEROLIST_REQ: case Req.HEROREFREH_REQ: case Req.HEROHIRE_REQ: case Req.HEROFIRE_REQ: case Req.POTENTIALSPRO_REQ: case Req.QUALIFICATIONPRO_REQ: HandleHeroes(req, resp); break;
+            case Req.GET_FRIEND_REQ: case Req.GET_BLACK_REQ: case Req.ADD_FRIEND_REQ: case Req.DELETE_FRIEND_REQ:
+            case Req.ADD_FRIEND_BLACK_REQ: case Req.DELETE_BLACK_REQ: case Req.GET_OWNER_INFO_REQ:
+            case Req.MAILLIST_REQ: case Req.MAILDETAIL_REQ: case Req.MAILDELETE_REQ: case Req.MAILCOLLECT_REQ:
+            case Req.TASKLIST_REQ: case Req.ACCEPTTASK_REQ: case Req.SUBMITTASK_REQ: case Req.NATIONTASK_REQ:
+            case Req.REFNATIONTASK_REQ: case Req.FETCH_SIGNIN_DATA_REQ: case Req.UPDATE_SIGNIN_DATA_REQ:
+            case Req.ARREST_FRIEND_REQ: case Req.SAVE_FRIEND_REQ: case Req.WORK_FRIEND_REQ: case Req.COLLECT_SLAVE_REWARD_REQ:
+            case Req.FETCH_OFFICAL_REQ: case Req.DONATE_COIN_OFFICAL_REQ: case Req.DONATE_EQUIP_OFFICAL_REQ:
+            case Req.FETCH_ACTIVITY_REQ: case Req.UPDATE_ACTIVITY_REQ: case Req.COLLECT_ACTIVITYCHEST_REQ:
+            case Req.GET_CURRDAY_REWARD_REQ: case Req.GET_CONDAY_REWARD_REQ:
+            case Req.GET_ONLINE_REQ: case Req.TREASUREINFO_REQ: case Req.BEGTREASURE_REQ: case Req.DIGTREASURE_REQ:
+                HandleSocial(req, resp);
+                break;
+            case Req.SUCCINCT_REQ: case Req.DECOM_REQ: case Req.STRONG_REQ: case Req.OPENHOLE_REQ: case Req.ADDSTONE_REQ: case Req.REMOVESTONE_REQ: case Req.FRESHCHIP_REQ: case Req.REFINING_REQ: case Req.MERGE_REQ: HandleItems(req, resp); break;
+            case Req.SHOPMSG_REQ: case Req.SHOP_HERO_REQ: case Req.TRADELIST_REQ: case Req.PLAYERSTALL_REQ: case Req.WEAPONDETAIL_REQ: case Req.SELL_REQ: case Req.BUY_REQ:
+            case Req.FETCH_VIP_DATA_REQ: case Req.RECHARGE_VIP_REQ: case Req.COLLECT_VIP_CHEST_REQ: case Req.FIRST_RECHARGE_REQ: case Req.CHARGECOLLECT_REQ: case Req.CHARGEEQUIEMENT_REQ: HandleShop(req, resp); break;
+            case Req.FETCH_TRAP_PLOT_REQ: FindEnemy((FindEnemy_Req)req, (FindEnemy_Resp)resp); break;
+            case Req.TOWER_REQ: TowerList((Tower_Resp)resp); break;
+            case Req.TOWERDL_REQ: TowerDetail((TowerDl_Req)req, (TowerDl_Resp)resp); break;
+            case Req.TOWERDF_REQ: TowerAttack((TowerDf_Req)req, (TowerDf_Resp)resp); break;
             case Req.CHATMSG_REQ:
             {
                 Send(resp);
@@ -233,18 +255,37 @@ public class Session
     }
 
     /// <summary>
-    /// Sends the chat line to every client as a push, named after the sender's player.
+    /// The same QQ number signed in on another connection is pushed offline (110010).
+    /// </summary>
+    void KickOthers()
+    {
+        foreach (Session s in server.Sessions())
+        {
+            if (s != this && s.qq == qq)
+            {
+                CmdResponse push = GameServer.NewResponse(GameServer.ResponseType((int)Resp.PUSHOFFLINE_RESP), (int)Resp.PUSHOFFLINE_RESP);
+                push.uin = s.uin;
+                s.Send(push);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Sends the chat line to every client as a push, named after the sender's player; a private
+    /// line (talk type 1) goes as a private push (type 4) to its target only.
     /// </summary>
     void PushChat(ChatMsg_Req req)
     {
         int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         string name = server.Accounts.NameOf(req.uin) ?? req.name;
+        bool priv = req.talktype == 1;
         foreach (Session s in server.Sessions())
         {
+            if (priv && s.uin != (uint)req.talkuin) continue;
             PushMsg_Resp push = (PushMsg_Resp)GameServer.NewResponse(typeof(PushMsg_Resp), (int)Resp.PUSHMSG_RESP);
             push.uin = s.uin;
             push.svr = req.svr;
-            push.type = req.talktype;
+            push.type = priv ? ChatType.MSG_PRIVATE : req.talktype;
             push.name = name;
             push.content = req.content;
             push.fuin = (int)req.uin;

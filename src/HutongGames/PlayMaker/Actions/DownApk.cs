@@ -452,6 +452,7 @@ namespace HutongGames.PlayMaker.Actions
 				if (crc.ToString ("X8") != GetApkCRC (newclient.ToString ())) {
 					Debugger.Log ("local file crc is {0},getapk crc is {1}", crc.ToString (), GetApkCRC (newclient.ToString ()));
 					errorType = ErrorType.Apk;
+					File.Delete (saveName);
 					error = true;
 				} else {
 					end = true;
@@ -487,8 +488,8 @@ namespace HutongGames.PlayMaker.Actions
 			if (startDown)
 			{
 				startDown = false;
-				StartDownApk();
 				patchCount = loadType ? patchCount : patchCount -= 1;
+				StartDownApk();
 			}
 
 			if(endpatch && patchCount > 0)
@@ -497,8 +498,8 @@ namespace HutongGames.PlayMaker.Actions
 				percent = 0;
 				endpatch = false;
 				SetPatchAddress(newclient+=1);
-				StartDownApk();
 				patchCount--; 
+				StartDownApk();
 			}
 
 			if (end)

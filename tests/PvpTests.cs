@@ -1,0 +1,279 @@
+using System;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class PvpTests
+{
+    static T Find<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    static void Click(Component ui, string path)
+    {
+        ui.transform.Find(path).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+    }
+
+    static void Push(CmdResponse push)
+    {
+        SocketClient.Instance.dispatch.DispatchMsg(push.cmd, push);
+    }
+
+    /// <summary>
+    /// Runs frames until done, giving the server stand-in real time to answer between them.
+    /// </summary>
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++)
+        {
+            EngineHost.Step();
+            Thread.Sleep(5);
+        }
+        Assert.True(done(), Game.Log.ToString());
+    }
+
+    static void Login()
+    {
+        Game.Login();
+        Console.SetError(Game.Log);
+    }
+
+    static MessageBox Box(string text)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<MessageBox>(), b => b.Text.Contains(text));
+    }
+
+    static string Rival()
+    {
+        return RecordCombat.Instance.rightRecordActor.Count == 1 ? RecordCombat.Instance.rightRecordActor[0].actorName : null;
+    }
+
+    [Fact]
+    public void ArenaOpensOnTheBeginPushEntersBuysABuffChallengesAndEnds()
+    {
+        Login();
+        Push(new ArenaBegin_Resp());
+        Click(Find<ArenaButton>(), "Button");
+        Click(Find<EnterArenaUI>(), "Enter");
+        Until(() => Find<ArenaUI>() != null && Find<ArenaUI>().mineScore.text == "120");
+        ArenaUI ui = Find<ArenaUI>();
+        Assert.Equal("50/100", ui.arrogance.text);
+        Click(ui, "Bufs/B0");
+        Until(() => ui.arrogance.text == "25/100");
+        Click(ui, "Players/P0");
+        Until(() => Rival() == "关羽");
+        Push(new ArenaBattleInfo_Resp { win = 1, point = 160, group = 1, rank = 2, grouppoint = new[] { 310, 200, 100 },
+            stAttack = new ArenaFighteInfo { uin = LoginSystem.uin, name = "桃园客", group = 1, rank = 2 },
+            stDefender = new ArenaFighteInfo { uin = 20001, name = "关羽", nation = 1, group = 1, rank = 3 } });
+        Assert.Equal("160", ui.mineScore.text);
+        Assert.Contains("战胜了[0A87DF]关羽", string.Join("", ui.richLabel.textData.textCache));
+
+        bool confirmed = false;
+        SocketClient.Instance.AddListener(new ArenaConfrim_Resp(), m => confirmed = true);
+        ArenaManager.Instance.OnHudCreate();
+        Until(() => confirmed);
+        Push(new ArenaEnd_Resp { score = 180, group = 1, rank = 2 });
+        Until(() => Find<ArenaEndTips>() != null && Find<ArenaEndTips>().score.text == "180");
+        Assert.Null(Find<ArenaUI>());
+    }
+
+    [Fact]
+    public void HonourRankingShowsRanksDuelsCollectsAndSpeedsUp()
+    {
+        Login();
+        LoginScene.Type("showfameui");
+        FameUI ui = Find<FameUI>();
+        Until(() => ui.lbrank.text == "5" && ui.transform.Find("Challenge/Node1/challenge1") != null);
+        Assert.Equal("492荣誉", ui.lbreward.text);
+        Click(ui, "Challenge/Node0/challenge0");
+        Until(() => Rival() == "关羽");
+        Click(ui, "Get");
+        Until(() => Box("第5名") != null);
+
+        Push(new FameMine_Resp { rank = 5, nftime = (int)FrameWork.Instance.ServerTime + 600, record = new FightRecord[0] });
+        Assert.True(ui.aclCollider.enabled);
+        Click(ui, "Accelerate");
+        EngineHost.RunFrames(2);
+        Click(Box("加速需要消耗10金币"), "Both/Ok");
+        Until(() => !ui.aclCollider.enabled && ui.lbtime.text == "00:00:00");
+    }
+
+    [Fact]
+    public void NationWarChoosesANationEntersBuysAutoBattleReplaysEndsAndLeaves()
+    {
+        Login();
+        SelectCountryUI select = Find<SelectCountryUI>();
+        Click(select, "Shu");
+        Click(select, "Enter");
+        Until(() => ActorManager.Instance.nation == 2);
+        Push(new BattleBeg_Resp { lefttime = 1800, countdown = 1 });
+        CountryBattleManager.Instance.ShowEnterUI(true);
+        Click(Find<EnterCountryBattle>(), "Enter");
+        Until(() => Find<CountryBattleUI>() != null && Find<CountryBattleUI>().lbScore[0].text.EndsWith(" 300"));
+        Click(Find<CountryBattleUI>(), "Auto");
+        Until(() => CountryBattleManager.Instance.GetBattleData().isAutoBattle);
+        FighterInfo[] side = { new FighterInfo { id = 1, resId = 1, name = "关羽" } };
+        Push(new NationVideo_Resp { lid = 1, left = side, rid = 1, right = side, win = 1, combat = new NationCombatData[0], end = true });
+        Until(() => Rival() == "关羽");
+        bool confirmed = false;
+        SocketClient.Instance.AddListener(new NationConfirm_Resp(), m => confirmed = true);
+        CountryBattleManager.Instance.OnHudCreate();
+        Until(() => confirmed);
+        Push(new NationEnd_Resp { wei = 320, shu = 210, wu = 90, score = 40, rewardflag = 1 });
+        Until(() => Find<CountryReward>() != null);
+        Assert.Equal(40, CountryBattleManager.Instance.GetBattleData().score);
+        Click(Find<CountryBattleUI>(), "Leave");
+        Until(() => !CountryBattleManager.Instance.inBattle);
+    }
+
+    [Fact]
+    public void EscortStartsMeetsAHunterFightsAndRobberyRobsAPrey()
+    {
+        Login();
+        EscortUI ui = (EscortUI)EscortSys.Instance.Show(true);
+        Until(() => ui.gameObject.activeSelf && ui.esUI.lblCount.text == "3" && EscortTempData.Instance.preys != null);
+        Click(ui, "Escort/Select/Car2");
+        Until(() => ui.esUI.lblLeftCoin.text == "押运银币：+7500");
+        EscortSys.Instance.ReqFindEnemy(null);
+        Until(() => ui.esUI.lblEnemy.text.Contains("关羽"));
+        Assert.Equal("1/7", ui.esUI.lblPlot.text);
+        Click(ui, "Escort/Enemy/Fight");
+        Until(() => Rival() == "关羽");
+        for (int plot = 2; plot <= 5; plot++)
+        {
+            EscortSys.Instance.ReqFindEnemy(null);
+            Until(() => ui.esUI.lblPlot.text == plot + "/7");
+        }
+        EscortSys.Instance.ReqFindEnemy(null);
+        Until(() => ui.esUI.selectNode.activeSelf && !EscortTempData.Instance.sendState);
+
+        RecordCombat.Instance.ClearComBatData();
+        Click(ui, "Tabs/Robbery");
+        Until(() => Find<RobberyCar>() != null);
+        Find<RobberyCar>().SendMessage("OnClick");
+        Until(() => Rival() == "关羽");
+    }
+
+    [Fact]
+    public void MonsterTowerAttacksTheNextFloorAndChallengesTheGuardBelow()
+    {
+        Login();
+        MonsterTower ui = (MonsterTower)MonsterTowerManager.Instance.Show(true);
+        Until(() => ui.lbfloor.text == "第3层" && ui.lbfragment.text == "7");
+        Click(ui, "Buttons/B0");
+        Until(() => Rival() != null);
+        Assert.Single(RecordCombat.Instance.leftRecordActor);
+
+        RecordCombat.Instance.ClearComBatData();
+        Click(ui, "Buttons/B3");
+        Until(() => ui.lbfloor.text == "第2层" && ui.pageBn[1].collider.enabled);
+        Click(ui, "Buttons/B1");
+        EngineHost.RunFrames(2);
+        Click(Box("放弃镇守"), "Both/Ok");
+        Until(() => Rival() == "关羽");
+    }
+
+    static void HeartBeat(int hour, int minute)
+    {
+        Push(new HeatBeat_Resp { time = (uint)new DateTimeOffset(2026, 12, 14, hour, minute, 0, TimeSpan.FromHours(8)).ToUnixTimeSeconds() });
+    }
+
+    [Fact]
+    public void ArenaWindowOpensTenMinutesBefore1500AndClosesAt1530()
+    {
+        Game.Boot();
+        HeartBeat(14, 49);
+        HeartBeat(15, 30);
+        Assert.False(ArenaManager.Instance.isArenaStart);
+        HeartBeat(14, 50);
+        Assert.True(ArenaManager.Instance.isArenaStart);
+    }
+
+    [Fact]
+    public void ArenaAndNationWarRefuseEntryWhileIdlingOrBelowLevel40()
+    {
+        Login();
+        ActorManager.Instance.leftAutoTime = 60;
+        ArenaManager.Instance.EnterArena();
+        Assert.NotNull(Box("挂机中不能进行擂台"));
+        CountryBattleManager.Instance.EnterCountryBattle();
+        Assert.NotNull(Box("挂机中不能进行国战"));
+        ActorManager.Instance.leftAutoTime = 0;
+        ActorManager.Instance.GetMainPlayer().level = 39;
+        ArenaManager.Instance.EnterArena();
+        Assert.NotNull(Box("等级不够,加入擂台需40级"));
+        for (int i = 0; i < 40; i++)
+        {
+            EngineHost.Step();
+            Thread.Sleep(5);
+        }
+        Assert.False(ArenaManager.Instance.inBattle);
+        Assert.False(CountryBattleManager.Instance.CanEnterBattle());
+    }
+
+    [Fact]
+    public void ArenaBuffsCostEnergyOrAngerAndTheListRefreshesAndLeaves()
+    {
+        Login();
+        ArenaUI ui = (ArenaUI)ArenaManager.Instance.Show(true);
+        Until(() => ui.mineScore.text == "120");
+        Push(new ArenaUseBuf_Resp { energy = 20, angry = 30, health = 80, bufs = new[] { 0, 0, 0, 0, 1, 0, 0, 0 } });
+        Assert.False(ui.arenaButton[0].boxCollider.enabled);
+        Assert.True(ui.arenaButton[4].selected.activeSelf);
+        Assert.False(ui.arenaButton[4].boxCollider.enabled);
+        Assert.True(ui.arenaButton[5].boxCollider.enabled);
+        Click(ui, "Bufs/B0");
+        Click(ui, "Bufs/B5");
+        Until(() => ui.arrogance.text == "25/100");
+        Assert.False(ui.arenaButton[5].boxCollider.enabled);
+
+        Click(ui, "Refresh");
+        Assert.False(ui.refreshboxCollider.collider.enabled);
+        Until(() => ui.refreshboxCollider.collider.enabled);
+        Click(ui, "Close");
+        EngineHost.RunFrames(2);
+        Click(Box("确定要退出擂台"), "Both/Ok");
+        Until(() => Find<ArenaUI>() == null);
+    }
+
+    [Fact]
+    public void ClosingAWindowThatIsNotOpenOpensNothing()
+    {
+        Game.Boot();
+        Assert.Null(FameManager.Instance.Show(false));
+        Assert.Null(CountryBattleManager.Instance.ShowEnterUI(false));
+        Assert.Null(MonsterTowerManager.Instance.Show(false));
+        Assert.Null(ArenaManager.Instance.Show(false));
+        Assert.Null(EscortSys.Instance.Show(false));
+        EngineHost.RunFrames(3);
+        Assert.True(Find<FameUI>() == null && Find<EnterCountryBattle>() == null && Find<MonsterTower>() == null
+            && Find<ArenaUI>() == null && Find<EscortUI>() == null);
+    }
+
+    [Fact]
+    public void EscortSearchAtTheRouteEndDoesNotBlockLaterRequests()
+    {
+        Login();
+        for (int i = 0; i < 7; i++)
+            Push(new FindEnemy_Resp());
+        EscortSys.Instance.ReqFindEnemy(null);
+        EscortUI ui = (EscortUI)EscortSys.Instance.Show(true);
+        Until(() => ui.gameObject.activeSelf && ui.esUI.lblCount.text == "3");
+    }
+
+    [Fact]
+    public void MonsterTowerRestoresHealthAndACardNeedsItsItem()
+    {
+        Login();
+        MonsterTower ui = (MonsterTower)MonsterTowerManager.Instance.Show(true);
+        Until(() => ui.lbfloor.text == "第3层");
+        Click(ui, "SkipOwn");
+        Until(() => ui.resume.activeSelf && ui.lbfloor.text == "第1层");
+        Click(ui, "Resume/Button");
+        Until(() => ui.lbhealth.text == "100%");
+        Click(ui, "Buttons/B7");
+        Assert.NotNull(Box("道具数量不够"));
+        Assert.True(ui.pageBn[7].collider.enabled);
+    }
+}

@@ -1,0 +1,207 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class QuestTests
+{
+    static T Show<T>(string cmd) where T : UIBase
+    {
+        T ui = (T)FrameWork.Instance.hudModel.cmds[cmd].handle(true);
+        EngineHost.RunFrames(3);
+        return ui;
+    }
+
+    static BaseTaskInfo Quest(int id)
+    {
+        return TaskManager.Instance.taskDataList.Find(t => t.curTaskID == id);
+    }
+
+    [Fact]
+    public void MainQuestIsAcceptedShownClaimedAndTheNextOneAccepted()
+    {
+        SocialTests.Enter();
+        SocialTests.Until(() => Quest(1001).uniqueId > 0);
+        MainLineTaskPanel panel = Show<MainLineTaskPanel>("ShowTaskPanel");
+        Assert.Equal("初入乱世", panel.taskNameLabel.text);
+        TaskManager.Instance.KillNpcOver(new List<ActorData> { new ActorData { id = 101 } });
+        panel.Close();
+        panel = Show<MainLineTaskPanel>("ShowTaskPanel");
+        SocialTests.Click(panel, "FrontGround/GetRewardBtn");
+        SocialTests.Until(() => Quest(1001) == null && Quest(1002).uniqueId > 0);
+        Assert.False(TaskManager.Instance.isSubmitting);
+    }
+
+    [Fact]
+    public void PracticeQuestIsAcceptedOnceAndTheOffersRefreshForSilver()
+    {
+        SocialTests.Enter();
+        SocialTests.Until(() => TaskManager.Instance.nationTaskArray[0] != null);
+        PracticeTaskPanel panel = Show<PracticeTaskPanel>("ShowNationTaskPanel");
+        Assert.Equal(3, panel.itemNode.transform.childCount);
+        SocialTests.Click(panel, "Items/0/AcceptButton0");
+        SocialTests.Until(() => Quest(1) != null && Quest(1).uniqueId > 0);
+        Assert.Null(TaskManager.Instance.nationTaskArray[0]);
+        SocialTests.Click(panel, "Items/1/AcceptButton1");
+        Assert.Equal("修炼任务接受冷却中", Object.FindObjectOfType<MessageBox>().Text);
+
+        SocialTests.Click(panel, "Silver");
+        SocialTests.Click(Object.FindObjectOfType<CostTips>(), "Ok");
+        SocialTests.Until(() => !TaskManager.Instance.isRefreshing && TaskManager.Instance.nationTaskArray.Count(t => t != null) == 3);
+    }
+
+    [Fact]
+    public void KillsCountTowardEveryQuestOfTheBatch()
+    {
+        SocialTests.Enter();
+        TaskManager tm = TaskManager.Instance;
+        tm.taskDataList.Clear();
+        tm.taskDataList.Add(new BaseTaskInfo { curTaskID = 1002, taskPrimaryType = (int)TaskType.MainLine, uniqueId = 5, taskProgress = 2 });
+        tm.taskDataList.Add(new BaseTaskInfo { curTaskID = 1, taskPrimaryType = (int)TaskType.NationAmount, uniqueId = 6 });
+        tm.KillNpcOver(Enumerable.Range(0, 4).Select(i => new ActorData { id = 101 }).ToList());
+        Assert.Equal(new[] { 3, 4 }, tm.taskDataList.Select(t => t.taskProgress).ToArray());
+        Assert.Equal(new[] { 1, 0 }, tm.taskDataList.Select(t => t.taskStatus).ToArray());
+    }
+
+    [Fact]
+    public void GuideMarksTheMenuAndItsKeyStepClaimsTheQuest()
+    {
+        SocialTests.Enter();
+        GuideManager guide = GuideManager.Instance;
+        // As entering the regional map does, should the quest replies have come before its HUD.
+        if (guide.guideMaskPanel == null)
+            guide.StartGuide();
+        SocialTests.Until(() => guide.guideNpcTip != null && guide.savedObject != null);
+        SocialTests.Until(() => guide.guideNpcTip.talk.text == "主公，点这里打开练兵菜单");
+        Assert.Equal("MenuExp", guide.savedObject.name);
+        guide.savedObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        Assert.Equal(2, guide.curGuideInfo.guideId);
+        EngineHost.RunFrames(100 * 30 + 5);
+        SocialTests.Until(() => guide.savedObject.name == "ShowPractice");
+        guide.savedObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        SocialTests.Until(() => Quest(1001) == null);
+    }
+
+    static void Wait(System.Func<bool> done, int frames)
+    {
+        Assert.True(EngineHost.RunUntil(done, frames), Game.Log.ToString());
+    }
+
+    [Fact]
+    public void SignInPicksACardAndCountsTheDay()
+    {
+        SocialTests.Enter();
+        SignInSys sys = SignInSys.Instance;
+        SocialTests.Until(() => sys.signInfomation.signDates != null);
+        sys.CreateSignButton();
+        EngineHost.RunFrames(2);
+        SocialTests.Click(sys.signInButton, "Button");
+        SocialTests.Click(sys.signInPanel, "SignIn");
+        SignRewardPanel cards = sys.signRewardPanel;
+        // The cards shuffle for some seconds of real time before one can be picked.
+        Wait(() => { cards.transform.Find("Card1").SendMessage("OnClick"); System.Threading.Thread.Sleep(20); return sys.signInfomation.cardId > 0; }, 500);
+        Assert.Equal(3, sys.signInfomation.continueCount);
+        Assert.Equal(6, sys.signInfomation.totalCount);
+        Assert.Contains("X", cards.item1.rewardInfo.text);
+        SocialTests.Click(cards, "Card2");
+        EngineHost.RunFrames(10);
+        Assert.Equal(string.Empty, cards.item2.rewardInfo.text);
+    }
+
+    [Fact]
+    public void ActivityShowsProgressCountsATrackedReplyAndOpensAChestOnce()
+    {
+        SocialTests.Enter();
+        ActivityUI ui = Show<ActivityUI>("ShowActivity");
+        SocialTests.Until(() => ui.lbEnergy.text == "30/60");
+        Assert.Contains("历练  2/10", ui.lbActivity.text);
+        SocialTests.Until(() => TreasureHuntSys.Instance.treasure.leftCount > 0);
+        SocialTests.Click(Show<TreasureHuntPanel>("ShowTreasure"), "Hunt1");
+        SocialTests.Until(() => ui.lbActivity.text.Contains("寻宝  1/1"));
+        Assert.True(ui.collectCollider.enabled);
+        SocialTests.Click(ui, "Collect");
+        SocialTests.Click(ui, "Collect");
+        SocialTests.Until(() => ui.boxOpen[0].activeSelf);
+        EngineHost.RunFrames(10);
+        Assert.False(ui.boxOpen[1].activeSelf);
+        Assert.False(ui.collectCollider.enabled);
+    }
+
+    [Fact]
+    public void SevenDayStreakChestIsClaimedOnce()
+    {
+        SocialTests.Enter();
+        SevenDayReward seven = SevenDayReward.Instance;
+        seven.ShowButton();
+        EngineHost.RunFrames(2);
+        SocialTests.Click(seven.sDayBtn, "Button");
+        SevenDaysPanel panel = seven.sevenDaysPanel;
+        Assert.True(panel.twoDayCollider.enabled);
+        SocialTests.Click(panel, "TwoDay");
+        SocialTests.Until(() => seven.continueDetail[0] == 0);
+        Assert.False(panel.twoDayCollider.enabled);
+    }
+
+    [Fact]
+    public void OnlineRewardIsClaimedWhenItsTimeIsUp()
+    {
+        SocialTests.Enter();
+        OnLineRewardSys online = OnLineRewardSys.Instance;
+        online.ShowOnLineButton();
+        EngineHost.RunFrames(2);
+        SocialTests.Click(online.onlineBtn, "Button");
+        Assert.Equal("您还未满足领取在线奖励的条件！", Object.FindObjectOfType<MessageBox>().Text);
+        EngineHost.RunFrames((5 * 60 + 2) * 30);
+        SocialTests.Click(online.onlineBtn, "Button");
+        SocialTests.Until(() => ActorManager.Instance.onLineStep == 2);
+        Assert.Equal(10 * 60, online.curStepTime);
+    }
+
+    [Fact]
+    public void TreasureHuntStartsShowsTheTipAndIsDugAfterTheBar()
+    {
+        SocialTests.Enter();
+        TreasureHuntSys hunt = TreasureHuntSys.Instance;
+        SocialTests.Until(() => hunt.treasure.leftCount > 0);
+        TreasureHuntPanel ui = Show<TreasureHuntPanel>("ShowTreasure");
+        Assert.Equal("5", ui.lbLeftCount.text);
+        SocialTests.Click(ui, "Hunt1");
+        SocialTests.Until(() => hunt.isHunting && hunt.huntTip != null);
+        Assert.True(ui.lbLeftCount.text == "4", Game.Log.ToString());
+        hunt.ShowHuntProgressbar();
+        Wait(() => !hunt.isHunting, 600);
+        Assert.Equal(0, hunt.treasure.treasurePoint);
+    }
+
+    [Fact]
+    public void BroadcastPushShowsTheNoticeBanner()
+    {
+        SocialTests.Enter();
+        int now = (int)FrameWork.Instance.ServerTime;
+        SocketClient.Instance.dispatch.DispatchMsg(110009, new PushMsg_Resp { type = ChatType.MSG_BROADCAST, content = "服务器维护通知", start = now, end = now + 60 });
+        SocialTests.Until(() => NotificationSystem.Instance.notifyItem != null);
+        Assert.Equal("服务器维护通知", NotificationSystem.Instance.notifyItem.noticeText.text);
+        Assert.Contains("服务器维护通知", ChatDataManager.Instance.msgSysList.Last().str);
+    }
+
+    [Fact]
+    public void IdlePlayCountsDownStopsAndTheRunOffRewardIsCollected()
+    {
+        SocialTests.Enter();
+        AutoOnLineManager.Instance.RequestAutoOnLine(1);
+        SocialTests.Until(() => Object.FindObjectOfType<AutoOnLinePanel>() != null);
+        AutoOnLinePanel panel = Object.FindObjectOfType<AutoOnLinePanel>();
+        Assert.Equal("3", panel.accLeftCount.text);
+        EngineHost.RunFrames(2 * 30);
+        Assert.True(ActorManager.Instance.leftAutoTime < 28800);
+        SocialTests.Click(panel, "Stop");
+        SocialTests.Until(() => Game.Log.ToString().Contains("receive stop autoOnLine"));
+
+        SocketClient.Instance.dispatch.DispatchMsg(110016, new RunOffReward_Resp { exp = 500, prac = 20 });
+        RunOffPanel runOff = Object.FindObjectOfType<RunOffPanel>();
+        EngineHost.RunFrames(2);
+        Assert.Equal("经验值:500", runOff.expLable.text);
+        SocialTests.Click(runOff, "Reward");
+        SocialTests.Until(() => Object.FindObjectOfType<RunOffPanel>() == null);
+    }
+}

@@ -1,0 +1,314 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+    static void Click(Component ui, string path)
+    {
+        ui.transform.Find(path).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        EngineHost.RunFrames(2);
+    }
+
+    /// <summary>
+    /// Runs frames, with a little real time between them for the socket and the timers, until done.
+    /// </summary>
+    static void Until(System.Func<bool> done)
+    {
+        Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return done(); }, 1000), Game.Log.ToString());
+    }
+
+    static void Logged(string text)
+    {
+        Until(() => Game.Log.ToString().Contains(text));
+    }
+
+    static UIBase Hud(string cmd)
+    {
+        UIBase ui = FrameWork.Instance.hudModel.cmds[cmd].handle(true);
+        EngineHost.RunFrames(2);
+        return ui;
+    }
+
+    /// <summary>
+    /// The fight scene as the region FSM's "GoFighting" state loads it (with its loading bar); the
+    /// scene's FSM then has the proxy place the fighters and simulate the fight. The fighters'
+    /// models wait in the pool as an earlier fight leaves them, since the bundle list names none.
+    /// </summary>
+    static FightingDataProxy Fight()
+    {
+        Random.seed = 7;
+        ActorManager mgr = ActorManager.Instance;
+        GameObject template = (GameObject)UnGfx.Load("Prefabs/PlayerTemplate");
+        foreach (ActorData a in mgr.playerList.Where(p => p.pos >= 0).Concat(mgr.enemyList))
+        {
+            GameObject model = new GameObject("model");
+            new GameObject("Bip001 Head").transform.parent = model.transform;
+            GameObject go = UnGfx.CreateGemini(template, model);
+            GameObjectPool.CacheObject(go, UnGfx.GetFileName(a.prefabPath), 1);
+            GameObjectPool.GcFightActor(go, UnGfx.GetFileName(a.prefabPath));
+        }
+        Application.LoadLevel("FightingZone");
+        Until(() => FightingDataProxy.Instance != null);
+        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading");
+        FightingDataProxy proxy = FightingDataProxy.Instance;
+        proxy.SendMessage("SimulateActor");
+        Logged("GoFighting");
+        return proxy;
+    }
+
+    /// <summary>
+    /// Opens the monster spot 102 and attacks its bandit chief (no task names him) by hand.
+    /// </summary>
+    static NpcDialogPopupManager AttackNpc()
+    {
+        NpcDialogPopupManager npcs = NpcDialogPopupManager.Instance;
+        npcs.ShowNpcDialog(102);
+        Click(Object.FindObjectOfType<NpcDialog>(), "Item1");
+        Click(npcs.dialogPopup, "ManualAttack");
+        return npcs;
+    }
+
+    [Fact]
+    public void MapJumpStoresTheSpotListsPlayersAndNpcsAndTheWorldMapTravels()
+    {
+        Game.Login();
+        WorldMgr world = WorldMgr.Instance;
+        LoginScene.Type("JumpTo 3 301");
+        Assert.Equal(3, world.MapId);
+        Assert.Equal("301", world.SpawnPos);
+        // the region FSM's GoMap state stores the spot and asks for the players on the new map
+        world.OnGoMap("301");
+        world.RequestMapPlayers();
+        Logged("MapPlayerRsp mapId 3, Actors: 2");
+        Assert.Equal("青锋", world.world.robots[0].name);
+        Assert.Equal(new[] { "书生", "野狼" }, world.GetNpcInfo(201).Select(n => n.name));
+
+        // and puts the map under the world and the player's role on it
+        Object.Instantiate(world.LoadMapPrefab(3)).transform.parent = world.world.transform;
+        RegionalRole role = ((GameObject)Object.Instantiate(UnGfx.Load("Prefabs/RoleTemplate"))).GetComponent<RegionalRole>();
+        EngineHost.RunFrames(3);
+        LoginScene.Type("MoveTo 301");
+        Assert.Equal("301", role.fsm.FsmVariables.GetFsmGameObject("target").Value.name);
+        // auto-path to spot 101 on map 1 heads for the teleport to map 2, as the task panel starts it
+        PathSearch.Instance.SearchBestPath(301, 101);
+        PathSearch.Instance.SetContrail();
+        Assert.Equal("teleport:2", role.fsm.FsmVariables.GetFsmGameObject("target").Value.name);
+
+        Click(Hud("ShowMap"), "MapAll/Place2");
+        Assert.Equal(2, world.MapId);
+        Assert.Equal("201", world.SpawnPos);
+        Assert.Null(Object.FindObjectOfType<BigMapUI>());
+    }
+
+    [Fact]
+    public void NpcTalkShowsTheLineAndABattleNpcStartsTheFight()
+    {
+        Game.Login();
+        NpcDialogPopupManager npcs = NpcDialogPopupManager.Instance;
+        npcs.ShowNpcDialog(101);
+        Click(Object.FindObjectOfType<NpcDialog>(), "Item0");
+        Assert.Equal("年轻人，镇外山贼横行，出门要多加小心。", npcs.dialogPopup.dialogContent.text);
+
+        AttackNpc();
+        Assert.True(npcs.killNormalNpc);
+        Assert.Equal(new[] { "山贼", "山贼头目" }, ActorManager.Instance.enemyList.Select(a => a.actorName));
+        Assert.Equal("RegionalMap", FrameWork.Instance.backLevel);
+    }
+
+    [Fact]
+    public void FightIsSimulatedFromTableRowsAndItsResultShown()
+    {
+        Game.Login();
+        NpcDialogPopupManager npcs = AttackNpc();
+        PlayerData main = ActorManager.Instance.GetMainPlayer();
+        long exp = main.exp;
+        FightingDataProxy proxy = Fight();
+        proxy.SendMessage("SimulateFighting");
+        Assert.NotEmpty(proxy.datas);
+        Assert.True(proxy.IsWin());
+        Assert.Empty(ActorManager.Instance.enemyList);
+        Assert.False(npcs.killNormalNpc);
+        Until(() => main.exp != exp);
+        proxy.FightingOver();
+        EngineHost.RunFrames(2);
+        FightingResult result = Object.FindObjectOfType<FightingResult>();
+        Assert.False(result.fail.activeSelf);
+        Assert.Equal("RegionalMap", result.fsm.FsmVariables.GetFsmString("goLevel").Value);
+    }
+
+    [Fact]
+    public void SavedFightPlaysBackFromTheConsole()
+    {
+        Game.Login();
+        AttackNpc();
+        Fight();
+        Combat combat = new Combat();
+        combat.Run();
+        RecordCombat.Instance.Save(combat.combatList.ToArray());
+
+        LoginScene.Type("playVideo");
+        RecordCombat record = RecordCombat.Instance;
+        Assert.True(ActorManager.Instance.IsBattleType);
+        Assert.Equal(combat.combatList.Count, record.combatList.Count);
+        Assert.All(record.combatList, c => Assert.NotNull(c.attack));
+    }
+
+    [Fact]
+    public void DungeonIsEnteredItsNpcFoughtAndTheKillReported()
+    {
+        Game.Login();
+        Dungeon dungeon = Dungeon.Instance;
+        DungeonUI ui = (DungeonUI)Hud("ShowDungeonUI");
+        ui.SendMessage("OnClickAdventure", 0);
+        Logged("Resp select dungeon");
+        // the region FSM's "GoDungeon" state: the loading bar loads the dungeon, whose map an
+        // earlier visit left in the pool
+        GameObject map = new GameObject("dungeon_10");
+        GameObject actors = new GameObject("Actor");
+        actors.transform.parent = map.transform;
+        foreach (string id in new[] { "1001", "1002", "1003" })
+            new GameObject(id).AddComponent<BoxCollider>().transform.parent = actors.transform;
+        GameObjectPool.CacheObject(map, map.name, 1024);
+        GameObjectPool.GcMap(map, map.name, true);
+        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading").Load("Dungeon");
+        Until(() => dungeon.CurNpcId == 1001);
+        Assert.Equal("什么人敢闯我黑风寨！", Object.FindObjectOfType<UIBubble>().lblMsg.text);
+
+        DungeonWorld.Instance.SendMessage("KillNpc", 1001);
+        Assert.Equal(2, ActorManager.Instance.enemyList.Count);
+        Fight().SendMessage("SimulateFighting");
+        Logged("kill npc 1001 ok");
+        Assert.Equal(1002, dungeon.CurNpcId);
+    }
+
+    [Fact]
+    public void AutoDungeonRunsPausesResumesAndIsRewarded()
+    {
+        Game.Login();
+        Dungeon.Instance.CheckAutoDgnRequest(1);
+        EngineHost.RunFrames(2);
+        Click(Object.FindObjectOfType<MessageBox>(), "Both/Ok");
+        Until(() => Object.FindObjectOfType<AutoDungeonPanel>() != null);
+        AutoDungeonPanel panel = Object.FindObjectOfType<AutoDungeonPanel>();
+        Assert.Equal("40级副本扫荡中", panel.titleLbl.text);
+        Click(panel, "PauseBtn");
+        Until(() => ActorManager.Instance.dgnInfo.status == DungeonStatus.Pause);
+
+        Hud("ShowDungeonUI");
+        Until(() => Object.FindObjectOfType<AutoDungeonPanel>() != null);
+        panel = Object.FindObjectOfType<AutoDungeonPanel>();
+        Until(() => panel.rewardBtn.activeSelf);
+        Click(panel, "RewardBtn");
+        Until(() => ActorManager.Instance.dgnInfo.status == DungeonStatus.None);
+        Assert.Equal(-1, Dungeon.Instance.bid);
+    }
+
+    [Fact]
+    public void WorldBossMonsterKillIsReportedAndTheBossFoughtUnderItsHpBar()
+    {
+        Game.Login();
+        BossSystem boss = BossSystem.Instance;
+        NpcDialogPopupManager npcs = NpcDialogPopupManager.Instance;
+        SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 0, monster = new[] { 102 }, monsterid = 3101 });
+        npcs.ShowNpcDialog(102);
+        Click(Object.FindObjectOfType<NpcDialog>(), "Item2");
+        Assert.Equal("魔兵", ActorManager.Instance.enemyList[0].actorName);
+        ActorManager.Instance.FightingOver(true);
+
+        // the region scene marks the player on the map; the fight fatigue has passed
+        boss.inRegional = true;
+        ActorManager.Instance.killTime -= 12;
+        SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 1, health = 45, bosspos = 301, bossid = 3100, bosslv = 60 });
+        Assert.Equal("魔王", boss.bossInfo.bossName.text);
+        Assert.Equal(0.45f, boss.bossInfo.bloodItem.sliderValue);
+        npcs.ShowNpcDialog(301);
+        Click(Object.FindObjectOfType<NpcDialog>(), "Item1");
+        Logged("request kill monster pos = 102");
+        Logged("receive pk boss data");
+        Assert.True(ActorManager.Instance.IsBattleType);
+        Assert.Equal(800, RecordCombat.Instance.combatList[0].hurtDatas[0].damage);
+
+        Assert.IsType<EnterBoss>(Hud("ShowBoss"));
+        SocketClient.Instance.dispatch.DispatchMsg(110008, new BossEnd_Resp());
+        EngineHost.RunFrames(2);
+        Assert.Null(boss.bossInfo);
+    }
+
+    [Fact]
+    public void AutoTravelGoesToTheFarmingPointOfTheLevel()
+    {
+        Game.Login();
+        LoginScene.Type("Robot 16");
+        Assert.Equal(2, WorldMgr.Instance.MapId);
+        Assert.Equal("201", WorldMgr.Instance.SpawnPos);
+        Hud("AutoRobot");
+        Assert.Equal(3, WorldMgr.Instance.MapId);
+        Assert.Equal("301", WorldMgr.Instance.SpawnPos);
+    }
+
+    static CombatData Hit(ActorData attack, ActorData target)
+    {
+        CombatData data = new CombatData { attack = attack, hurtDatas = new[] { new HurtData { target = target } } };
+        new CalculateDamage().SetCombatData(data);
+        return data;
+    }
+
+    [Fact]
+    public void PlainHitRollsHitCritAndCounterByTheActorsRates()
+    {
+        Random.seed = 3;
+        // at level 10 a defence of 105 neither lowers nor raises the damage
+        ActorData attack = new ActorData { level = 10, damage = 100, hitsPercent = 1, criPercent = 1, criDamage = 2 };
+        ActorData target = new ActorData { defense = 105, damage = 50 };
+        CombatData crit = Hit(attack, target);
+        Assert.InRange(crit.hurtDatas[0].damage, 180, 220);
+        Assert.Equal((int)DamageEffect.Crit, crit.powerUp);
+        Assert.Equal(0, crit.hurtDatas[0].hitBack);
+
+        attack.hitsPercent = 0;
+        target.dodgePercent = 1;
+        target.counterAttackRage = 1;
+        HurtData dodged = Hit(attack, target).hurtDatas[0];
+        Assert.Equal(0, dodged.damage);
+        Assert.InRange(dodged.hitBack, 45, 55);
+    }
+
+    [Fact]
+    public void PathSearchChainsTeleportsAcrossMaps()
+    {
+        Game.Boot();
+        PathSearch search = PathSearch.Instance;
+        search.SearchBestPath(101, 301);
+        Assert.Equal(2, search.pathIndex);
+        Assert.Equal(new[] { "1>2", "2>3" }, search.path.Take(2).Select(p => p.mapId + ">" + p.teleport));
+        search.SearchBestPath(301, 102);
+        Assert.Equal(new[] { "3>2", "2>1" }, search.path.Take(2).Select(p => p.mapId + ">" + p.teleport));
+    }
+
+    [Fact]
+    public void FaintedFighterLosesOneTurnAndFullRageFiresTheLimitSkill()
+    {
+        Game.Boot();
+        Random.seed = 5;
+        ActorManager mgr = ActorManager.Instance;
+        PlayerData hero = new PlayerData { id = 1, gridX = 4, gridY = 7, speed = 10, rage = 100, limitSkill = 10 };
+        ActorData foe = new ActorData { id = 2, gridX = 4, gridY = 4, speed = 20, hurtEffect = HurtEffect.Faint };
+        foreach (ActorData a in new[] { hero, foe })
+        {
+            a.health = a.maxHealth = 300;
+            a.damage = 40;
+            a.level = 10;
+            a.hitsPercent = 1;
+            mgr.actorArray[a.gridX, a.gridY] = a;
+        }
+        mgr.fightList.Add(hero);
+        mgr.enemyList.Add(foe);
+        Combat combat = new Combat();
+        combat.Run();
+        Assert.Same(hero, combat.combatList[0].attack);
+        Assert.Equal(10, combat.combatList[0].skillID);
+        Assert.Same(foe, combat.combatList[1].attack);
+        Assert.Equal(0, combat.combatList[1].skillID);
+    }
+}
