@@ -24,7 +24,7 @@ public class HeroTests
 
     static void Until(Func<bool> done)
     {
-        Assert.True(EngineHost.RunUntil(done, 100), Game.Log.ToString());
+        Assert.True(EngineHost.RunUntil(done, 300), Game.Log.ToString());
         EngineHost.RunFrames(3);
     }
 

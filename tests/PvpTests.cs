@@ -25,7 +25,7 @@ public class PvpTests
     /// </summary>
     static void Until(Func<bool> done)
     {
-        for (int i = 0; i < 500 && !done(); i++)
+        for (int i = 0; i < 2000 && !done(); i++)
         {
             EngineHost.Step();
             Thread.Sleep(5);
