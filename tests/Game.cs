@@ -53,6 +53,10 @@ public static class Game
         Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "RegionalMap"
             && ActorManager.Instance.GetMainPlayer() != null && Log.ToString().Contains("Get Backpack data ok"), 300), Log.ToString());
         EngineHost.RunFrames(10);
+        // Replies to what the map's start asked for lead to more requests (the tower's first floor):
+        // run until the server has had none for a few frames, so that none of them comes in later.
+        int handled = -1, quiet = 0;
+        EngineHost.RunUntil(() => { int n = Server.Handled; quiet = n == handled ? quiet + 1 : 0; handled = n; return quiet == 3; }, 300);
     }
 
     /// <summary>

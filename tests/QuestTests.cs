@@ -119,7 +119,7 @@ public class QuestTests
         SocialTests.Click(Show<TreasureHuntPanel>("ShowTreasure"), "Hunt1");
         SocialTests.Until(() => ui.lbActivity.text.Contains("寻宝  1/1"));
         Assert.True(ui.collectCollider.enabled);
-        SocialTests.Click(ui, "Collect");
+        ui.transform.Find("Collect").SendMessage("OnClick");
         SocialTests.Click(ui, "Collect");
         SocialTests.Until(() => ui.boxOpen[0].activeSelf);
         EngineHost.RunFrames(10);

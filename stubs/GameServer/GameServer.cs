@@ -37,6 +37,11 @@ public class GameServer
 
     public Accounts Accounts { get; private set; }
 
+    /// <summary>
+    /// Requests handled so far, on every connection.
+    /// </summary>
+    public int Handled;
+
     public int Port { get; private set; }
 
     public GameServer() : this(null)

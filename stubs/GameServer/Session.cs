@@ -162,6 +162,7 @@ public partial class Session
 
     void Handle(CmdRequest req)
     {
+        Interlocked.Increment(ref server.Handled);
         CmdResponse resp = GameServer.Reply(req);
         Accounts accounts = server.Accounts;
         switch ((Req)req.cmd)
