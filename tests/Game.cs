@@ -25,6 +25,7 @@ public static class Game
             Server.Start(0);
         }
         EngineHost.Reset();
+        ActivityButton.CloseButtons(); // the HUD's buttons of the last session are gone with it
         string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
