@@ -55,6 +55,7 @@ public class RegionWorld : World
 
     void OnDestroy()
     {
+        ActivityButton.CloseButtons();
         if (WorldMgr.Instance != null)
         {
             WorldMgr.Instance.world = null;
