@@ -40,23 +40,7 @@ public class ActionTests
         EngineHost.RunFrames(2);
         npcs.dialogPopup.transform.Find("ManualAttack").gameObject.SendMessage("OnClick");
         EngineHost.RunFrames(2);
-        Random.seed = 7;
-        ActorManager mgr = ActorManager.Instance;
-        GameObject template = (GameObject)UnGfx.Load("Prefabs/PlayerTemplate");
-        foreach (ActorData a in mgr.playerList.Where(p => p.pos >= 0).Concat(mgr.enemyList))
-        {
-            GameObject model = new GameObject("model");
-            new GameObject("Bip001 Head").transform.parent = model.transform;
-            GameObject go = UnGfx.CreateGemini(template, model);
-            GameObjectPool.CacheObject(go, UnGfx.GetFileName(a.prefabPath), 1);
-            GameObjectPool.GcFightActor(go, UnGfx.GetFileName(a.prefabPath));
-        }
-        Application.LoadLevel("FightingZone");
-        Until(() => FightingDataProxy.Instance != null);
-        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading");
-        FightingDataProxy proxy = FightingDataProxy.Instance;
-        proxy.SendMessage("SimulateActor");
-        Until(() => Game.Log.ToString().Contains("GoFighting"));
+        FightingDataProxy proxy = WorldTests.Fight();
         proxy.SendMessage("SimulateFighting");
         return proxy;
     }

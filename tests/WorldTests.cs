@@ -35,7 +35,7 @@ public class WorldTests
     /// scene's FSM then has the proxy place the fighters and simulate the fight. The fighters'
     /// models wait in the pool as an earlier fight leaves them, since the bundle list names none.
     /// </summary>
-    static FightingDataProxy Fight()
+    internal static FightingDataProxy Fight()
     {
         Random.seed = 7;
         ActorManager mgr = ActorManager.Instance;
