@@ -641,6 +641,7 @@ public class MonsterTowerManager : ISystem {
         // The item is used up locally only after the server accepts, using the uid stored when the
         // request was sent.
         ItemManager.Instance.UseItem(curDoubleUid,1);
+        beginSvrPt = (int)FrameWork.Instance.ServerTime;
         beginletfPt = data.doubleleft;
         towerData.doubleleft = data.doubleleft;
         BeginPointTimer();

@@ -167,11 +167,13 @@ public class PvpTests
 
         RecordCombat.Instance.ClearComBatData();
         Click(ui, "Buttons/B3");
-        Until(() => ui.lbfloor.text == "第2层" && ui.pageBn[1].collider.enabled);
+        Until(() => ui.lbfloor.text == "第2层" && ui.pageBn[1].collider.enabled && ui.lbtime.text.Trim('0', ':') != "");
         Click(ui, "Buttons/B1");
         EngineHost.RunFrames(2);
         Click(Box("放弃镇守"), "Both/Ok");
         Until(() => Rival() == "关羽");
+        Click(ui, "Buttons/B1");
+        Assert.NotNull(Box("离下次挑战还有"));
     }
 
     static void HeartBeat(int hour, int minute)
@@ -217,7 +219,11 @@ public class PvpTests
     {
         Login();
         ArenaUI ui = (ArenaUI)ArenaManager.Instance.Show(true);
-        Until(() => ui.mineScore.text == "120");
+        Until(() => ui.mineScore.text == "120" && ui.attachNode[1].actorName.text.EndsWith("张飞[-]"));
+        Push(new ArenaFighterPush_Resp { fighters = new[] { new ArenaFighteInfo { uin = 20003, name = "赵云", resid = 2, nation = 1, status = 2, group = 1 } } });
+        Until(() => ui.attachNode[0].actorName.text.EndsWith("[离]赵云[-]"));
+        Assert.Equal("", ui.attachNode[1].actorName.text);
+        Assert.True(ui.attachNode[0].node.Find("hero_xiaowei(Clone)").gameObject.activeSelf);
         Push(new ArenaUseBuf_Resp { energy = 20, angry = 30, health = 80, bufs = new[] { 0, 0, 0, 0, 1, 0, 0, 0 } });
         Assert.False(ui.arenaButton[0].boxCollider.enabled);
         Assert.True(ui.arenaButton[4].selected.activeSelf);
@@ -263,7 +269,7 @@ public class PvpTests
     }
 
     [Fact]
-    public void MonsterTowerRestoresHealthAndACardNeedsItsItem()
+    public void MonsterTowerRestoresHealthAutoGuardsUsesUpItsCardsAndLosesItsFloor()
     {
         Login();
         MonsterTower ui = (MonsterTower)MonsterTowerManager.Instance.Show(true);
@@ -272,8 +278,27 @@ public class PvpTests
         Until(() => ui.resume.activeSelf && ui.lbfloor.text == "第1层");
         Click(ui, "Resume/Button");
         Until(() => ui.lbhealth.text == "100%");
+        Click(ui, "Buttons/B8");
+        Until(() => ui.lbpoint.text == "100/1000" && ui.pageBn[8].collider.enabled);
+
+        // The double time counts down from the reply, however long ago the floors were fetched.
+        Push(new HeatBeat_Resp { time = (uint)FrameWork.Instance.ServerTime + 600 });
+        Click(ui, "Buttons/B7");
+        Until(() => ItemManager.Instance.GetConsoumeCommonItemUid(520, true) == 0);
+        EngineHost.RunFrames(45);
+        Assert.Matches("^(01:00:00|00:59:5)", ui.lbdouble.text);
         Click(ui, "Buttons/B7");
         Assert.NotNull(Box("道具数量不够"));
         Assert.True(ui.pageBn[7].collider.enabled);
+
+        Click(ui, "Buttons/B6");
+        Assert.False(ui.pageBn[6].collider.enabled);
+        Push(new TowerLose_Resp());
+        Click(ui, "SkipOwn");
+        Assert.NotNull(Box("还没有成功挑战镇守玩家"));
+        MonsterTowerManager.Instance.Show(false);
+        ui = (MonsterTower)MonsterTowerManager.Instance.Show(true);
+        Until(() => ui.lbpoint.text == "100/1000");
+        Assert.False(ui.pageBn[6].collider.enabled);
     }
 }

@@ -18,7 +18,8 @@ public class SkillTests
 
     static void Until(Func<bool> done)
     {
-        Assert.True(EngineHost.RunUntil(done, 300), Game.Log.ToString());
+        // Real time passes between frames, so that the server stand-in's replies arrive under load.
+        Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(2); return done(); }, 1000), Game.Log.ToString());
         EngineHost.RunFrames(3);
     }
 

@@ -245,6 +245,7 @@ public partial class Session
             case Req.TOWER_REQ: TowerList((Tower_Resp)resp); break;
             case Req.TOWERDL_REQ: TowerDetail((TowerDl_Req)req, (TowerDl_Resp)resp); break;
             case Req.TOWERDF_REQ: TowerAttack((TowerDf_Req)req, (TowerDf_Resp)resp); break;
+            case Req.AUTO_DEFEAT_TOWER_REQ: case Req.TOWER_DOUBLE_POLL_REQ: case Req.TOWER_HEALTH_POLL_REQ: TowerCard(req, resp); break;
             case Req.CHATMSG_REQ:
             {
                 Send(resp);
