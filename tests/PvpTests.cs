@@ -84,19 +84,44 @@ public class PvpTests
         Login();
         LoginScene.Type("showfameui");
         FameUI ui = Find<FameUI>();
-        Until(() => ui.lbrank.text == "5" && ui.transform.Find("Challenge/Node1/challenge1") != null);
-        Assert.Equal("492荣誉", ui.lbreward.text);
+        Until(() => ui.lbrank.text == "12" && ui.transform.Find("Challenge/Node1/challenge1") != null);
+        Assert.Equal("478荣誉", ui.lbreward.text);
         Click(ui, "Challenge/Node0/challenge0");
-        Until(() => Rival() == "关羽");
+        Until(() => Rival() == "姜维");
         Click(ui, "Get");
         Until(() => Box("第5名") != null);
 
-        Push(new FameMine_Resp { rank = 5, nftime = (int)FrameWork.Instance.ServerTime + 600, record = new FightRecord[0] });
+        Push(new FameMine_Resp { rank = 12, nftime = (int)FrameWork.Instance.ServerTime + 600, record = new FightRecord[0] });
         Assert.True(ui.aclCollider.enabled);
         Click(ui, "Accelerate");
         EngineHost.RunFrames(2);
         Click(Box("加速需要消耗10金币"), "Both/Ok");
         Until(() => !ui.aclCollider.enabled && ui.lbtime.text == "00:00:00");
+    }
+
+    static string FirstRank(Transform[] rows)
+    {
+        return rows[0].GetComponentInChildren<FnameSort>() != null ? rows[0].GetComponentInChildren<FnameSort>().rank.text
+            : rows[0].GetComponentInChildren<Fname>().rank.text;
+    }
+
+    [Fact]
+    public void HonourRankingPagesTheWorldListAndPaysForAHigherPageOfChallengers()
+    {
+        Login();
+        FameUI ui = (FameUI)FameManager.Instance.Show(true);
+        Until(() => ui.FameNode[7].childCount > 0 && ui.FameSortNode[4].childCount > 0);
+        Assert.Equal("7", FirstRank(ui.FameSortNode));
+        Click(ui, "PgDn");
+        Until(() => FirstRank(ui.FameNode) == "9");
+        Click(ui, "PgUp");
+        Until(() => FirstRank(ui.FameNode) == "1");
+
+        int coin = ActorManager.Instance.Coin;
+        Click(ui, "PrevPage");
+        EngineHost.RunFrames(2);
+        Click(Find<CostTips>(), "Ok");
+        Until(() => FirstRank(ui.FameSortNode) == "2" && ActorManager.Instance.Coin == coin - 200);
     }
 
     [Fact]
@@ -153,6 +178,23 @@ public class PvpTests
         Until(() => Find<RobberyCar>() != null);
         Find<RobberyCar>().SendMessage("OnClick");
         Until(() => Rival() == "关羽");
+    }
+
+    [Fact]
+    public void EscortFleeingFromAHunterGoesOnFromItsPlotWithItsSilver()
+    {
+        Login();
+        EscortUI ui = (EscortUI)EscortSys.Instance.Show(true);
+        Until(() => ui.gameObject.activeSelf && ui.esUI.lblCount.text == "3" && EscortTempData.Instance.preys != null);
+        Click(ui, "Escort/Select/Car2");
+        Until(() => ui.esUI.lblLeftCoin.text == "押运银币：+7500");
+        EscortSys.Instance.ReqFindEnemy(null);
+        Until(() => ui.esUI.lblEnemy.text.Contains("关羽"));
+        Click(ui, "Escort/Enemy/Run");
+        Until(() => !EscortTempData.Instance.sendState);
+        Assert.Equal("1/7", ui.esUI.lblPlot.text);
+        Assert.Equal("押运银币：+7500", ui.esUI.lblLeftCoin.text);
+        Assert.Null(Rival());
     }
 
     [Fact]
@@ -218,7 +260,8 @@ public class PvpTests
     public void ArenaBuffsCostEnergyOrAngerAndTheListRefreshesAndLeaves()
     {
         Login();
-        ArenaUI ui = (ArenaUI)ArenaManager.Instance.Show(true);
+        LoginScene.Type("showArena");
+        ArenaUI ui = Find<ArenaUI>();
         Until(() => ui.mineScore.text == "120" && ui.attachNode[1].actorName.text.EndsWith("张飞[-]"));
         Push(new ArenaFighterPush_Resp { fighters = new[] { new ArenaFighteInfo { uin = 20003, name = "赵云", resid = 2, nation = 1, status = 2, group = 1 } } });
         Until(() => ui.attachNode[0].actorName.text.EndsWith("[离]赵云[-]"));

@@ -1,24 +1,50 @@
-// Stand-in for the game server: the escort search and the tower floors, which follow the floor or plot asked about, and the tower's cards.
+// Stand-in for the game server: the escort search and the tower floors, which follow the floor or plot asked about, the tower's cards and the honour ranking's pages.
 using System;
+using System.Linq;
 
 /// <summary>
 /// A caravan reaches the plot it asks about; the hunter of the FindEnemy_Resp data file waits on
-/// the first plot only, so a search from there on runs to the route's end (plot 7). The tower's
+/// the first plot only, so a search from there on runs to the route's end (plot 7). A caravan carries
+/// the main hero's level times 100, 150 or 200 silver by its type, and fleeing keeps it on its plot
+/// with that silver. The tower's
 /// floor list comes from the Tower_Resp data file: a floor's detail is its entry there, floors up
 /// to the top one are taken (their guard may be challenged), and a won attack raises the top floor.
 /// Auto-guard, once bought, is reported in every later list. A tower card must be in the bag and is
 /// used up: the double card adds the time of the TowerDoublePoll_Resp data file to the double time
 /// left, the health card adds the points of the TowerHealthPoll_Resp data file (up to 1000).
+/// The honour ranking is the list of the FameWord_Resp data file and the own rank that of FameMine_Resp:
+/// a world page lists the ranks after the one asked for, challenge page n the ChallengePage ranks
+/// that stand n pages above the own rank; each page further up than before costs 200 silver. A duel is
+/// fought against the ranked player challenged (the FamePk_Resp data file's fight under the rival's name).
 /// </summary>
 public partial class Session
 {
+    int escortPlot, escortCoin;
     Tower_Resp tower;
+    RankInfo[] fameRanks;
+    int famePaid;
+    const int ChallengePage = 5;
     long doubleEnd;
 
     void FindEnemy(FindEnemy_Req req, FindEnemy_Resp resp)
     {
-        resp.curplot = req.plot;
+        resp.curplot = escortPlot = req.plot;
         resp.havehunter = resp.havehunter && req.plot == 1;
+    }
+
+    void EscortStart(EscortStart_Req req)
+    {
+        escortPlot = 0;
+        escortCoin = Heroes()[0].level * (req.type == 1 ? 100 : req.type == 2 ? 150 : 200);
+    }
+
+    void EscortFight(EscortFight_Req req, EscortFight_Resp resp)
+    {
+        resp.curplot = escortPlot;
+        if (req.fight == 0)
+        {
+            resp.leftcoin = escortCoin;
+        }
     }
 
     Tower_Resp Tower()
@@ -108,5 +134,50 @@ public partial class Session
         {
             Tower().topfloor = req.floor;
         }
+    }
+
+    RankInfo[] FameRanks()
+    {
+        if (fameRanks == null)
+        {
+            fameRanks = ((FameWord_Resp)GameServer.Reply(new FameWord_Req())).list;
+        }
+        return fameRanks;
+    }
+
+    void FameWorld(FameWord_Req req, FameWord_Resp resp)
+    {
+        resp.total = FameRanks().Length;
+        resp.list = FameRanks().Where(r => r.rank > req.rank).Take(req.num).ToArray();
+    }
+
+    void FameChallengers(FamePage_Req req, FamePage_Resp resp)
+    {
+        LoadMoney();
+        if (req.turnp > famePaid)
+        {
+            if (coin < 200)
+            {
+                resp.errno = 4;
+                return;
+            }
+            coin -= 200;
+            famePaid = req.turnp;
+            PushDrop(2, coin, null);
+        }
+        int top = ((FameMine_Resp)GameServer.Reply(new FameMine_Req())).rank - ChallengePage * (req.turnp + 1);
+        resp.total = FameRanks().Length;
+        resp.list = FameRanks().Where(r => r.rank >= top && r.rank < top + ChallengePage).ToArray();
+    }
+
+    void FameDuel(FamePk_Req req, FamePk_Resp resp)
+    {
+        RankInfo rival = FameRanks().FirstOrDefault(r => r.uin == req.fuin && r.rank == req.frank);
+        if (rival == null)
+        {
+            resp.errno = 1;
+            return;
+        }
+        resp.right[0].name = rival.name;
     }
 }
