@@ -51,6 +51,7 @@ public class RegionWorld : World
         FriendManager.Instance.OnHudCreate();
         BossSystem.Instance.OnHudCreated();
         ChargeCollectSystem.Instance.ShowEnterButton();
+        DropManager.Instance.OnRegionLoad();
     }
 
     void OnDestroy()

@@ -95,8 +95,13 @@ public class PvpTests
         Assert.True(ui.aclCollider.enabled);
         Click(ui, "Accelerate");
         EngineHost.RunFrames(2);
+        int gold = ActorManager.Instance.Gold;
         Click(Box("加速需要消耗10金币"), "Both/Ok");
         Until(() => !ui.aclCollider.enabled && ui.lbtime.text == "00:00:00");
+        // What the server takes after a duel's fight begins shows once the map is back.
+        Assert.Equal(gold, ActorManager.Instance.Gold);
+        Application.LoadLevel("RegionalMap");
+        Until(() => ActorManager.Instance.Gold == gold - 10);
     }
 
     static string FirstRank(Transform[] rows)

@@ -15,7 +15,8 @@ using System.Linq;
 /// The honour ranking is the list of the FameWord_Resp data file and the own rank that of FameMine_Resp:
 /// a world page lists the ranks after the one asked for, challenge page n the ChallengePage ranks
 /// that stand n pages above the own rank; each page further up than before costs 200 silver. A duel is
-/// fought against the ranked player challenged (the FamePk_Resp data file's fight under the rival's name).
+/// fought against the ranked player challenged (the FamePk_Resp data file's fight under the rival's name);
+/// speeding up the duel cooldown costs 10 gold.
 /// </summary>
 public partial class Session
 {
@@ -179,5 +180,17 @@ public partial class Session
             return;
         }
         resp.right[0].name = rival.name;
+    }
+
+    void FameSpeedUp(CmdResponse resp)
+    {
+        Heroes();
+        if (gold < 10)
+        {
+            resp.errno = 4;
+            return;
+        }
+        gold -= 10;
+        PushDrop(1, gold, null);
     }
 }

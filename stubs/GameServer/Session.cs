@@ -249,6 +249,7 @@ public partial class Session
             case Req.TOWERDF_REQ: TowerAttack((TowerDf_Req)req, (TowerDf_Resp)resp); break;
             case Req.FAMEWORD_REQ: FameWorld((FameWord_Req)req, (FameWord_Resp)resp); break;
             case Req.FAMEPK_REQ: FameDuel((FamePk_Req)req, (FamePk_Resp)resp); break;
+            case Req.FAMESPEED_REQ: FameSpeedUp(resp); break;
             case Req.FAMEPAGE_REQ: FameChallengers((FamePage_Req)req, (FamePage_Resp)resp); break;
             case Req.AUTO_DEFEAT_TOWER_REQ: case Req.TOWER_DOUBLE_POLL_REQ: case Req.TOWER_HEALTH_POLL_REQ: TowerCard(req, resp); break;
             case Req.CHATMSG_REQ:
