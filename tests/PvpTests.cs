@@ -88,6 +88,7 @@ public class PvpTests
         Assert.Equal("478荣誉", ui.lbreward.text);
         Click(ui, "Challenge/Node0/challenge0");
         Until(() => Rival() == "姜维");
+        int honor = ActorManager.Instance.Honor;
         Click(ui, "Get");
         Until(() => Box("第5名") != null);
 
@@ -101,7 +102,7 @@ public class PvpTests
         // What the server takes after a duel's fight begins shows once the map is back.
         Assert.Equal(gold, ActorManager.Instance.Gold);
         Application.LoadLevel("RegionalMap");
-        Until(() => ActorManager.Instance.Gold == gold - 10);
+        Until(() => ActorManager.Instance.Gold == gold - 10 && ActorManager.Instance.Honor == honor + 492);
     }
 
     static string FirstRank(Transform[] rows)
@@ -141,8 +142,9 @@ public class PvpTests
         CountryBattleManager.Instance.ShowEnterUI(true);
         Click(Find<EnterCountryBattle>(), "Enter");
         Until(() => Find<CountryBattleUI>() != null && Find<CountryBattleUI>().lbScore[0].text.EndsWith(" 300"));
+        int coin = ActorManager.Instance.Coin;
         Click(Find<CountryBattleUI>(), "Auto");
-        Until(() => CountryBattleManager.Instance.GetBattleData().isAutoBattle);
+        Until(() => CountryBattleManager.Instance.GetBattleData().isAutoBattle && ActorManager.Instance.Coin == coin - 5000);
         FighterInfo[] side = { new FighterInfo { id = 1, resId = 1, name = "关羽" } };
         Push(new NationVideo_Resp { lid = 1, left = side, rid = 1, right = side, win = 1, combat = new NationCombatData[0], end = true });
         Until(() => Rival() == "关羽");
@@ -176,7 +178,7 @@ public class PvpTests
             Until(() => ui.esUI.lblPlot.text == plot + "/7");
         }
         EscortSys.Instance.ReqFindEnemy(null);
-        Until(() => ui.esUI.selectNode.activeSelf && !EscortTempData.Instance.sendState);
+        Until(() => ui.esUI.selectNode.activeSelf && !EscortTempData.Instance.sendState && ui.esUI.lblCount.text == "2");
 
         RecordCombat.Instance.ClearComBatData();
         Click(ui, "Tabs/Robbery");

@@ -1,14 +1,15 @@
-// Stand-in for the game server: the escort search and the tower floors, which follow the floor or plot asked about, the tower's cards and the honour ranking's pages.
+// Stand-in for the game server: escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests.
 using System;
 using System.Linq;
 
 /// <summary>
 /// A caravan reaches the plot it asks about; the hunter of the FindEnemy_Resp data file waits on
 /// the first plot only, so a search from there on runs to the route's end (plot 7). A caravan carries
-/// the main hero's level times 100, 150 or 200 silver by its type, and fleeing keeps it on its plot
-/// with that silver. The tower's
-/// floor list comes from the Tower_Resp data file: a floor's detail is its entry there, floors up
-/// to the top one are taken (their guard may be challenged), and a won attack raises the top floor.
+/// the main hero's level times 100, 150 or 200 silver by its type, fleeing keeps it on its plot with
+/// that silver, and the silver is paid on arrival. Each escort started takes one of the EscortCur_Resp
+/// data file's escorts left. The tower's floor list comes from the Tower_Resp data file: a floor's
+/// detail is its entry there, floors up to the top one are taken (their guard may be challenged, and
+/// holds the floor until the daily reset), and a won attack raises the top floor.
 /// Auto-guard, once bought, is reported in every later list. A tower card must be in the bag and is
 /// used up: the double card adds the time of the TowerDoublePoll_Resp data file to the double time
 /// left, the health card adds the points of the TowerHealthPoll_Resp data file (up to 1000).
@@ -16,14 +17,17 @@ using System.Linq;
 /// a world page lists the ranks after the one asked for, challenge page n the ChallengePage ranks
 /// that stand n pages above the own rank; each page further up than before costs 200 silver. A duel is
 /// fought against the ranked player challenged (the FamePk_Resp data file's fight under the rival's name);
-/// speeding up the duel cooldown costs 10 gold.
+/// speeding up the duel cooldown costs 10 gold. The daily reward (the FameCol_Resp data file's honour for
+/// the rank settled) is given once. The nation war's auto-battle (service 0) costs 5000 silver.
 /// </summary>
 public partial class Session
 {
-    int escortPlot, escortCoin;
+    int escortPlot, escortCoin, escortsStarted;
+    bool escorting;
     Tower_Resp tower;
     RankInfo[] fameRanks;
     int famePaid;
+    bool fameCollected;
     const int ChallengePage = 5;
     long doubleEnd;
 
@@ -31,10 +35,30 @@ public partial class Session
     {
         resp.curplot = escortPlot = req.plot;
         resp.havehunter = resp.havehunter && req.plot == 1;
+        if (req.plot == 7 && escorting)
+        {
+            escorting = false;
+            LoadMoney();
+            coin += escortCoin;
+            PushDrop(2, coin, null);
+        }
     }
 
-    void EscortStart(EscortStart_Req req)
+    void EscortCur(EscortCur_Resp resp)
     {
+        resp.guardleft -= escortsStarted;
+    }
+
+    void EscortStart(EscortStart_Req req, CmdResponse resp)
+    {
+        EscortCur_Resp state = (EscortCur_Resp)GameServer.Reply(new EscortCur_Req());
+        if (escorting || state.guardleft <= escortsStarted)
+        {
+            resp.errno = 1;
+            return;
+        }
+        escorting = true;
+        escortsStarted++;
         escortPlot = 0;
         escortCoin = Heroes()[0].level * (req.type == 1 ? 100 : req.type == 2 ? 150 : 200);
     }
@@ -192,5 +216,30 @@ public partial class Session
         }
         gold -= 10;
         PushDrop(1, gold, null);
+    }
+
+    void FameCollect(FameCol_Resp resp)
+    {
+        LoadMoney();
+        if (fameCollected)
+        {
+            resp.errno = 1;
+            return;
+        }
+        fameCollected = true;
+        honor += resp.honor;
+        PushDrop(3, honor, null);
+    }
+
+    void ServicePay(ClientSvrPay_Req req, CmdResponse resp)
+    {
+        LoadMoney();
+        if (req.service != 0 || coin < 5000)
+        {
+            resp.errno = 4;
+            return;
+        }
+        coin -= 5000;
+        PushDrop(2, coin, null);
     }
 }

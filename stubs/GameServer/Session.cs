@@ -242,7 +242,8 @@ public partial class Session
             case Req.SHOPMSG_REQ: case Req.SHOP_HERO_REQ: case Req.TRADELIST_REQ: case Req.PLAYERSTALL_REQ: case Req.WEAPONDETAIL_REQ: case Req.SELL_REQ: case Req.BUY_REQ:
             case Req.FETCH_VIP_DATA_REQ: case Req.RECHARGE_VIP_REQ: case Req.COLLECT_VIP_CHEST_REQ: case Req.FIRST_RECHARGE_REQ: case Req.CHARGECOLLECT_REQ: case Req.CHARGEEQUIEMENT_REQ: HandleShop(req, resp); break;
             case Req.FETCH_TRAP_PLOT_REQ: FindEnemy((FindEnemy_Req)req, (FindEnemy_Resp)resp); break;
-            case Req.TRY_GUARD_REQ: EscortStart((EscortStart_Req)req); break;
+            case Req.FETCH_TODAY_HUNT_REQ: EscortCur((EscortCur_Resp)resp); break;
+            case Req.TRY_GUARD_REQ: EscortStart((EscortStart_Req)req, resp); break;
             case Req.UPDATE_TRAP_PLOT_REQ: EscortFight((EscortFight_Req)req, (EscortFight_Resp)resp); break;
             case Req.TOWER_REQ: TowerList((Tower_Resp)resp); break;
             case Req.TOWERDL_REQ: TowerDetail((TowerDl_Req)req, (TowerDl_Resp)resp); break;
@@ -250,6 +251,8 @@ public partial class Session
             case Req.FAMEWORD_REQ: FameWorld((FameWord_Req)req, (FameWord_Resp)resp); break;
             case Req.FAMEPK_REQ: FameDuel((FamePk_Req)req, (FamePk_Resp)resp); break;
             case Req.FAMESPEED_REQ: FameSpeedUp(resp); break;
+            case Req.FAMECOL_REQ: FameCollect((FameCol_Resp)resp); break;
+            case Req.CLIENT_SERVICE_PAY_REQ: ServicePay((ClientSvrPay_Req)req, resp); break;
             case Req.FAMEPAGE_REQ: FameChallengers((FamePage_Req)req, (FamePage_Resp)resp); break;
             case Req.AUTO_DEFEAT_TOWER_REQ: case Req.TOWER_DOUBLE_POLL_REQ: case Req.TOWER_HEALTH_POLL_REQ: TowerCard(req, resp); break;
             case Req.CHATMSG_REQ:
