@@ -183,8 +183,9 @@ public class PvpTests
         RecordCombat.Instance.ClearComBatData();
         Click(ui, "Tabs/Robbery");
         Until(() => Find<RobberyCar>() != null);
-        Find<RobberyCar>().SendMessage("OnClick");
-        Until(() => Rival() == "关羽");
+        RobberyCar car = Find<RobberyCar>();
+        car.SendMessage("OnClick");
+        Until(() => Rival() == car.prey.name && EscortTempData.Instance.huntleft == 2);
     }
 
     [Fact]
@@ -274,15 +275,17 @@ public class PvpTests
         Until(() => ui.attachNode[0].actorName.text.EndsWith("[离]赵云[-]"));
         Assert.Equal("", ui.attachNode[1].actorName.text);
         Assert.True(ui.attachNode[0].node.Find("hero_xiaowei(Clone)").gameObject.activeSelf);
-        Push(new ArenaUseBuf_Resp { energy = 20, angry = 30, health = 80, bufs = new[] { 0, 0, 0, 0, 1, 0, 0, 0 } });
-        Assert.False(ui.arenaButton[0].boxCollider.enabled);
-        Assert.True(ui.arenaButton[4].selected.activeSelf);
+        Assert.True(ui.arenaButton[3].boxCollider.enabled);
         Assert.False(ui.arenaButton[4].boxCollider.enabled);
-        Assert.True(ui.arenaButton[5].boxCollider.enabled);
         Click(ui, "Bufs/B0");
-        Click(ui, "Bufs/B5");
         Until(() => ui.arrogance.text == "25/100");
-        Assert.False(ui.arenaButton[5].boxCollider.enabled);
+        Assert.True(ui.arenaButton[0].selected.activeSelf);
+        Assert.False(ui.arenaButton[0].boxCollider.enabled);
+        Click(ui, "Bufs/B1");
+        Click(ui, "Bufs/B5");
+        Until(() => ui.arrogance.text == "0/100");
+        Assert.False(ui.arenaButton[2].boxCollider.enabled);
+        Assert.Equal("20/100", ui.anger.text);
 
         Click(ui, "Refresh");
         Assert.False(ui.refreshboxCollider.collider.enabled);

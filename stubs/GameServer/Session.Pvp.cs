@@ -1,13 +1,18 @@
-// Stand-in for the game server: escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests.
+// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests.
 using System;
 using System.Linq;
 
 /// <summary>
+/// The arena starts as the ArenaFetch_Resp data file has it: a buff (0-3 for energy, the rest for
+/// anger) costs 25 of its kind and is bought once, and a challenge is fought against the fighter
+/// chosen (the ArenaPK_Resp data file's fight under the fighter's name).
 /// A caravan reaches the plot it asks about; the hunter of the FindEnemy_Resp data file waits on
 /// the first plot only, so a search from there on runs to the route's end (plot 7). A caravan carries
 /// the main hero's level times 100, 150 or 200 silver by its type, fleeing keeps it on its plot with
 /// that silver, and the silver is paid on arrival. Each escort started takes one of the EscortCur_Resp
-/// data file's escorts left. The tower's floor list comes from the Tower_Resp data file: a floor's
+/// data file's escorts left, and each robbery one of its hunts; a robbery is fought against the prey
+/// chosen among the RobberyCur_Resp data file's (the RobberyFight_Resp data file's fight under its name).
+/// The tower's floor list comes from the Tower_Resp data file: a floor's
 /// detail is its entry there, floors up to the top one are taken (their guard may be challenged, and
 /// holds the floor until the daily reset), and a won attack raises the top floor.
 /// Auto-guard, once bought, is reported in every later list. A tower card must be in the bag and is
@@ -22,14 +27,62 @@ using System.Linq;
 /// </summary>
 public partial class Session
 {
-    int escortPlot, escortCoin, escortsStarted;
+    int escortPlot, escortCoin, escortsStarted, robberies;
     bool escorting;
+    ArenaFetch_Resp arena;
     Tower_Resp tower;
     RankInfo[] fameRanks;
     int famePaid;
     bool fameCollected;
     const int ChallengePage = 5;
     long doubleEnd;
+
+    ArenaFetch_Resp Arena()
+    {
+        if (arena == null)
+        {
+            arena = (ArenaFetch_Resp)GameServer.Reply(new ArenaFetch_Req());
+        }
+        return arena;
+    }
+
+    void ArenaState(ArenaFetch_Resp resp)
+    {
+        resp.energy = Arena().energy;
+        resp.angry = Arena().angry;
+        resp.bufs = Arena().bufs;
+    }
+
+    void ArenaBuff(ArenaUseBuf_Req req, ArenaUseBuf_Resp resp)
+    {
+        ArenaFetch_Resp a = Arena();
+        bool energy = req.buf <= 3;
+        if (req.buf < 0 || req.buf >= a.bufs.Length || a.bufs[req.buf] != 0 || (energy ? a.energy : a.angry) < 25)
+        {
+            resp.errno = 1;
+            return;
+        }
+        if (energy) a.energy -= 25;
+        else a.angry -= 25;
+        a.bufs[req.buf] = 1;
+        resp.energy = a.energy;
+        resp.angry = a.angry;
+        resp.bufs = a.bufs;
+        resp.health = a.health;
+    }
+
+    void ArenaChallenge(ArenaPK_Req req, ArenaPK_Resp resp)
+    {
+        ArenaFighteInfo rival = Arena().fighters.FirstOrDefault(f => f.uin == req.fuin);
+        if (rival == null)
+        {
+            resp.errno = 1;
+            return;
+        }
+        resp.right[0].name = rival.name;
+        resp.energy = Arena().energy;
+        resp.angry = Arena().angry;
+    }
 
     void FindEnemy(FindEnemy_Req req, FindEnemy_Resp resp)
     {
@@ -47,6 +100,19 @@ public partial class Session
     void EscortCur(EscortCur_Resp resp)
     {
         resp.guardleft -= escortsStarted;
+        resp.huntleft -= robberies;
+    }
+
+    void Rob(RobberyFight_Req req, RobberyFight_Resp resp)
+    {
+        HunterInfo prey = ((RobberyCur_Resp)GameServer.Reply(new RobberyCur_Req())).preys.FirstOrDefault(p => p.uin == req.attack_uin);
+        if (prey == null || ((EscortCur_Resp)GameServer.Reply(new EscortCur_Req())).huntleft <= robberies)
+        {
+            resp.errno = 1;
+            return;
+        }
+        robberies++;
+        resp.right[0].name = prey.name;
     }
 
     void EscortStart(EscortStart_Req req, CmdResponse resp)

@@ -243,6 +243,10 @@ public partial class Session
             case Req.FETCH_VIP_DATA_REQ: case Req.RECHARGE_VIP_REQ: case Req.COLLECT_VIP_CHEST_REQ: case Req.FIRST_RECHARGE_REQ: case Req.CHARGECOLLECT_REQ: case Req.CHARGEEQUIEMENT_REQ: HandleShop(req, resp); break;
             case Req.FETCH_TRAP_PLOT_REQ: FindEnemy((FindEnemy_Req)req, (FindEnemy_Resp)resp); break;
             case Req.FETCH_TODAY_HUNT_REQ: EscortCur((EscortCur_Resp)resp); break;
+            case Req.FETCHARENA_REQ: ArenaState((ArenaFetch_Resp)resp); break;
+            case Req.USEARENABUF_REQ: ArenaBuff((ArenaUseBuf_Req)req, (ArenaUseBuf_Resp)resp); break;
+            case Req.PKARENA_REQ: ArenaChallenge((ArenaPK_Req)req, (ArenaPK_Resp)resp); break;
+            case Req.TRY_HUNTING_REQ: Rob((RobberyFight_Req)req, (RobberyFight_Resp)resp); break;
             case Req.TRY_GUARD_REQ: EscortStart((EscortStart_Req)req, resp); break;
             case Req.UPDATE_TRAP_PLOT_REQ: EscortFight((EscortFight_Req)req, (EscortFight_Resp)resp); break;
             case Req.TOWER_REQ: TowerList((Tower_Resp)resp); break;
