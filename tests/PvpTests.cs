@@ -159,8 +159,10 @@ public class PvpTests
         Until(() => !CountryBattleManager.Instance.inBattle);
     }
 
-    [Fact]
-    public void EscortStartsMeetsAHunterFightsAndRobberyRobsAPrey()
+    /// <summary>
+    /// Logs in, opens the escort, starts the second caravan and searches the first plot, where the hunter waits.
+    /// </summary>
+    static EscortUI MeetTheHunter()
     {
         Login();
         EscortUI ui = (EscortUI)EscortSys.Instance.Show(true);
@@ -169,6 +171,13 @@ public class PvpTests
         Until(() => ui.esUI.lblLeftCoin.text == "押运银币：+7500");
         EscortSys.Instance.ReqFindEnemy(null);
         Until(() => ui.esUI.lblEnemy.text.Contains("关羽"));
+        return ui;
+    }
+
+    [Fact]
+    public void EscortStartsMeetsAHunterFightsAndRobberyRobsAPrey()
+    {
+        EscortUI ui = MeetTheHunter();
         Assert.Equal("1/7", ui.esUI.lblPlot.text);
         Click(ui, "Escort/Enemy/Fight");
         Until(() => Rival() == "关羽");
@@ -191,13 +200,7 @@ public class PvpTests
     [Fact]
     public void EscortFleeingFromAHunterGoesOnFromItsPlotWithItsSilver()
     {
-        Login();
-        EscortUI ui = (EscortUI)EscortSys.Instance.Show(true);
-        Until(() => ui.gameObject.activeSelf && ui.esUI.lblCount.text == "3" && EscortTempData.Instance.preys != null);
-        Click(ui, "Escort/Select/Car2");
-        Until(() => ui.esUI.lblLeftCoin.text == "押运银币：+7500");
-        EscortSys.Instance.ReqFindEnemy(null);
-        Until(() => ui.esUI.lblEnemy.text.Contains("关羽"));
+        EscortUI ui = MeetTheHunter();
         Click(ui, "Escort/Enemy/Run");
         Until(() => !EscortTempData.Instance.sendState);
         Assert.Equal("1/7", ui.esUI.lblPlot.text);

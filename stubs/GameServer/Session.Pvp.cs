@@ -173,23 +173,21 @@ public partial class Session
         return true;
     }
 
-    void TowerCard(CmdRequest req, CmdResponse resp)
+    void TowerDoubleCard(TowerDoublePoll_Req req, TowerDoublePoll_Resp resp)
     {
-        if (req is TowerAutoDef_Req)
+        if (UseCard(req.uid, 520, resp))
         {
-            Tower().autodefeat = 1;
+            doubleEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + DoubleLeft() + resp.doubleleft;
+            resp.doubleleft = DoubleLeft();
         }
-        else if (req is TowerDoublePoll_Req && UseCard(((TowerDoublePoll_Req)req).uid, 520, resp))
+    }
+
+    void TowerHealthCard(TowerHealthPoll_Req req, TowerHealthPoll_Resp resp)
+    {
+        if (UseCard(req.uid, 521, resp))
         {
-            TowerDoublePoll_Resp r = (TowerDoublePoll_Resp)resp;
-            doubleEnd = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + DoubleLeft() + r.doubleleft;
-            r.doubleleft = DoubleLeft();
-        }
-        else if (req is TowerHealthPoll_Req && UseCard(((TowerHealthPoll_Req)req).uid, 521, resp))
-        {
-            TowerHealthPoll_Resp r = (TowerHealthPoll_Resp)resp;
-            Tower().hppoint = Math.Min(1000, Tower().hppoint + r.hppoint);
-            r.hppoint = Tower().hppoint;
+            Tower().hppoint = Math.Min(1000, Tower().hppoint + resp.hppoint);
+            resp.hppoint = Tower().hppoint;
         }
     }
 
@@ -244,17 +242,10 @@ public partial class Session
 
     void FameChallengers(FamePage_Req req, FamePage_Resp resp)
     {
-        LoadMoney();
         if (req.turnp > famePaid)
         {
-            if (coin < 200)
-            {
-                resp.errno = 4;
-                return;
-            }
-            coin -= 200;
+            if (!Pay(2, 200, resp)) return;
             famePaid = req.turnp;
-            PushDrop(2, coin, null);
         }
         int top = ((FameMine_Resp)GameServer.Reply(new FameMine_Req())).rank - ChallengePage * (req.turnp + 1);
         resp.total = FameRanks().Length;
@@ -272,17 +263,6 @@ public partial class Session
         resp.right[0].name = rival.name;
     }
 
-    void FameSpeedUp(CmdResponse resp)
-    {
-        Heroes();
-        if (gold < 10)
-        {
-            resp.errno = 4;
-            return;
-        }
-        gold -= 10;
-        PushDrop(1, gold, null);
-    }
 
     void FameCollect(FameCol_Resp resp)
     {
@@ -297,15 +277,22 @@ public partial class Session
         PushDrop(3, honor, null);
     }
 
-    void ServicePay(ClientSvrPay_Req req, CmdResponse resp)
+    /// <summary>
+    /// Takes cost gold (1) or silver (2) and sends the new total; a player short of it is refused
+    /// (errno 3 or 4, as the shop does).
+    /// </summary>
+    bool Pay(int coinType, int cost, CmdResponse resp)
     {
         LoadMoney();
-        if (req.service != 0 || coin < 5000)
+        int have = coinType == 1 ? gold : coin;
+        if (have < cost)
         {
-            resp.errno = 4;
-            return;
+            resp.errno = coinType == 1 ? 3 : 4;
+            return false;
         }
-        coin -= 5000;
-        PushDrop(2, coin, null);
+        if (coinType == 1) gold -= cost;
+        else coin -= cost;
+        PushDrop(coinType, have - cost, null);
+        return true;
     }
 }

@@ -254,11 +254,13 @@ public partial class Session
             case Req.TOWERDF_REQ: TowerAttack((TowerDf_Req)req, (TowerDf_Resp)resp); break;
             case Req.FAMEWORD_REQ: FameWorld((FameWord_Req)req, (FameWord_Resp)resp); break;
             case Req.FAMEPK_REQ: FameDuel((FamePk_Req)req, (FamePk_Resp)resp); break;
-            case Req.FAMESPEED_REQ: FameSpeedUp(resp); break;
+            case Req.FAMESPEED_REQ: Pay(1, 10, resp); break;
             case Req.FAMECOL_REQ: FameCollect((FameCol_Resp)resp); break;
-            case Req.CLIENT_SERVICE_PAY_REQ: ServicePay((ClientSvrPay_Req)req, resp); break;
+            case Req.CLIENT_SERVICE_PAY_REQ: if (((ClientSvrPay_Req)req).service == 0) Pay(2, 5000, resp); else resp.errno = 1; break;
             case Req.FAMEPAGE_REQ: FameChallengers((FamePage_Req)req, (FamePage_Resp)resp); break;
-            case Req.AUTO_DEFEAT_TOWER_REQ: case Req.TOWER_DOUBLE_POLL_REQ: case Req.TOWER_HEALTH_POLL_REQ: TowerCard(req, resp); break;
+            case Req.AUTO_DEFEAT_TOWER_REQ: Tower().autodefeat = 1; break;
+            case Req.TOWER_DOUBLE_POLL_REQ: TowerDoubleCard((TowerDoublePoll_Req)req, (TowerDoublePoll_Resp)resp); break;
+            case Req.TOWER_HEALTH_POLL_REQ: TowerHealthCard((TowerHealthPoll_Req)req, (TowerHealthPoll_Resp)resp); break;
             case Req.CHATMSG_REQ:
             {
                 Send(resp);
