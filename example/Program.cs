@@ -16,6 +16,8 @@ public static class LoginScene
     {
         EngineHost.LevelLoaded -= CreateLevel;
         EngineHost.LevelLoaded += CreateLevel;
+        PlayMakerFSM.Created -= Graphs.Build;
+        PlayMakerFSM.Created += Graphs.Build;
         GameObject frameWork = new GameObject("FrameWork");
         frameWork.AddComponent<FrameWork>();
         CreateLevel("Login");

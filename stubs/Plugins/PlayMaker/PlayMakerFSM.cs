@@ -6,12 +6,22 @@ public class PlayMakerFSM : MonoBehaviour
 {
     private Fsm fsm;
 
+    /// <summary>
+    /// Called once an FSM is made, where PlayMaker reads its graph from the scene or prefab: the host
+    /// gives it its states, transitions and variables.
+    /// </summary>
+    public static event System.Action<PlayMakerFSM> Created;
+
     public Fsm Fsm
     {
         get
         {
             if (fsm == null)
+            {
                 fsm = new Fsm(this);
+                if (Created != null)
+                    Created(this);
+            }
             return fsm;
         }
     }
