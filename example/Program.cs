@@ -43,7 +43,11 @@ public static class LoginScene
         GameObject world = Tagged("World", "World");
         world.SetActive(false);
         if (level == "Login")
-            world.AddComponent<LoginWorld>();
+        {
+            // The login screen (LoginWorld's Start) waits for the scene's update chain (Graphs.Login).
+            world.AddComponent<LoginWorld>().enabled = false;
+            world.AddComponent<PlayMakerFSM>();
+        }
         else if (level == "RegionalMap")
             world.AddComponent<RegionWorld>().fsm = world.AddComponent<PlayMakerFSM>();
         else if (level == "Dungeon")

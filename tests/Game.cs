@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// Boots the game as the start does: a fresh engine, a persistent data folder of its own holding the
-/// example's settings, the Login scene's root objects, and a few frames. Log lines are kept in Log.
+/// example's settings (data, or data-old: a device with an older client; device lines added), the
+/// Login scene's root objects, its update chain, and a few frames. Log lines are kept in Log.
 /// The server stand-in runs in this process; Login logs the known account in.
 /// </summary>
 public static class Game
@@ -15,7 +16,7 @@ public static class Game
     public static StringWriter Log = new StringWriter();
     public static GameServer Server;
 
-    public static void Boot()
+    public static void Boot(string folder = "data", params string[] device)
     {
         // One server a process: the game keeps the first data folder's Login.xml (Config), so
         // every folder names the same port.
@@ -28,13 +29,17 @@ public static class Game
         ActivityButton.CloseButtons(); // the HUD's buttons of the last session are gone with it
         string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
-        foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+        foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, folder)))
             File.WriteAllText(Path.Combine(data, Path.GetFileName(f)),
                 File.ReadAllText(f).Replace(GameServer.DefaultPort.ToString(), Server.Port.ToString()));
+        File.AppendAllLines(Path.Combine(data, "device.txt"), device);
         EngineHost.PersistentDataPath = data;
         Log = new StringWriter();
         Console.SetOut(Log);
         LoginScene.Create();
+        // The scene's update chain runs first: until the login screen, a question or the loading screen.
+        EngineHost.RunUntil(() => LoginWorld.Instance == null || LoginWorld.Instance.enabled
+            || UnityEngine.Object.FindObjectOfType<MessageBox>() != null || LoadSourceUI.Instance != null, 150);
         EngineHost.RunFrames(3);
     }
 

@@ -6,8 +6,6 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using HutongGames.PlayMaker;
-using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 
@@ -26,24 +24,11 @@ public class UpdateTests : IDisposable
         free.Stop();
     }
 
-    string served;
-    FsmString crcStr = new FsmString(), msgStr = new FsmString();
-    PlayMakerFSM fsm;
+    string served = Path.Combine(Path.GetTempPath(), "game-served-" + Guid.NewGuid().ToString("N"));
 
     public void Dispose()
     {
         FileServer.StartAtProxy().Folder = Path.Combine(AppContext.BaseDirectory, "Files");
-        EngineHost.DataPath = null;
-    }
-
-    /// <summary>
-    /// The Login scene with the device's answers changed; the file server serves a folder of its own.
-    /// </summary>
-    void Boot(params string[] device)
-    {
-        Game.Boot();
-        File.AppendAllLines(Path.Combine(Application.persistentDataPath, "device.txt"), device);
-        FileServer.StartAtProxy().Folder = served = Path.Combine(Application.persistentDataPath, "served");
     }
 
     void Serve(string path, byte[] data)
@@ -60,7 +45,7 @@ public class UpdateTests : IDisposable
     }
 
     /// <summary>
-    /// A client of size bytes, and the MGPATCH1 patch that appends size bytes to old.
+    /// A client of size bytes more than old, and the MGPATCH1 patch that appends them to old.
     /// </summary>
     static byte[] Client(byte[] old, int size, out byte[] patch)
     {
@@ -76,26 +61,33 @@ public class UpdateTests : IDisposable
     }
 
     /// <summary>
-    /// The Login scene's update states: fetch crcfile.xml, open the loading screen, download; a
-    /// failed download leads to "Failed". The version string is the server's version file.
+    /// The update host serves a folder of its own: its version file names serverVersion, its CRC list
+    /// the given "name crc" entries.
     /// </summary>
-    void StartUpdate(int serverVersion, params string[] crcs)
+    void ServeUpdate(int serverVersion, params string[] crcs)
     {
+        Serve("Unity/Android/version.xml", Encoding.UTF8.GetBytes("<file><client>" + serverVersion + "</client></file>"));
         Serve("Unity/Android/crcfile.xml", Encoding.UTF8.GetBytes("<FileListData><fileList>" + string.Concat(crcs.Select(c =>
             "<CRCFile><name>" + c.Split(' ')[0] + "</name><crc>" + c.Split(' ')[1] + "</crc></CRCFile>")) + "</fileList></FileListData>"));
-        FsmString version = "<file><client>" + serverVersion + "</client></file>";
-        FsmObject ui = new FsmObject();
-        fsm = new GameObject("Update").AddComponent<PlayMakerFSM>();
-        fsm.Fsm.AddState("Crc", new DownloadCRCFile { plat = "Android", versionStr = version, crcStr = crcStr }).Transitions[Fsm.FinishedEvent] = "Ui";
-        fsm.Fsm.AddState("Ui", new CreateLoadingUI { LoadingUI = ui }).Transitions[Fsm.FinishedEvent] = "Apk";
-        fsm.Fsm.AddState("Apk", new DownApk { LoadingUI = ui, crcStr = crcStr, versionStr = version, msgStr = msgStr,
-            downloadFail = new FsmEvent("Fail") }).Transitions["Fail"] = "Failed";
-        fsm.Fsm.AddState("Failed");
+        FileServer.StartAtProxy().Folder = served;
+    }
+
+    /// <summary>
+    /// The installed client of the data-old device (version 99).
+    /// </summary>
+    static byte[] Installed()
+    {
+        return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data-old", "installed.pkg"));
     }
 
     static bool Shows(string text)
     {
         return UnityEngine.Object.FindObjectsOfType<MessageBox>().Any(b => b.text.text == text);
+    }
+
+    static bool LoginScreen()
+    {
+        return UnityEngine.Object.FindObjectOfType<UILogin>() != null;
     }
 
     /// <summary>
@@ -106,6 +98,22 @@ public class UpdateTests : IDisposable
         Assert.True(EngineHost.RunUntil(() => Shows("点击确定后,开始准备安装文件,请耐心等待！"), 150), Game.Log.ToString());
         LoginScene.Type("click Single/Ok");
         return File.ReadAllBytes(Regex.Match(Game.Log.ToString(), @"Device: InstallApk\((.*)\)").Groups[1].Value);
+    }
+
+    [Fact]
+    public void TheLoginSceneFetchesNothingForTheServedVersionAndPatchesAnOlderClient()
+    {
+        Game.Boot();
+        Assert.True(LoginScreen());
+        Assert.DoesNotContain("crcfile.xml", Game.Log.ToString());
+        Assert.Null(LoadSourceUI.Instance);
+
+        Game.Boot("data-old");
+        Assert.NotNull(LoadSourceUI.Instance);
+        byte[] client = Install();
+        Assert.Contains("<crc>" + Crc(client) + "</crc>", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Files/Unity/Android/crcfile.xml")));
+        Assert.Equal(Installed(), client.Take(Installed().Length));
+        Assert.False(LoginScreen());
     }
 
     [Fact]
@@ -126,54 +134,51 @@ public class UpdateTests : IDisposable
     [Fact]
     public void UpdatePatchesTheInstalledClientTwiceChecksEachCrcAndAsksToInstall()
     {
-        Boot("IsWIFIOpen=true");
-        byte[] p101, p102, v100 = Client(new byte[0], 30000, out p101), v101 = Client(v100, 20000, out p101), v102 = Client(v101, 20000, out p102);
-        Serve("installed", v100);
-        EngineHost.DataPath = Path.Combine(served, "installed");
+        byte[] p100, p101, v99 = Installed(), v100 = Client(v99, 20000, out p100), v101 = Client(v100, 20000, out p101);
+        Serve("pkg/100/_1.patch", p100);
         Serve("pkg/101/_1.patch", p101);
-        Serve("pkg/102/_1.patch", p102);
-        StartUpdate(102, "c_100_1.apk " + Crc(v100), "c_101_1.patch -", "c_101_1.apk " + Crc(v101), "c_102_1.patch -", "c_102_1.apk " + Crc(v102));
+        ServeUpdate(101, "c_99_1.apk " + Crc(v99), "c_100_1.patch -", "c_100_1.apk " + Crc(v100), "c_101_1.patch -", "c_101_1.apk " + Crc(v101));
+        Game.Boot("data-old");
 
-        Assert.Equal(v102, Install());
+        Assert.Equal(v101, Install());
         Assert.Equal("100%", LoadSourceUI.Instance.lblPercent.text);
     }
 
     [Fact]
-    public void AClientWithAWrongCrcIsRefusedAndTheNextDownloadResumesFromItsPartialFile()
+    public void AClientWithAWrongCrcIsRefusedAndTheRetryResumesFromItsPartialFile()
     {
-        Boot("IsWIFIOpen=true");
-        byte[] unused, v102 = Client(new byte[0], 60000, out unused);
-        Serve("pkg/102/_1.apk", v102);
-        StartUpdate(102, "c_102_1.apk 00000000");
-        Assert.True(EngineHost.RunUntil(() => fsm.Fsm.ActiveState?.Name == "Failed", 150), Game.Log.ToString());
-        Assert.Equal("客户端文件下载失败，请重新下载", msgStr.Value);
+        byte[] unused, v101 = Client(new byte[0], 60000, out unused);
+        Serve("pkg/101/_1.apk", v101);
+        ServeUpdate(101, "c_101_1.apk 00000000");
+        Game.Boot("data-old");
+        Assert.True(EngineHost.RunUntil(() => Shows("客户端文件下载失败，请重新下载"), 150), Game.Log.ToString());
         Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "*.apk"));
 
         // The client's file name comes from its request; half of it is already on the device.
-        string product = Regex.Match(Game.Log.ToString(), @"/pkg/102/(\w+)_1\.apk").Groups[1].Value;
-        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, product + "_102_1.dat"), v102.Take(25000).ToArray());
-        crcStr.Value = crcStr.Value.Replace("00000000", Crc(v102));
-        fsm.Fsm.SetState("Apk");
-        Assert.Equal(v102, Install());
+        string product = Regex.Match(Game.Log.ToString(), @"/pkg/101/(\w+)_1\.apk").Groups[1].Value;
+        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, product + "_101_1.dat"), v101.Take(25000).ToArray());
+        ServeUpdate(101, "c_101_1.apk " + Crc(v101));
+        LoginScene.Type("click Single/Ok");
+        Assert.Equal(v101, Install());
         Assert.Contains("bytes=25000-", Game.Log.ToString());
     }
 
     [Fact]
-    public void WifiAndCardChecksWarnFirstAndALowCardSendsEquipFail()
+    public void WifiAndCardChecksWarnFirstAndALowCardIsCheckedAgainBeforeTheLoginScreen()
     {
-        Boot("GetSDCardFreeSize=1024");
-        fsm = new GameObject("Checks").AddComponent<PlayMakerFSM>();
-        fsm.Fsm.AddState("Net", new CheckNet()).Transitions[Fsm.FinishedEvent] = "Card";
-        fsm.Fsm.AddState("Card", new CheckEquip { EquipFail = new FsmEvent("EquipFail") }).Transitions["EquipFail"] = "NoCard";
-        fsm.Fsm.AddState("NoCard");
-        EngineHost.RunFrames(2);
+        Game.Boot("data", "IsWIFIOpen=false", "GetSDCardFreeSize=1024");
         Assert.True(Shows("你没有打开WIFI环境，是否要继续游戏"));
         LoginScene.Type("click Single/Ok");
         EngineHost.RunFrames(2);
         Assert.True(Shows("sd卡存储空间不足,导致游戏不能正常运行！"));
         LoginScene.Type("click Single/Ok");
         EngineHost.RunFrames(2);
-        Assert.Equal("NoCard", fsm.Fsm.ActiveState.Name);
+        Assert.True(Shows("sd卡存储空间不足,导致游戏不能正常运行！"));
+        Assert.False(LoginScreen());
+
+        File.AppendAllLines(Path.Combine(Application.persistentDataPath, "device.txt"), new[] { "GetSDCardFreeSize=1073741824" });
+        LoginScene.Type("click Single/Ok");
+        Assert.True(EngineHost.RunUntil(LoginScreen, 150), Game.Log.ToString());
     }
 
     [Fact]

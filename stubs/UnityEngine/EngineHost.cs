@@ -39,10 +39,16 @@ namespace UnityEngine
             set { temporaryCachePath = value; }
         }
 
-        // Application.dataPath: on the device this is the installed package; here the game's folder.
+        // Application.dataPath: on the device this is the installed package; here installed.pkg of the
+        // persistent data folder when the folder holds one (a device with its installed client), else the game's folder.
         public static string DataPath
         {
-            get { return dataPath ?? GameFolder(); }
+            get
+            {
+                if (dataPath != null) return dataPath;
+                string installed = Path.Combine(PersistentDataPath, "installed.pkg");
+                return File.Exists(installed) ? installed : GameFolder();
+            }
             set { dataPath = value; }
         }
 
