@@ -1,8 +1,12 @@
 // The start: the host's part of the Login scene on the engine stand-in. It creates the scene's root
-// objects, runs frames, hands each line typed on standard input to the game's console (CmdTable), and
-// clicks an object on `click <object path>`. At the end of input it quits through the engine's quit path.
+// objects, runs frames, hands each line typed on standard input to the game's console (CmdTable) and
+// prints what the console writes, clicks an object on `click <object path>`, types into an input on
+// `type <object path> <text>` and presses the device's back key on `back`. At the end of input it quits
+// through the engine's quit path.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using UnityEngine;
 
@@ -68,8 +72,9 @@ public static class LoginScene
     }
 
     /// <summary>
-    /// Runs one typed line: `click <path>` sends NGUI's OnClick to the object, anything else goes to
-    /// the game's console.
+    /// Runs one typed line: `click <path>` sends NGUI's OnClick to the object, `type <path> <text>`
+    /// gives the input the text as the keyboard does (select, text, Enter), `back` is the device's
+    /// back key, anything else goes to the game's console.
     /// </summary>
     public static void Type(string line)
     {
@@ -82,7 +87,52 @@ public static class LoginScene
                 go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
             return;
         }
+        if (line.StartsWith("type "))
+        {
+            string[] words = line.Substring(5).Trim().Split(new char[] { ' ' }, 2);
+            GameObject go = GameObject.Find(words[0]);
+            if (go == null || go.GetComponent<UIInput>() == null)
+                Console.WriteLine("no input " + words[0]);
+            else
+            {
+                go.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
+                go.GetComponent<UIInput>().text = words.Length > 1 ? words[1] : "";
+                go.SendMessage("OnInput", "\n", SendMessageOptions.DontRequireReceiver);
+            }
+            return;
+        }
+        if (line.Trim() == "back")
+        {
+            Device.Back();
+            return;
+        }
+        Execute(line);
+    }
+
+    /// <summary>
+    /// Runs a line on the game's console and prints what the console writes for it (its screen,
+    /// which never opens here) but the line itself and what the log printed already.
+    /// </summary>
+    static void Execute(string line)
+    {
+        List<string> shown = ConsoleMgr.Instance.GetTextData().textlist;
+        int count = shown.Count;
+        TextWriter output = Console.Out, errors = Console.Error;
+        StringWriter printed = new StringWriter(), warned = new StringWriter();
+        Console.SetOut(printed);
+        Console.SetError(warned);
         CmdTable.Execute(line);
+        Console.SetOut(output);
+        Console.SetError(errors);
+        output.Write(printed);
+        errors.Write(warned);
+        string log = printed.ToString() + warned;
+        for (int i = count; i < shown.Count; i++)
+        {
+            string text = shown[i].Substring(8, shown[i].Length - 11); // without its colour and "[-]"
+            if (!text.StartsWith(">>> ") && !log.Contains(text.TrimStart('*', ' ')))
+                output.WriteLine(text);
+        }
     }
 }
 

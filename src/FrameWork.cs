@@ -160,6 +160,8 @@ public class FrameWork : MonoBehaviour {
         GameObjectPool.Start();
         
         RegisterCmd();
+        Config.Init();
+        Config.Load();
         Load();
         MgLib.Start();
         Debugger.Log("FrameWork Start, Time: {0}", System.DateTime.Now);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AndroidJavaClass/AndroidJavaObject: the device answers each Call/Get by its name from key=value lines in device.txt (persistentDataPath); unknown names give the default, and payment calls are only logged, never paid.
+// Stand-in for UnityEngine's AndroidJavaClass/AndroidJavaObject: the device answers each Call/Get by its name from key=value lines in device.txt (persistentDataPath); unknown names give the default. As the activity does, it calls the game back on its World object at the next frame: ExchangeSigSuccess after ExchangeSig, PayGameServiceFailure (the text set in device.txt) after the pay screen, which never pays, and OnQuitClick on the back key.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +10,11 @@ namespace UnityEngine
     {
         // Calls that would start a payment on the device: logged, and no success ever comes back.
         static readonly HashSet<string> PayCalls = new HashSet<string> { "ShowApplyPayUI" };
+        // The message the activity sends the game after a call.
+        static readonly Dictionary<string, string> CallBacks = new Dictionary<string, string>
+        {
+            { "ExchangeSig", "ExchangeSigSuccess" }, { "ShowApplyPayUI", "PayGameServiceFailure" }
+        };
 
         internal readonly string className;
 
@@ -50,6 +55,8 @@ namespace UnityEngine
         {
             if (PayCalls.Contains(methodName)) Debug.Log("Device: " + methodName + " opened; no payment is made here.");
             else Debug.Log("Device: " + methodName + "(" + string.Join(", ", Array.ConvertAll(args ?? new object[0], a => Convert.ToString(a))) + ")");
+            string callBack;
+            if (CallBacks.TryGetValue(methodName, out callBack)) Device.Send(callBack, Answer<string>(callBack));
         }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
         public T Get<T>(string fieldName) { return Answer<T>(fieldName); }
@@ -67,5 +74,29 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    // The activity's messages to the game (UnitySendMessage to the object named "World"), delivered at the next frame.
+    public static class Device
+    {
+        static readonly List<KeyValuePair<string, string>> queued = new List<KeyValuePair<string, string>>();
+
+        // The back key: the activity asks the game whether to quit.
+        public static void Back() { Send("OnQuitClick", ""); }
+
+        internal static void Send(string method, string arg) { queued.Add(new KeyValuePair<string, string>(method, arg)); }
+
+        internal static void Deliver()
+        {
+            KeyValuePair<string, string>[] now = queued.ToArray();
+            queued.Clear();
+            foreach (KeyValuePair<string, string> m in now)
+            {
+                GameObject world = GameObject.Find("World");
+                if (world != null) world.SendMessage(m.Key, m.Value, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        internal static void Reset() { queued.Clear(); }
     }
 }

@@ -315,6 +315,7 @@ namespace UnityEngine
             lastFrameSeconds = now;
             Time.Advance(dt);
 
+            Device.Deliver();
             RunPendingStarts();
             CallEach("Update");
             RunInvokes();
@@ -414,6 +415,7 @@ namespace UnityEngine
             invokes.Clear();
             destroyQueue.Clear();
             pendingLevel = null;
+            Device.Reset();
             quitRequested = false;
             quitSent = false;
             buildingAsset = false;

@@ -83,7 +83,8 @@ namespace UnityEngine
         {
             get
             {
-                if (bundle != null || !download.IsCompleted || failure != null) return bundle;
+                // Made once: after Unload it stays gone (== null), as the engine's does, so the bundle is loaded anew.
+                if ((object)bundle != null || !download.IsCompleted || failure != null) return bundle;
                 try { bundle = AssetBundle.FromBytes(download.Result, address); }
                 catch (InvalidDataException e) { Debug.LogError("The asset bundle " + address + " can't be loaded: " + e.Message); }
                 return bundle;

@@ -4,6 +4,9 @@ using UnityEngine;
 public class UIInput : MonoBehaviour
 {
     public UILabel label;
+    /// <summary>Gets functionName(string text) when the text is submitted; the input's own object when not set.</summary>
+    public GameObject eventReceiver;
+    public string functionName = "OnSubmit";
 
     private string mText;
     private bool mSelected;
@@ -37,6 +40,24 @@ public class UIInput : MonoBehaviour
     void OnSelect(bool isSelected)
     {
         selected = isSelected;
+    }
+
+    /// <summary>Typed characters: added to the text; Enter submits it and the field loses the keyboard.</summary>
+    void OnInput(string input)
+    {
+        foreach (char c in input)
+        {
+            if (c != '\r' && c != '\n')
+            {
+                text += c;
+                continue;
+            }
+            if (eventReceiver == null)
+                eventReceiver = gameObject;
+            eventReceiver.SendMessage(functionName, text, SendMessageOptions.DontRequireReceiver);
+            selected = false;
+            return;
+        }
     }
 
     /// <summary>The first maxLength characters of the text (all of it when shorter).</summary>
