@@ -1,4 +1,4 @@
-// Replacement for NGUI's UIInput (with the game's SubString): an editable text field shown through a label.
+// Replacement for NGUI's UIInput (with the game's SubString): an editable text field shown through a label; typed Enter sends its text to eventReceiver's functionName.
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
