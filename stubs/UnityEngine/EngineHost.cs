@@ -321,6 +321,7 @@ namespace UnityEngine
             lastFrameSeconds = now;
             Time.Advance(dt);
 
+            Device.Deliver();
             RunPendingStarts();
             CallEach("Update");
             RunInvokes();
@@ -420,6 +421,7 @@ namespace UnityEngine
             invokes.Clear();
             destroyQueue.Clear();
             pendingLevel = null;
+            Device.Reset();
             quitRequested = false;
             quitSent = false;
             buildingAsset = false;
