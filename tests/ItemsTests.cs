@@ -88,6 +88,7 @@ public class ItemsTests
         Cell(ui, 4).SendMessage("OnClick");
         Click(ui, "Tabs/Tab6");
         Until(() => !Bag().ContainsKey(4));
+        Assert.True(EngineHost.RunUntil(() => ActorManager.Instance.Coin == 5140, 400), Game.Log.ToString());
     }
 
     [Fact]
@@ -102,6 +103,7 @@ public class ItemsTests
         Until(() => sword.strongLevel == 1);
         Assert.Equal("+1", ui.level.text);
         Assert.Equal(2, Bag()[3].num);
+        Assert.Equal(4990, ActorManager.Instance.Coin);
     }
 
     [Fact]
@@ -217,6 +219,7 @@ public class ItemsTests
         ui.Decomposite();
         Until(() => !Bag().ContainsKey(4));
         Assert.True(Bag().ContainsKey(1));
+        Assert.Equal(4, System.Linq.Enumerable.Sum(Bag().Values, i => i.goodId == 4001 ? i.num : 0));
     }
 
     [Fact]
@@ -255,5 +258,6 @@ public class ItemsTests
         tip.OnSynthesis();
         Game.WaitFor("useItem uid:6,num:10");
         Assert.False(Bag().ContainsKey(6));
+        Assert.Equal(4, System.Linq.Enumerable.Sum(Bag().Values, i => i.goodId == 6002 ? i.num : 0));
     }
 }

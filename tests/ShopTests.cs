@@ -49,6 +49,10 @@ public class ShopTests
         tip.SendMessage("OnSubmit", "2");
         tip.SendMessage("OnBuyItems");
         Until(() => ui.lblCoin.text == "3000" && Count(3001) == 2);
+        tip = Buy(ui, 5);
+        tip.SendMessage("OnSubmit", "2");
+        tip.SendMessage("OnBuyItems");
+        Until(() => ui.lblCoin.text == "2000" && ItemManager.Instance.GetItemData().items.Values.Count(i => i.goodId == 1001) == 4);
 
         ui.SendMessage("OnClickTabButton", 1);
         Buy(ui, 8).SendMessage("OnBuyItems");
@@ -156,6 +160,7 @@ public class ShopTests
 
         ui.SendMessage("OnCollectClick");
         Until(() => VipManager.Instance.GetVipData().isChest);
+        Assert.Equal(new[] { 8, 6 }, new[] { Count(4001), Count(3004) });
         ui.SendMessage("OnCollectClick");
         Until(() => Warning() == "操作失败");
     }

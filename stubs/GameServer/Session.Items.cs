@@ -1,4 +1,4 @@
-// Stand-in for the game server: a client's equipment upgrades, sockets, gem merges, shop, market, VIP and recharge rewards, kept between requests.
+// Stand-in for the game server: a client's item uses and sales, equipment upgrades, sockets, gem merges, shop, market, VIP and recharge rewards, kept between requests.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,6 +54,8 @@ public partial class Session
                     r.errno = 1;
                     break;
                 }
+                string logicId = Table("Goods").First(c => int.Parse(c[0]) == e.goodId)[6];
+                if (!Pay(2, int.Parse(Table("EquipmentItem").First(c => c[0] == logicId)[3]) * 10 * (e.strongLevel + 1), r)) break;
                 r.strongLevel = ++e.strongLevel;
                 r.success = true;
                 break;
@@ -126,6 +128,7 @@ public partial class Session
                 LoadBag();
                 int n = q.uidlist == null ? 0 : q.uidlist.Count(u => equips.Remove(u));
                 ((Decom_Resp)resp).stonenum = n;
+                if (n > 0) PushDrop(0, 0, NewItem(int.Parse(Table("Goods").First(c => c[4] == "1" && c[5] == "1")[0]), n));
                 break;
             }
             case Req.FRESHCHIP_REQ:
@@ -170,6 +173,31 @@ public partial class Session
                 PushDrop(0, 0, gem);
                 break;
             }
+            case Req.ITEMUSE_REQ:
+            {
+                ItemUse_Req q = (ItemUse_Req)req;
+                int next = 0;
+                if (q.op == 5)
+                {
+                    string[] from = Table("Fragment").First(f => f[0] == Table("Goods").First(c => int.Parse(c[0]) == q.goodid)[6]);
+                    string[] up = Table("Fragment").FirstOrDefault(f => int.Parse(f[1]) == int.Parse(from[1]) + 1 && f[2] == from[2]);
+                    next = up == null ? 0 : int.Parse(Table("Goods").First(c => c[4] == "1" && c[5] == "4" && c[6] == up[0])[0]);
+                    if (next == 0)
+                    {
+                        resp.errno = 1;
+                        break;
+                    }
+                }
+                LoadBag();
+                ItemBase_Resp g;
+                if (goods.TryGetValue(q.uid, out g) && (g.num -= q.num) <= 0) goods.Remove(q.uid);
+                ((ItemUse_Resp)resp).left = g == null ? 0 : Math.Max(g.num, 0);
+                if (next == 0) break;
+                ItemBase_Resp made = NewItem(next, q.num / 5);
+                made.isBind = g == null || g.isBind;
+                PushDrop(0, 0, made);
+                break;
+            }
         }
     }
 
@@ -187,6 +215,16 @@ public partial class Session
     int coin, honor, ticket;
     int vipLevel, vipPoint, firstCharge, chargeReward;
     bool vipChest;
+
+    /// <summary>
+    /// What the VIP chest holds (goods id, count); the game's tables name no contents for it.
+    /// </summary>
+    static readonly int[][] VipChest = { new[] { 4001, 5 }, new[] { 3004, 1 } };
+
+    static int PriceOf(int goodId)
+    {
+        return int.Parse(Table("Goods").First(c => int.Parse(c[0]) == goodId)[8]);
+    }
 
     static string[][] Table(string name)
     {
@@ -225,16 +263,16 @@ public partial class Session
     /// <summary>
     /// Sends the new total of one currency (1 gold, 2 silver) and the items given, as the game's drop push.
     /// </summary>
-    void PushDrop(int coinType, int total, ItemBase_Resp item)
+    void PushDrop(int coinType, int total, params ItemBase_Resp[] items)
     {
+        items = items ?? new ItemBase_Resp[0];
         Drop_Resp drop = (Drop_Resp)GameServer.NewResponse(typeof(Drop_Resp), (int)Resp.DROP_RESP);
         drop.coin_type = coinType == 0 ? new int[0] : new[] { coinType };
         drop.coin_num = coinType == 0 ? new int[0] : new[] { total };
-        drop.itemRsp = new ItemDrop[0];
-        drop.equipRsp = new EquiptItem_Resp[0];
+        drop.equipRsp = items.OfType<EquiptItem_Resp>().ToArray();
+        drop.itemRsp = items.Where(i => !(i is EquiptItem_Resp))
+            .Select(i => new ItemDrop { uId = i.uId, goodId = i.goodId, num = i.num, isBind = i.isBind }).ToArray();
         drop.pracs = new DropActorPrac[0];
-        if (item is EquiptItem_Resp) drop.equipRsp = new[] { (EquiptItem_Resp)item };
-        else if (item != null) drop.itemRsp = new[] { new ItemDrop { uId = item.uId, goodId = item.goodId, num = item.num, isBind = item.isBind } };
         Send(drop);
     }
 
@@ -289,7 +327,8 @@ public partial class Session
                 }
                 else
                 {
-                    PushDrop(coinType, have, NewItem(goodId, num));
+                    bool gear = TradeTypeOf(goodId) is >= 1 and <= 8;
+                    PushDrop(coinType, have, gear ? Enumerable.Range(0, num).Select(i => NewItem(goodId, 1)).ToArray() : new[] { NewItem(goodId, num) });
                 }
                 break;
             }
@@ -344,6 +383,31 @@ public partial class Session
                 PushDrop(2, coin, null);
                 break;
             }
+            case Req.SELLITEM_REQ:
+            {
+                SellItem_Req q = (SellItem_Req)req;
+                SellItem[] gear = q.equiplist ?? new SellItem[0], rest = q.itemlist ?? new SellItem[0];
+                ItemBase_Resp g;
+                if (gear.Any(s => !equips.ContainsKey(s.uid)) || rest.Any(s => s.num <= 0 || !goods.TryGetValue(s.uid, out g) || g.num < s.num))
+                {
+                    resp.errno = 1;
+                    break;
+                }
+                foreach (SellItem s in gear)
+                {
+                    coin += PriceOf(equips[s.uid].goodId);
+                    equips.Remove(s.uid);
+                }
+                foreach (SellItem s in rest)
+                {
+                    g = goods[s.uid];
+                    coin += PriceOf(g.goodId) * s.num;
+                    if ((g.num -= s.num) == 0) goods.Remove(s.uid);
+                }
+                ((SellItem_Resp)resp).coin = coin;
+                PushDrop(2, coin, null);
+                break;
+            }
             case Req.BUY_REQ:
             {
                 Listing l = market.Find(t => t.info.id == ((Buy_Req)req).id);
@@ -392,8 +456,13 @@ public partial class Session
                 break;
             }
             case Req.COLLECT_VIP_CHEST_REQ:
-                if (vipLevel == 0 || vipChest) resp.errno = 1;
+                if (vipLevel == 0 || vipChest)
+                {
+                    resp.errno = 1;
+                    break;
+                }
                 vipChest = true;
+                PushDrop(0, 0, VipChest.Select(c => NewItem(c[0], c[1])).ToArray());
                 break;
             case Req.FIRST_RECHARGE_REQ:
             {

@@ -238,8 +238,8 @@ public partial class Session
             case Req.GET_ONLINE_REQ: case Req.TREASUREINFO_REQ: case Req.BEGTREASURE_REQ: case Req.DIGTREASURE_REQ:
                 HandleSocial(req, resp);
                 break;
-            case Req.SUCCINCT_REQ: case Req.DECOM_REQ: case Req.STRONG_REQ: case Req.OPENHOLE_REQ: case Req.ADDSTONE_REQ: case Req.REMOVESTONE_REQ: case Req.FRESHCHIP_REQ: case Req.REFINING_REQ: case Req.MERGE_REQ: HandleItems(req, resp); break;
-            case Req.SHOPMSG_REQ: case Req.SHOP_HERO_REQ: case Req.TRADELIST_REQ: case Req.PLAYERSTALL_REQ: case Req.WEAPONDETAIL_REQ: case Req.SELL_REQ: case Req.BUY_REQ:
+            case Req.SUCCINCT_REQ: case Req.DECOM_REQ: case Req.STRONG_REQ: case Req.OPENHOLE_REQ: case Req.ADDSTONE_REQ: case Req.REMOVESTONE_REQ: case Req.FRESHCHIP_REQ: case Req.REFINING_REQ: case Req.MERGE_REQ: case Req.ITEMUSE_REQ: HandleItems(req, resp); break;
+            case Req.SHOPMSG_REQ: case Req.SHOP_HERO_REQ: case Req.TRADELIST_REQ: case Req.PLAYERSTALL_REQ: case Req.WEAPONDETAIL_REQ: case Req.SELL_REQ: case Req.BUY_REQ: case Req.SELLITEM_REQ:
             case Req.FETCH_VIP_DATA_REQ: case Req.RECHARGE_VIP_REQ: case Req.COLLECT_VIP_CHEST_REQ: case Req.FIRST_RECHARGE_REQ: case Req.CHARGECOLLECT_REQ: case Req.CHARGEEQUIEMENT_REQ: HandleShop(req, resp); break;
             case Req.FETCH_TRAP_PLOT_REQ: FindEnemy((FindEnemy_Req)req, (FindEnemy_Resp)resp); break;
             case Req.FETCH_TODAY_HUNT_REQ: EscortCur((EscortCur_Resp)resp); break;
