@@ -79,6 +79,10 @@ public class OnLineRewardSys : ISystem
             begainSvrTime = FrameWork.Instance.ServerTime;
             StartTimer();
         }
+        if (Application.loadedLevelName == "RegionalMap")
+        {
+            ShowOnLineButton();
+        }
     }
 
     public void ShowOnLineButton()

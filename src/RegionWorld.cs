@@ -51,6 +51,13 @@ public class RegionWorld : World
         FriendManager.Instance.OnHudCreate();
         BossSystem.Instance.OnHudCreated();
         ChargeCollectSystem.Instance.ShowEnterButton();
+        // On the first entry the actor list comes after this: the systems then show their buttons.
+        if (ActorManager.Instance.GetMainPlayer() != null)
+        {
+            SignInSys.Instance.CreateSignButton();
+            SevenDayReward.Instance.ShowButton();
+            OnLineRewardSys.Instance.ShowOnLineButton();
+        }
         DropManager.Instance.OnRegionLoad();
     }
 

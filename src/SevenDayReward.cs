@@ -41,6 +41,10 @@ public class SevenDayReward : ISystem
     {
         ParseRewardDetail();
         ParseContinueDetail();
+        if (Application.loadedLevelName == "RegionalMap")
+        {
+            ShowButton();
+        }
     }
 
     /// <summary>

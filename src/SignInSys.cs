@@ -92,6 +92,10 @@ public class SignInSys : ISystem {
         var req = new SignInData_Req();
 
         SocketClient.Instance.Write(req);
+        if (Application.loadedLevelName == "RegionalMap")
+        {
+            CreateSignButton();
+        }
     }
 
     void ReceiveSignData(object msg)

@@ -93,8 +93,6 @@ public class QuestTests
         SocialTests.Enter();
         SignInSys sys = SignInSys.Instance;
         SocialTests.Until(() => sys.signInfomation.signDates != null);
-        sys.CreateSignButton();
-        EngineHost.RunFrames(2);
         SocialTests.Click(sys.signInButton, "Button");
         SocialTests.Click(sys.signInPanel, "SignIn");
         SignRewardPanel cards = sys.signRewardPanel;
@@ -132,8 +130,6 @@ public class QuestTests
     {
         SocialTests.Enter();
         SevenDayReward seven = SevenDayReward.Instance;
-        seven.ShowButton();
-        EngineHost.RunFrames(2);
         SocialTests.Click(seven.sDayBtn, "Button");
         SevenDaysPanel panel = seven.sevenDaysPanel;
         Assert.True(panel.twoDayCollider.enabled);
@@ -147,8 +143,6 @@ public class QuestTests
     {
         SocialTests.Enter();
         OnLineRewardSys online = OnLineRewardSys.Instance;
-        online.ShowOnLineButton();
-        EngineHost.RunFrames(2);
         SocialTests.Click(online.onlineBtn, "Button");
         Assert.Equal("您还未满足领取在线奖励的条件！", Object.FindObjectOfType<MessageBox>().Text);
         EngineHost.RunFrames((5 * 60 + 2) * 30);
