@@ -47,6 +47,26 @@ public class FriendMailTests
     }
 
     [Fact]
+    public void AddFriendButtonOpensTheWindowThatAddsAPlayerOnlineByName()
+    {
+        SocialTests.Enter();
+        Game.Server.Accounts.Create(87650003, "同乡", 1, 0);
+        using (TcpClient other = new TcpClient("127.0.0.1", Game.Server.Port))
+        {
+            int handled = Game.Server.Handled;
+            Write(other.GetStream(), new ActorList_Req(), 87650003);
+            SocialTests.Until(() => Game.Server.Handled > handled);
+            UIFriend ui = (UIFriend)FrameWork.Instance.hudModel.cmds["ShowFriendUI"].handle(true);
+            EngineHost.RunFrames(2);
+            SocialTests.Click(ui, "AddFriend");
+            AddFriendUI add = Object.FindObjectOfType<AddFriendUI>();
+            add.lbname.text = "同乡";
+            SocialTests.Click(add, "Add");
+            SocialTests.Until(() => ui.friendData.friendlist.Count == 1);
+        }
+    }
+
+    [Fact]
     public void WriteMailOpensFromTheListAndClosingReloadsTheList()
     {
         SocialTests.Enter();
