@@ -48,7 +48,7 @@ public class TradeCenterPanel : UIBase
     public int totalPage = 1;
 
     /// <summary>
-    /// Indexed by tab id. Slots 12 and 15 stay null because CreateTabList makes no button for them.
+    /// Indexed by tab id. Slots 12 and 15 stay null: their buttons are in the view.
     /// </summary>
     TradeTabBtnItem[] tabBtnItems = new TradeTabBtnItem[tabMaxNumber];
     public TradeItem[] tradeItems = new TradeItem[tradeMaxItemNumber];
@@ -159,8 +159,7 @@ public class TradeCenterPanel : UIBase
     {
         for (int i = 0; i < tabMaxNumber; i++ )
         {
-            // Tabs 12 and 15 get no button. The tab 15 view is reached only by calling
-            // OnTabButtonClick(15) directly.
+            // Tabs 12 and 15 get no button here: the view holds theirs.
             if (i == 15 || i == 12)
             {
                 continue;

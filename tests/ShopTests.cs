@@ -113,7 +113,7 @@ public class ShopTests
         Assert.False(ItemManager.Instance.GetItemData().items.ContainsKey(4));
         Assert.Equal(4500, ActorManager.Instance.Coin);
 
-        ui.OnTabButtonClick(12);
+        SocialTests.Click(ui, "CoinTab");
         Until(() => ui.tradeItems[0] != null && ui.tradeItems[0].itemNumber.text == "10000");
         TradeCenterManager.Instance.ShowCurrentItemInfo(3);
         TradeBuyOtherPanel buy = Object.FindObjectOfType<TradeBuyOtherPanel>();
@@ -121,16 +121,14 @@ public class ShopTests
         buy.SendMessage("BuyBtnClick", null);
         Until(() => ActorManager.Instance.Coin == 14500, 300);
 
-        ui.OnTabButtonClick(15);
-        TradeCenterManager.Instance.ShowSellCoinPanel();
-        EngineHost.RunFrames(2);
+        SocialTests.Click(ui, "MyCoinTab");
+        SocialTests.Click(ui, "GameCoin/Sell");
         SellCoinPanel coins = Object.FindObjectOfType<SellCoinPanel>();
         coins.priceLable.text = "20";
         coins.SendMessage("SureButtonClick");
         Until(() => TradeCenterManager.Instance.playerSoldedList.Count == 2);
         Assert.Equal(4000, ActorManager.Instance.Coin);
-        TradeCenterManager.Instance.ShowSellCoinPanel();
-        EngineHost.RunFrames(2);
+        SocialTests.Click(ui, "GameCoin/Sell");
         Object.FindObjectOfType<SellCoinPanel>().SendMessage("SureButtonClick");
         Assert.Equal("你的银币低于10000，不允许出售", Warning());
     }
