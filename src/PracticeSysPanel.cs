@@ -342,6 +342,7 @@ public class PracticeSysPanel : UIBase
 		else
 		{
 			EquipCommon.DisplayWarn("请先选择修炼的角色");
+			btnPra.enabled=true;
 		}
 	}
 	

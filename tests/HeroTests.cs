@@ -142,6 +142,8 @@ public class HeroTests
         PracticePanel panel = Show<PracticePanel>("ShowPractice");
         Click(panel, "Places/P0");
         PracticeSysPanel ui = PracticeDataManger.Instance.practiceSysUI;
+        Click(ui, "Before/Practice");
+        Assert.Equal("请先选择修炼的角色", UnityEngine.Object.FindObjectOfType<MessageBox>().Text);
         Click(ui.GetComponentsInChildren<ActorItem>()[0].gameObject);
         Click(ui, "Before/Practice");
         Until(() => PracticeDataManger.Instance.pLTime > 0);
