@@ -290,6 +290,7 @@ public class LoginSystem : ISystem
     /// </summary>
     public void Quit(bool closeConnect)
     {
+        GameDataCenter.Instance.Save();
         if (closeConnect)
         {
             FrameWork.Instance.CloseConnect();

@@ -109,9 +109,10 @@ public class LoginTests
     }
 
     [Fact]
-    public void LogoutFromTheSettingsGoesBackToTheLoginScreen()
+    public void LogoutFromTheSettingsGoesBackToTheLoginScreenAndKeepsTheSettings()
     {
         Game.Login();
+        LoginScene.Type("set music 0");
         FrameWork.Instance.hudModel.cmds["ShowSetUpPanel"].handle(true);
         EngineHost.RunFrames(3);
         Click("LogOut");
@@ -119,6 +120,12 @@ public class LoginTests
         Assert.Equal(0u, LoginSystem.uin);
         Assert.False(SocketClient.Instance.IsConnected);
         Assert.Equal("12345678", Find<UILogin>().account.text);
+        LoginScene.Type("Login 12345678 123456");
+        Assert.True(Until(() => GameObject.Find("Advice/Advice1") != null), Game.Log.ToString());
+        Click("Advice/Advice1");
+        Click("UIServer/Ok");
+        Assert.True(Until(() => Application.loadedLevelName == "RegionalMap"), Game.Log.ToString());
+        Assert.False(CvarTable.GetWatchVar("music").Boolean);
     }
 
     [Fact]
