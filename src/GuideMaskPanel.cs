@@ -61,12 +61,13 @@ public class GuideMaskPanel : MonoBehaviour {
 
 	/// <summary>
 	/// With no saved target the guide is started again. Otherwise the arrow is placed every frame,
-	/// so it follows a moving target.
+	/// so it follows a moving target, while a step is current (the last step's arrow lives until
+	/// the end of its frame).
 	/// </summary>
 	void Update () {
         if (GuideManager.Instance.savedTran == null) {
             GuideManager.Instance.StartGuide();
-        } else if (GuideManager.Instance.guideArrow != null) {
+        } else if (GuideManager.Instance.guideArrow != null && GuideManager.Instance.curGuideInfo != null) {
             SetArrowPosition();
         }		
 	}

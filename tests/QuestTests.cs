@@ -80,6 +80,7 @@ public class QuestTests
         SocialTests.Until(() => guide.savedObject.name == "ShowPractice");
         guide.savedObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         SocialTests.Until(() => Quest(1001) == null);
+        Assert.DoesNotContain("NullReferenceException", Game.Log.ToString());
     }
 
     static void Wait(System.Func<bool> done, int frames)
