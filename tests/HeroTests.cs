@@ -44,9 +44,10 @@ public class HeroTests
         Assert.Equal(100, actors.Gold);
         int fc = FightingCapacity.Instance.curFCNum;
 
+        Assert.Equal("120/500", Show<PropertyItem>("ShowProperty").exp.text);
         actors.ReqAddExp(1);
         Until(() => actors.GetMainPlayer().level == 51);
-        Assert.Equal(20, actors.GetMainPlayer().exp);
+        Assert.Equal(12770, actors.GetMainPlayer().exp);
         Assert.Contains("51", GameObject.Find("UpgradeUI(Clone)").GetComponent<UpgradeUI>().lblLevel.text);
         Assert.True(FightingCapacity.Instance.curFCNum > fc);
         Assert.NotNull(FightingCapacity.Instance.fcItem);
@@ -68,6 +69,8 @@ public class HeroTests
         Click(ui, "Tavern/Manual");
         LoginScene.Type("click CostTips(Clone)/Ok");
         Until(() => ui.herolist[0].name.text.Contains("赵云"));
+        Until(() => ActorManager.Instance.Gold == 90);
+        Assert.StartsWith("00:59:", ui.lbtime.text);
 
         Click(ui, "Tavern/Hero1/Apply");
         Until(() => ActorManager.Instance.playerList.Count == 3);
@@ -145,6 +148,10 @@ public class HeroTests
         Click(ui.GetComponentsInChildren<ActorItem>()[0].gameObject);
         Click(ui, "Before/Practice");
         Until(() => PracticeDataManger.Instance.pLTime > 0);
+        Assert.Equal(0.25f, ActorManager.Instance.speed);
+        Hero(1).exercise = 0;
+        PracticeDataManger.Instance.pLTime = 301;
+        Until(() => Hero(1).exercise == 300);
         Assert.Equal(1, Hero(1).status);
         Assert.Single(StatusIconPanel.instance.icons);
 
@@ -163,8 +170,32 @@ public class HeroTests
         Until(() => Hero(2).trainigTime > 0);
         Assert.Equal("08:00:00", ui.trainingTable.GetComponentInChildren<TrainingTableItem>().timeLbl.text);
 
+        Until(() => ActorManager.Instance.Gold == 80);
+        System.Threading.Thread.Sleep(2100);
+
         Click(ui.trainingTable.GetComponentInChildren<TrainingTableItem>().stopButton.gameObject);
-        Until(() => Hero(2).trainigTime == 0);
+        Until(() => Hero(2).trainigTime == 0 && Hero(2).exp > 40);
+        long exp = Hero(2).exp;
+        Assert.EndsWith("共获得经验：" + (exp - 40), GameObject.Find("Messagebox(Clone)").GetComponent<MessageBox>().Text);
+        Click(ui.actorTable.transform.GetChild(1).gameObject);
+        Click(ui.trainingTip, "Gold");
+        Until(() => Hero(2).trainigTime > 0);
+        Click(ui.trainingTable.GetComponentInChildren<TrainingTableItem>().promotButton.gameObject);
+        Until(() => Hero(2).exp == exp + 8 * 3600);
+        Assert.Equal(40, ActorManager.Instance.Gold);
+    }
+
+    [Fact]
+    public void TrainingThatCostsMoreSilverThanHeldIsRefused()
+    {
+        Game.Login();
+        ActorTrainingPanel ui = Show<ActorTrainingPanel>("ShowTrainingPanel");
+        ActorManager.Instance.Coin = 50000;
+        Click(ui.actorTable.transform.GetChild(1).gameObject);
+        Click(ui.trainingTip, "Silver");
+        Until(() => GameObject.Find("Messagebox(Clone)") != null);
+        Assert.Equal("银币不足", GameObject.Find("Messagebox(Clone)").GetComponent<MessageBox>().Text);
+        Assert.Equal(0, Hero(2).trainigTime);
     }
 
     [Fact]

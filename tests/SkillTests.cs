@@ -41,12 +41,13 @@ public class SkillTests
         Assert.Contains(101, main.skills);
         Assert.Equal(1, ui.practiceItem.troughs[0].bookId);
 
-        main.exercise = 100;
+        Assert.Equal(300, main.exercise);
         string des = GameObject.Find("UpgradeButton0").GetComponent<BookBar>().lblDes.text;
         Frames(ui, "ClickUpgrade", 0);
         Until(() => main.equiptBooks[0] == 2);
         Assert.Equal(new[] { 102 }, main.skills.ToArray());
         Assert.Equal(2, ui.practiceItem.troughs[0].bookId);
+        Assert.Equal(200, main.exercise);
         Assert.NotEqual(des, GameObject.Find("UpgradeButton0").GetComponent<BookBar>().lblDes.text);
 
         Frames(ui, "ClickEquiptBook", 0);
@@ -55,11 +56,11 @@ public class SkillTests
         Assert.Empty(main.skills);
         Assert.Equal(0, main.equiptBooks[0]);
 
-        main.exercise = 50;
         Click(ui, "Tabs/Tab3");
         Frames(ui, "ClickAcupunture", 0);
         Click(ui.acupunctureItem.fw, "Upgrade");
         Until(() => main.cave == 1);
         Assert.Equal(1, ui.acupunctureItem.map.sprites[0].id);
+        Assert.Equal(150, main.exercise);
     }
 }

@@ -1,21 +1,39 @@
-// Stand-in for the game server: the player's heroes kept between requests (exp, gold, tavern, hire and dismiss, pills).
+// Stand-in for the game server: the player's heroes kept between requests (exp, gold, tavern, hire and dismiss, pills, practice and exercise, officer training).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 public partial class Session
 {
     /// <summary>
-    /// Exp every hero gets from one AddExp; a level needs level * 10 exp, as the game's
-    /// UpgradeExperience table says.
+    /// Exp every hero gets from one AddExp; a hero's exp is its running total, and a level ends at
+    /// the total (expall) of the game's UpgradeExperience table.
     /// </summary>
     const int ExpPerKill = 400;
     const int PaidRefreshGold = 10;
     const int MaxHeroes = 8;
+    /// <summary>
+    /// Officer training lasts 8 hours and gives 1 exp a second trained; it costs 50000 silver or
+    /// 20 gold (by its type, 1 or 2), and finishing it at once with the rest of its exp 20 gold.
+    /// </summary>
+    const int TrainingSeconds = 8 * 3600;
+    const int TrainingExpPerSecond = 1;
+    const int TrainingCoin = 50000;
+    const int TrainingGold = 20;
 
     List<ActorDataResp> heroes;
     int gold;
     int paidRefreshes;
+    int nextFree, resetTime;
+    /// <summary>
+    /// The heroes at practice gain the place's rate (PracticeData) in exercise every minute, until
+    /// the period ends or it is cancelled.
+    /// </summary>
+    int[] practising = new int[0];
+    long practiceStart, practiceEnd;
+    float practiceRate;
+    readonly Dictionary<int, long> trainedFrom = new Dictionary<int, long>();
     int tavernTurn;
     List<int> tavern;
     static List<HeroTable> heroTable;
@@ -75,18 +93,7 @@ public partial class Session
         {
             case Req.ADDEXP_REQ:
             {
-                List<Exp> exps = new List<Exp>();
-                foreach (ActorDataResp a in list)
-                {
-                    a.exp += ExpPerKill;
-                    while (a.exp >= a.level * 10)
-                    {
-                        a.exp -= a.level * 10;
-                        a.level++;
-                    }
-                    exps.Add(new Exp { id = a.id, exp = a.exp, lv = a.level });
-                }
-                ((AddExp_Resp)resp).actors = exps.ToArray();
+                ((AddExp_Resp)resp).actors = list.Select(a => GiveExp(a, ExpPerKill)).ToArray();
                 break;
             }
             case Req.GOLD_REQ:
@@ -96,7 +103,8 @@ public partial class Session
             {
                 HeroList_Resp r = (HeroList_Resp)resp;
                 r.heroes = (tavern ?? NextTavern()).ToArray();
-                r.nextFree = now;
+                r.nextFree = nextFree;
+                r.resetTime = resetTime;
                 r.paid = paidRefreshes;
                 break;
             }
@@ -105,20 +113,17 @@ public partial class Session
                 HeroRefreh_Resp r = (HeroRefreh_Resp)resp;
                 if (((HeroRefreh_Req)req).type == 1)
                 {
-                    if (gold < PaidRefreshGold)
-                    {
-                        r.errno = 1;
-                        break;
-                    }
-                    gold -= PaidRefreshGold;
+                    if (!Pay(1, PaidRefreshGold, resp)) break;
                     paidRefreshes++;
-                    r.resetTime = now + 3600;
+                    resetTime = now + 3600;
                 }
                 else
                 {
-                    r.nextFree = now + 3600;
+                    nextFree = now + 3600;
                 }
                 r.heroes = NextTavern().ToArray();
+                r.nextFree = nextFree;
+                r.resetTime = resetTime;
                 r.paid = paidRefreshes;
                 r.gold = gold;
                 break;
@@ -178,6 +183,134 @@ public partial class Session
                 }
                 break;
             }
+            case Req.EXERCISE_REQ:
+            {
+                Exercise_Req e = (Exercise_Req)req;
+                string[] place = Table("PracticeData").FirstOrDefault(c => int.Parse(c[0]) == e.placeid + 1);
+                if (place == null)
+                {
+                    resp.errno = 1;
+                    break;
+                }
+                EndPractice(list);
+                practising = e.ids;
+                practiceStart = now;
+                practiceEnd = now + e.period * 3600L;
+                practiceRate = float.Parse(place[1]);
+                ((Exercise_Resp)resp).speed = practiceRate;
+                break;
+            }
+            case Req.CANCELEXER_REQ:
+            {
+                int[] ids = practising;
+                EndPractice(list);
+                Drop_Resp drop = (Drop_Resp)GameServer.NewResponse(typeof(Drop_Resp), (int)Resp.DROP_RESP);
+                drop.coin_type = drop.coin_num = new int[0];
+                drop.itemRsp = new ItemDrop[0];
+                drop.equipRsp = new EquiptItem_Resp[0];
+                drop.pracs = list.Where(a => ids.Contains(a.id)).Select(a => new DropActorPrac { id = a.id, prac = a.exercise }).ToArray();
+                Send(drop);
+                break;
+            }
+            case Req.ACTORPRA_REQ:
+                ((ActorPra_Resp)resp).pracs = list.Select(a => new ActorPrac { id = a.id, prac = Exercise(a) }).ToArray();
+                break;
+            case Req.SKILLLIST_REQ:
+            {
+                SkillList_Req k = (SkillList_Req)req;
+                ActorDataResp a = list.Find(t => t.id == k.id);
+                string[] row = k.op == 1 ? Table("Acupuncture").FirstOrDefault(c => int.Parse(c[0]) == k.cave)
+                    : k.op == 4 ? Table("SkillBook").FirstOrDefault(c => int.Parse(c[0]) == k.books[0]) : null;
+                int cost = row == null ? 0 : int.Parse(row[k.op == 1 ? 3 : 6]);
+                if (a == null || Exercise(a) < cost)
+                {
+                    resp.errno = 1;
+                    break;
+                }
+                a.exercise -= cost;
+                ((SkillList_Resp)resp).exercise = Exercise(a);
+                break;
+            }
+            case Req.PRACTICE_REQ:
+            {
+                Training_Req t = (Training_Req)req;
+                ActorDataResp a = list.Find(h => h.id == t.actorId);
+                if (a == null)
+                {
+                    resp.errno = 1;
+                    break;
+                }
+                if (!Pay(t.traningType == 2 ? 1 : 2, t.traningType == 2 ? TrainingGold : TrainingCoin, resp)) break;
+                if (trainedFrom.ContainsKey(a.id)) EndTraining(a, now - trainedFrom[a.id]);
+                trainedFrom[a.id] = now;
+                ((Training_Resp)resp).beginTime = TrainingSeconds;
+                break;
+            }
+            case Req.CLOSE_PRACTICE_REQ:
+            case Req.QUCKLY_FINISH_REQ:
+            {
+                StopTraining_Req stop = req as StopTraining_Req;
+                int id = stop != null ? stop.actorId : ((QuicklyTraining_Req)req).actorId;
+                ActorDataResp a = list.Find(h => h.id == id);
+                if (a == null || !trainedFrom.ContainsKey(id))
+                {
+                    resp.errno = 1;
+                    break;
+                }
+                if (stop != null)
+                {
+                    ((StopTraining_Resp)resp).exp = EndTraining(a, now - trainedFrom[id]);
+                }
+                else if (Pay(1, TrainingGold, resp))
+                {
+                    ((QuicklyTraining_Resp)resp).exp = EndTraining(a, TrainingSeconds);
+                }
+                break;
+            }
         }
+    }
+
+    /// <summary>
+    /// Adds exp to the hero's running total and raises its level past every level total reached.
+    /// </summary>
+    static Exp GiveExp(ActorDataResp a, long exp)
+    {
+        string[][] levels = Table("UpgradeExperience");
+        a.exp += exp;
+        while (levels.Any(c => int.Parse(c[0]) == a.level && a.exp >= long.Parse(c[1])))
+        {
+            a.level++;
+        }
+        return new Exp { id = a.id, exp = a.exp, lv = a.level };
+    }
+
+    /// <summary>
+    /// The hero's exercise with what its practice has gained so far.
+    /// </summary>
+    int Exercise(ActorDataResp a)
+    {
+        if (!practising.Contains(a.id)) return a.exercise;
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return a.exercise + (int)((Math.Min(now, practiceEnd) - practiceStart) / 60 * practiceRate);
+    }
+
+    void EndPractice(List<ActorDataResp> list)
+    {
+        foreach (ActorDataResp a in list) a.exercise = Exercise(a);
+        practising = new int[0];
+    }
+
+    /// <summary>
+    /// Ends the hero's training after the seconds trained (at most the whole training) and gives
+    /// their exp, sent as the game's exp reply.
+    /// </summary>
+    int EndTraining(ActorDataResp a, long seconds)
+    {
+        trainedFrom.Remove(a.id);
+        int exp = (int)Math.Min(seconds, TrainingSeconds) * TrainingExpPerSecond;
+        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
+        push.actors = new[] { GiveExp(a, exp) };
+        Send(push);
+        return exp;
     }
 }

@@ -226,6 +226,7 @@ public partial class Session
             }
             case Req.FETCH_MAP_PLAYERS_REQ: MapPlayers((Players_Req)req, (Players_Resp)resp); break;
             case Req.ADDEXP_REQ: case Req.GOLD_REQ: case Req.HEROLIST_REQ: case Req.HEROREFREH_REQ: case Req.HEROHIRE_REQ: case Req.HEROFIRE_REQ: case Req.POTENTIALSPRO_REQ: case Req.QUALIFICATIONPRO_REQ: HandleHeroes(req, resp); break;
+            case Req.EXERCISE_REQ: case Req.CANCELEXER_REQ: case Req.ACTORPRA_REQ: case Req.SKILLLIST_REQ: case Req.PRACTICE_REQ: case Req.CLOSE_PRACTICE_REQ: case Req.QUCKLY_FINISH_REQ: HandleHeroes(req, resp); break;
             case Req.GET_FRIEND_REQ: case Req.GET_BLACK_REQ: case Req.ADD_FRIEND_REQ: case Req.DELETE_FRIEND_REQ:
             case Req.ADD_FRIEND_BLACK_REQ: case Req.DELETE_BLACK_REQ: case Req.GET_OWNER_INFO_REQ:
             case Req.MAILLIST_REQ: case Req.MAILDETAIL_REQ: case Req.MAILDELETE_REQ: case Req.MAILCOLLECT_REQ:
