@@ -48,7 +48,9 @@ public class HeroTests
         actors.ReqAddExp(1);
         Until(() => actors.GetMainPlayer().level == 51);
         Assert.Equal(12770, actors.GetMainPlayer().exp);
-        Assert.Contains("51", GameObject.Find("UpgradeUI(Clone)").GetComponent<UpgradeUI>().lblLevel.text);
+        UpgradeUI upgrade = GameObject.Find("UpgradeUI(Clone)").GetComponent<UpgradeUI>();
+        Assert.Contains("51", upgrade.lblLevel.text);
+        Assert.Equal("开放新功能\n", upgrade.lblLeft.text);
         Assert.True(FightingCapacity.Instance.curFCNum > fc);
         Assert.NotNull(FightingCapacity.Instance.fcItem);
         LoginScene.Type("ShowPlayers");
