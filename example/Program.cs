@@ -45,7 +45,11 @@ public static class LoginScene
         if (level == "Login")
             world.AddComponent<LoginWorld>();
         else if (level == "RegionalMap")
-            world.AddComponent<RegionWorld>().fsm = world.AddComponent<PlayMakerFSM>();
+        {
+            RegionWorld region = world.AddComponent<RegionWorld>();
+            region.fsm = world.AddComponent<PlayMakerFSM>();
+            region.robotTemplate = (GameObject)UnGfx.Load("Prefabs/RobotTemplate");
+        }
         else if (level == "Dungeon")
         {
             DungeonWorld dungeon = world.AddComponent<DungeonWorld>();
