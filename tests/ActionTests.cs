@@ -148,9 +148,10 @@ public class ActionTests
         UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading");
         FsmGameObject map = new FsmGameObject(), role = new FsmGameObject();
         FsmString mapName = new FsmString();
-        PlayMakerFSM fsm = Run(
-            new GetBattleMap { gameObject = map, mapName = mapName },
-            new CreateRegionRole { gameObject = role, spawnPoint = new Vector3(3, 0, 4) });
+        PlayMakerFSM fsm = Run(new GetBattleMap { gameObject = map, mapName = mapName });
+        Until(() => fsm.Fsm.ActiveState.Name == "Done");
+        // read as the action leaves it: from its Start on, the role stands at the map's spawn spot
+        fsm = Run(new CreateRegionRole { gameObject = role, spawnPoint = new Vector3(3, 0, 4) });
         Until(() => fsm.Fsm.ActiveState.Name == "Done");
 
         Assert.Equal("battle_1", mapName.Value);

@@ -74,31 +74,38 @@ public class WorldTests
     {
         Game.Login();
         WorldMgr world = WorldMgr.Instance;
+        int jumps = 0;
+        SocketClient.Instance.AddListener(new JumpMap_Resp(), m => jumps++);
+        Until(() => RegionalRole.Instance != null);
         LoginScene.Type("JumpTo 3 301");
         Assert.Equal(3, world.MapId);
         Assert.Equal("301", world.SpawnPos);
-        // the region FSM's GoMap state stores the spot and asks for the players on the new map
-        world.OnGoMap("301");
-        world.RequestMapPlayers();
+        // the region graph's GoMap sends the spot, places map 3 and the role, and lists the map's players with their models
+        Until(() => jumps == 1);
         Logged("MapPlayerRsp mapId 3, Actors: 2");
         Assert.Equal("青锋", world.world.robots[0].name);
+        Until(() => Object.FindObjectsOfType<RobotPlayer>().Length == 2);
+        Assert.Equal(new[] { "墨言 hero_moushi", "青锋 hero_xiaowei" }, Object.FindObjectsOfType<RobotPlayer>()
+            .Where(p => p.transform.Find(p.path) != null).Select(p => p.actorName + " " + p.path).OrderBy(n => n, System.StringComparer.Ordinal));
         Assert.Equal(new[] { "书生", "野狼" }, world.GetNpcInfo(201).Select(n => n.name));
 
-        // and puts the map under the world and the player's role on it
-        Object.Instantiate(world.LoadMapPrefab(3)).transform.parent = world.world.transform;
-        RegionalRole role = ((GameObject)Object.Instantiate(UnGfx.Load("Prefabs/RoleTemplate"))).GetComponent<RegionalRole>();
-        EngineHost.RunFrames(3);
+        // the role walks to the spot and opens its NPC dialog; the settings' HideTitle names it again
+        Assert.Equal("map_3", world.world.transform.GetChild(0).name);
         LoginScene.Type("MoveTo 301");
-        Assert.Equal("301", role.fsm.FsmVariables.GetFsmGameObject("target").Value.name);
-        // auto-path to spot 101 on map 1 heads for the teleport to map 2, as the task panel starts it
-        PathSearch.Instance.SearchBestPath(301, 101);
-        PathSearch.Instance.SetContrail();
-        Assert.Equal("teleport:2", role.fsm.FsmVariables.GetFsmGameObject("target").Value.name);
+        Until(() => NpcDialogPopupManager.Instance.posID == 301);
+        Click(Hud("ShowSetUpPanel"), "HideTitle");
+        Assert.DoesNotContain("Exception", Game.Log.ToString());
+
+        // the task panel's auto-path leads over map 2 to the task's NPC, 村长 at spot 101 of map 1
+        Click(Hud("ShowTaskPanel"), "FrontGround/MoveBtn");
+        Until(() => world.MapId == 1 && NpcDialogPopupManager.Instance.posID == 101);
+        Assert.Equal("村长", world.GetNpcInfo(101)[0].name);
 
         Click(Hud("ShowMap"), "MapAll/Place2");
         Assert.Equal(2, world.MapId);
         Assert.Equal("201", world.SpawnPos);
         Assert.Null(Object.FindObjectOfType<BigMapUI>());
+        Until(() => jumps == 6);
     }
 
     [Fact]
