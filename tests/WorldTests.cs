@@ -80,13 +80,15 @@ public class WorldTests
         LoginScene.Type("JumpTo 3 301");
         Assert.Equal(3, world.MapId);
         Assert.Equal("301", world.SpawnPos);
-        // the region graph's GoMap sends the spot, places map 3 and the role, and lists the map's players with their models
+        // the region graph's GoMap sends the spot, places map 3 and the role, and lists the map's players
+        // with their models
         Until(() => jumps == 1);
         Logged("MapPlayerRsp mapId 3, Actors: 2");
         Assert.Equal("青锋", world.world.robots[0].name);
         Until(() => Object.FindObjectsOfType<RobotPlayer>().Length == 2);
         Assert.Equal(new[] { "墨言 hero_moushi", "青锋 hero_xiaowei" }, Object.FindObjectsOfType<RobotPlayer>()
-            .Where(p => p.transform.Find(p.path) != null).Select(p => p.actorName + " " + p.path).OrderBy(n => n, System.StringComparer.Ordinal));
+            .Where(p => p.transform.Find(p.path) != null).Select(p => p.actorName + " " + p.path)
+            .OrderBy(n => n, System.StringComparer.Ordinal));
         Assert.Equal(new[] { "书生", "野狼" }, world.GetNpcInfo(201).Select(n => n.name));
 
         // the role walks to the spot and opens its NPC dialog; the settings' HideTitle names it again
@@ -99,7 +101,7 @@ public class WorldTests
         // the task panel's auto-path leads over map 2 to the task's NPC, 村长 at spot 101 of map 1
         Click(Hud("ShowTaskPanel"), "FrontGround/MoveBtn");
         Until(() => world.MapId == 1 && NpcDialogPopupManager.Instance.posID == 101);
-        Assert.Equal("村长", world.GetNpcInfo(101)[0].name);
+        Assert.Equal("村长", Object.FindObjectOfType<NpcDialog>().transform.Find("Item0/Name").GetComponent<UILabel>().text);
 
         Click(Hud("ShowMap"), "MapAll/Place2");
         Assert.Equal(2, world.MapId);
