@@ -53,7 +53,11 @@ public static class LoginScene
             world.AddComponent<PlayMakerFSM>();
         }
         else if (level == "RegionalMap")
-            world.AddComponent<RegionWorld>().fsm = world.AddComponent<PlayMakerFSM>();
+        {
+            RegionWorld region = world.AddComponent<RegionWorld>();
+            region.fsm = world.AddComponent<PlayMakerFSM>();
+            region.robotTemplate = (GameObject)UnGfx.Load("Prefabs/RobotTemplate");
+        }
         else if (level == "Dungeon")
         {
             DungeonWorld dungeon = world.AddComponent<DungeonWorld>();
