@@ -56,6 +56,14 @@ public class StartTests
         LoginScene.Type("type SellEquipPanel(Clone)/Price 30");
         LoginScene.Type("click SellEquipPanel(Clone)/Sell");
         Assert.Equal(30, TradeCenterManager.Instance.savedPrice);
+        // an item's sale tip counts up from one piece
+        TradeCenterManager.Instance.ShowPlayerStallItemTip(11);
+        Find<TradeOtherTip>();
+        LoginScene.Type("click TradeOtherItem(Clone)/Number");
+        LoginScene.Type("type TradeOtherItem(Clone)/Price 20");
+        LoginScene.Type("click TradeOtherItem(Clone)/Sell");
+        Assert.Equal(20, TradeCenterManager.Instance.savedPrice);
+        Assert.Equal("2", Object.FindObjectOfType<TradeOtherTip>().numberLbl.text);
     }
 
     [Fact]
