@@ -46,7 +46,7 @@ public class ShopTests
         ui.SendMessage("OnClickTabButton", 2);
         Assert.Equal("5000", ui.lblCoin.text);
         ShopBuyTip tip = Buy(ui, 4);
-        tip.SendMessage("OnSubmit", "2");
+        LoginScene.Type("type ShopBuyTip(Clone)/Count 2");
         tip.SendMessage("OnBuyItems");
         Until(() => ui.lblCoin.text == "3000" && Count(3001) == 2);
         tip = Buy(ui, 5);
