@@ -27,7 +27,8 @@ public static class LoginScene
 
     /// <summary>
     /// A level's root objects, as its scene would hold them: the UI root with its "Right" anchor,
-    /// the cameras the code finds by tag, and the "World"-tagged world of the level.
+    /// the cameras the code finds by tag, the loading bar of the dungeon and the fight, the fight's
+    /// camera shake and UI pool, and the "World"-tagged world of the level.
     /// </summary>
     static void CreateLevel(string level)
     {
@@ -39,7 +40,15 @@ public static class LoginScene
         gui.AddComponent<AudioSource>();
         GameObject mainCamera = Tagged("Main Camera", "MainCamera");
         mainCamera.AddComponent<Camera>();
-        UnGfx.Attach(Tagged("CameraRoot", "CameraRoot").transform, mainCamera.transform);
+        GameObject cameraRoot = Tagged("CameraRoot", "CameraRoot");
+        UnGfx.Attach(cameraRoot.transform, mainCamera.transform);
+        if (level == "Dungeon" || level == "FightingZone")
+            UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading");
+        if (level == "FightingZone")
+        {
+            cameraRoot.AddComponent<PlayMakerFSM>();
+            new GameObject("UIPool").AddComponent<PathologicalGames.SpawnPool>();
+        }
         GameObject world = Tagged("World", "World");
         world.SetActive(false);
         if (level == "Login")

@@ -59,13 +59,15 @@ public class FightingDataProxy : MonoBehaviour
     {
         index = 0;
         // A battle-type fight replays rounds recorded by the server. Otherwise the fight is
-        // simulated locally, and the Wizard may override the result.
+        // simulated locally, and the Wizard may override the result. Either is saved for playVideo
+        // while the manager still holds both sides.
         if (ActorManager.Instance.IsBattleType)
         {
             Debugger.Log("FightingDataProxy is battle");
             ActorManager.Instance.IsBattleType = false;
             datas = RecordCombat.Instance.combatList.ToArray();
             bWin = RecordCombat.Instance.bWin;
+            RecordCombat.Instance.Save(datas);
             ActorManager.Instance.FightNationOver(bWin);
         }
         else
@@ -75,6 +77,7 @@ public class FightingDataProxy : MonoBehaviour
             bWin = combat.Run();
             bWin = Wizard.Instance.Fight(bWin);
             datas = combat.combatList.ToArray();
+            RecordCombat.Instance.Save(datas);
             ActorManager.Instance.FightingOver(bWin);
         }
     }

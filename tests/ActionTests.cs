@@ -30,7 +30,7 @@ public class ActionTests
     }
 
     /// <summary>
-    /// The fight with the bandit chief of spot 102, as WorldTests simulates it.
+    /// The fight with the bandit chief of spot 102, as the start plays it to its result.
     /// </summary>
     static FightingDataProxy Fight()
     {
@@ -40,9 +40,8 @@ public class ActionTests
         EngineHost.RunFrames(2);
         npcs.dialogPopup.transform.Find("ManualAttack").gameObject.SendMessage("OnClick");
         EngineHost.RunFrames(2);
-        FightingDataProxy proxy = WorldTests.Fight();
-        proxy.SendMessage("SimulateFighting");
-        return proxy;
+        WorldTests.Fight();
+        return FightingDataProxy.Instance;
     }
 
     [Fact]

@@ -31,30 +31,26 @@ public class WorldTests
     }
 
     /// <summary>
-    /// The fight scene as the region FSM's "GoFighting" state loads it (with its loading bar); the
-    /// scene's FSM then has the proxy place the fighters and simulate the fight. The fighters'
-    /// models wait in the pool as an earlier fight leaves them, since the bundle list names none.
+    /// The fight the scene's graphs run once a fight has been started: FightingZone loads its battle
+    /// map and the fighters' models (bundles of the file server) under its loading bar, simulates the
+    /// fight, plays its rounds and shows the result.
     /// </summary>
-    internal static FightingDataProxy Fight()
+    internal static FightingResult Fight()
     {
-        Random.seed = 7;
-        ActorManager mgr = ActorManager.Instance;
-        GameObject template = (GameObject)UnGfx.Load("Prefabs/PlayerTemplate");
-        foreach (ActorData a in mgr.playerList.Where(p => p.pos >= 0).Concat(mgr.enemyList))
-        {
-            GameObject model = new GameObject("model");
-            new GameObject("Bip001 Head").transform.parent = model.transform;
-            GameObject go = UnGfx.CreateGemini(template, model);
-            GameObjectPool.CacheObject(go, UnGfx.GetFileName(a.prefabPath), 1);
-            GameObjectPool.GcFightActor(go, UnGfx.GetFileName(a.prefabPath));
-        }
-        Application.LoadLevel("FightingZone");
-        Until(() => FightingDataProxy.Instance != null);
-        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading");
-        FightingDataProxy proxy = FightingDataProxy.Instance;
-        proxy.SendMessage("SimulateActor");
-        Logged("GoFighting");
-        return proxy;
+        FileServer.StartAtProxy();
+        Until(() => Object.FindObjectOfType<FightingResult>() != null);
+        EngineHost.RunFrames(2);
+        return Object.FindObjectOfType<FightingResult>();
+    }
+
+    /// <summary>
+    /// Clicks the result's OK and runs until the level it names has loaded.
+    /// </summary>
+    internal static void Back(string level)
+    {
+        LoginScene.Type("click FightResult(Clone)/Ok");
+        Until(() => Application.loadedLevelName == level && Object.FindObjectOfType<FightingResult>() == null);
+        EngineHost.RunFrames(3);
     }
 
     /// <summary>
@@ -117,41 +113,32 @@ public class WorldTests
     }
 
     [Fact]
-    public void FightIsSimulatedFromTableRowsAndItsResultShown()
+    public void FightIsSimulatedPlayedShownSavedAndPlaysBackFromTheConsole()
     {
         Game.Login();
-        NpcDialogPopupManager npcs = AttackNpc();
+        Random.seed = 7;
         PlayerData main = ActorManager.Instance.GetMainPlayer();
         long exp = main.exp;
-        FightingDataProxy proxy = Fight();
-        proxy.SendMessage("SimulateFighting");
+        NpcDialogPopupManager npcs = AttackNpc();
+        FightingResult result = Fight();
+        FightingDataProxy proxy = FightingDataProxy.Instance;
         Assert.NotEmpty(proxy.datas);
+        Assert.Equal(proxy.datas.Length - 1, proxy.index);
         Assert.True(proxy.IsWin());
+        Assert.False(result.fail.activeSelf);
         Assert.Empty(ActorManager.Instance.enemyList);
         Assert.False(npcs.killNormalNpc);
         Until(() => main.exp != exp);
-        proxy.FightingOver();
-        EngineHost.RunFrames(2);
-        FightingResult result = Object.FindObjectOfType<FightingResult>();
-        Assert.False(result.fail.activeSelf);
         Assert.Equal("RegionalMap", result.fsm.FsmVariables.GetFsmString("goLevel").Value);
-    }
-
-    [Fact]
-    public void SavedFightPlaysBackFromTheConsole()
-    {
-        Game.Login();
-        AttackNpc();
-        Fight();
-        Combat combat = new Combat();
-        combat.Run();
-        RecordCombat.Instance.Save(combat.combatList.ToArray());
+        Back("RegionalMap");
 
         LoginScene.Type("playVideo");
+        Until(() => FightingDataProxy.Instance != null && FightingDataProxy.Instance.datas != null);
         RecordCombat record = RecordCombat.Instance;
-        Assert.True(ActorManager.Instance.IsBattleType);
-        Assert.Equal(combat.combatList.Count, record.combatList.Count);
-        Assert.All(record.combatList, c => Assert.NotNull(c.attack));
+        Assert.Equal(proxy.datas.Length, FightingDataProxy.Instance.datas.Length);
+        Assert.All(FightingDataProxy.Instance.datas, c => Assert.NotNull(c.attack.gameObject));
+        Fight();
+        Back("RegionalMap");
     }
 
     [Fact]
