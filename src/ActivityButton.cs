@@ -81,6 +81,16 @@ public class ActivityBar : MonoBehaviour
 			}
 		}
 		
+		/// <summary>
+		/// A button that goes with its scene (a fight's level-up shows one there) leaves the shared
+		/// list with it.
+		/// </summary>
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			RemoveFromTransformList();
+		}
+
 		protected void RemoveFromTransformList()
 		{
 			if (activityButtonList.Count == 0)
