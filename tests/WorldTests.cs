@@ -142,31 +142,37 @@ public class WorldTests
     }
 
     [Fact]
-    public void DungeonIsEnteredItsNpcFoughtAndTheKillReported()
+    public void DungeonIsEnteredItsNpcsFoughtTheKillsReportedAndItsAutoRunOpens()
     {
         Game.Login();
+        FileServer.StartAtProxy();
+        Random.seed = 7;
         Dungeon dungeon = Dungeon.Instance;
         DungeonUI ui = (DungeonUI)Hud("ShowDungeonUI");
         ui.SendMessage("OnClickAdventure", 0);
-        Logged("Resp select dungeon");
-        // the region FSM's "GoDungeon" state: the loading bar loads the dungeon, whose map an
-        // earlier visit left in the pool
-        GameObject map = new GameObject("dungeon_10");
-        GameObject actors = new GameObject("Actor");
-        actors.transform.parent = map.transform;
-        foreach (string id in new[] { "1001", "1002", "1003" })
-            new GameObject(id).AddComponent<BoxCollider>().transform.parent = actors.transform;
-        GameObjectPool.CacheObject(map, map.name, 1024);
-        GameObjectPool.GcMap(map, map.name, true);
-        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading").Load("Dungeon");
-        Until(() => dungeon.CurNpcId == 1001);
+        Until(() => Object.FindObjectOfType<UIBubble>() != null);
         Assert.Equal("什么人敢闯我黑风寨！", Object.FindObjectOfType<UIBubble>().lblMsg.text);
+        int bid = dungeon.bid;
+        Assert.False(ActorManager.Instance.CanAutoDungeon(bid));
+        // its quit button leaves it; choosing it again goes on where it was left
+        EngineHost.RunFrames(2);
+        LoginScene.Type("click QuitBtn(Clone)");
+        Until(() => Application.loadedLevelName == "RegionalMap" && WorldMgr.Instance.world != null);
+        ((DungeonUI)Hud("ShowDungeonUI")).SendMessage("OnClickAdventure", 0);
+        Until(() => Object.FindObjectOfType<UIBubble>() != null);
 
-        DungeonWorld.Instance.SendMessage("KillNpc", 1001);
-        Assert.Equal(2, ActorManager.Instance.enemyList.Count);
-        Fight().SendMessage("SimulateFighting");
-        Logged("kill npc 1001 ok");
-        Assert.Equal(1002, dungeon.CurNpcId);
+        foreach (string npc in new[] { "1001", "1002", "1003" })
+        {
+            ActorManager.Instance.killTime -= 12; // the fight fatigue has passed
+            Until(() => GameObject.Find("dungeon_10/Actor/" + npc) != null);
+            EngineHost.RunFrames(2);
+            LoginScene.Type("click dungeon_10/Actor/" + npc);
+            Assert.True(Fight().bWin);
+            Logged("kill npc " + npc + " ok");
+            Assert.Equal(npc == "1003" ? -1 : int.Parse(npc) + 1, dungeon.CurNpcId);
+            Back(npc == "1003" ? "RegionalMap" : "Dungeon");
+        }
+        Until(() => ActorManager.Instance.CanAutoDungeon(bid));
     }
 
     [Fact]
