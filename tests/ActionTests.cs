@@ -49,7 +49,8 @@ public class ActionTests
     {
         Game.Login();
         FightingDataProxy proxy = Fight();
-        // the fighters know no skill yet: the first round's attack is 无双 (detail 10), as the fight text shows it
+        // the fighters know no skill yet: the first round's attack, shown again, is 无双 (detail 10), as the fight text shows it
+        proxy.SetIndex(0);
         CombatData first = proxy.datas[0];
         first.skillID = 10;
         GameObject attack = first.attack.gameObject, hurt = first.hurtDatas[0].target.gameObject;
