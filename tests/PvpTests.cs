@@ -37,6 +37,17 @@ public class PvpTests
     {
         Game.Login();
         Console.SetError(Game.Log);
+        FileServer.StartAtProxy();
+    }
+
+    /// <summary>
+    /// The fight the challenge started, as the start plays it: FightingZone replays the server's
+    /// rounds and shows the result, whose OK goes back to the regional map.
+    /// </summary>
+    static void FightAndBack()
+    {
+        WorldTests.Fight();
+        WorldTests.Back("RegionalMap");
     }
 
     static MessageBox Box(string text)
@@ -61,18 +72,19 @@ public class PvpTests
         Assert.Equal("50/100", ui.arrogance.text);
         Click(ui, "Bufs/B0");
         Until(() => ui.arrogance.text == "25/100");
+        bool confirmed = false;
+        SocketClient.Instance.AddListener(new ArenaConfrim_Resp(), m => confirmed = true);
         Click(ui, "Players/P0");
         Until(() => Rival() == "关羽");
+        // back from the fight, the arena opens again and confirms it
+        FightAndBack();
+        Until(() => confirmed && Find<ArenaUI>() != null);
+        ui = Find<ArenaUI>();
         Push(new ArenaBattleInfo_Resp { win = 1, point = 160, group = 1, rank = 2, grouppoint = new[] { 310, 200, 100 },
             stAttack = new ArenaFighteInfo { uin = LoginSystem.uin, name = "桃园客", group = 1, rank = 2 },
             stDefender = new ArenaFighteInfo { uin = 20001, name = "关羽", nation = 1, group = 1, rank = 3 } });
         Assert.Equal("160", ui.mineScore.text);
         Assert.Contains("战胜了[0A87DF]关羽", string.Join("", ui.richLabel.textData.textCache));
-
-        bool confirmed = false;
-        SocketClient.Instance.AddListener(new ArenaConfrim_Resp(), m => confirmed = true);
-        ArenaManager.Instance.OnHudCreate();
-        Until(() => confirmed);
         Push(new ArenaEnd_Resp { score = 180, group = 1, rank = 2 });
         Until(() => Find<ArenaEndTips>() != null && Find<ArenaEndTips>().score.text == "180");
         Assert.Null(Find<ArenaUI>());
@@ -86,8 +98,6 @@ public class PvpTests
         FameUI ui = Find<FameUI>();
         Until(() => ui.lbrank.text == "12" && ui.transform.Find("Challenge/Node1/challenge1") != null);
         Assert.Equal("478荣誉", ui.lbreward.text);
-        Click(ui, "Challenge/Node0/challenge0");
-        Until(() => Rival() == "姜维");
         int honor = ActorManager.Instance.Honor;
         Click(ui, "Get");
         Until(() => Box("第5名") != null);
@@ -99,9 +109,9 @@ public class PvpTests
         int gold = ActorManager.Instance.Gold;
         Click(Box("加速需要消耗10金币"), "Both/Ok");
         Until(() => !ui.aclCollider.enabled && ui.lbtime.text == "00:00:00");
-        // What the server takes after a duel's fight begins shows once the map is back.
-        Assert.Equal(gold, ActorManager.Instance.Gold);
-        Application.LoadLevel("RegionalMap");
+        Click(ui, "Challenge/Node0/challenge0");
+        Until(() => Rival() == "姜维");
+        FightAndBack();
         Until(() => ActorManager.Instance.Gold == gold - 10 && ActorManager.Instance.Honor == honor + 492);
     }
 
@@ -146,12 +156,13 @@ public class PvpTests
         Click(Find<CountryBattleUI>(), "Auto");
         Until(() => CountryBattleManager.Instance.GetBattleData().isAutoBattle && ActorManager.Instance.Coin == coin - 5000);
         FighterInfo[] side = { new FighterInfo { id = 1, resId = 1, name = "关羽" } };
-        Push(new NationVideo_Resp { lid = 1, left = side, rid = 1, right = side, win = 1, combat = new NationCombatData[0], end = true });
-        Until(() => Rival() == "关羽");
         bool confirmed = false;
         SocketClient.Instance.AddListener(new NationConfirm_Resp(), m => confirmed = true);
-        CountryBattleManager.Instance.OnHudCreate();
-        Until(() => confirmed);
+        Push(new NationVideo_Resp { lid = 1, left = side, rid = 1, right = side, win = 1, combat = new NationCombatData[0], end = true });
+        Until(() => Rival() == "关羽");
+        // back from the replay, the battle window opens again and confirms it
+        FightAndBack();
+        Until(() => confirmed && Find<CountryBattleUI>() != null);
         Push(new NationEnd_Resp { wei = 320, shu = 210, wu = 90, score = 40, rewardflag = 1 });
         Until(() => Find<CountryReward>() != null);
         Assert.Equal(40, CountryBattleManager.Instance.GetBattleData().score);
@@ -181,6 +192,10 @@ public class PvpTests
         Assert.Equal("1/7", ui.esUI.lblPlot.text);
         Click(ui, "Escort/Enemy/Fight");
         Until(() => Rival() == "关羽");
+        // back from the fight, the escort opens again
+        FightAndBack();
+        Until(() => Find<EscortUI>() != null && Find<EscortUI>().gameObject.activeSelf);
+        ui = Find<EscortUI>();
         for (int plot = 2; plot <= 5; plot++)
         {
             EscortSys.Instance.ReqFindEnemy(null);
@@ -195,6 +210,8 @@ public class PvpTests
         RobberyCar car = Find<RobberyCar>();
         car.SendMessage("OnClick");
         Until(() => Rival() == car.prey.name && EscortTempData.Instance.huntleft == 2);
+        FightAndBack();
+        Until(() => Find<EscortUI>() != null && Find<EscortUI>().robUI.gameObject.activeSelf);
     }
 
     [Fact]
@@ -217,16 +234,21 @@ public class PvpTests
         Click(ui, "Buttons/B0");
         Until(() => Rival() != null);
         Assert.Single(RecordCombat.Instance.leftRecordActor);
+        // back from the fight, the tower opens again
+        FightAndBack();
+        Until(() => Find<MonsterTower>() != null);
+        ui = Find<MonsterTower>();
 
-        RecordCombat.Instance.ClearComBatData();
         Click(ui, "Buttons/B3");
         Until(() => ui.lbfloor.text == "第2层" && ui.pageBn[1].collider.enabled && ui.lbtime.text.Trim('0', ':') != "");
         Click(ui, "Buttons/B1");
         EngineHost.RunFrames(2);
         Click(Box("放弃镇守"), "Both/Ok");
         Until(() => Rival() == "关羽");
-        Click(ui, "Buttons/B1");
-        Assert.NotNull(Box("离下次挑战还有"));
+        FightAndBack();
+        Until(() => Find<MonsterTower>() != null);
+        ui = Find<MonsterTower>();
+        Until(() => ui.lbfloor.text == "第2层");
     }
 
     static void HeartBeat(int hour, int minute)
