@@ -201,13 +201,19 @@ public class WorldTests
     public void WorldBossMonsterKillIsReportedAndTheBossFoughtUnderItsHpBar()
     {
         Game.Login();
+        FileServer.StartAtProxy();
+        Random.seed = 7;
         BossSystem boss = BossSystem.Instance;
         NpcDialogPopupManager npcs = NpcDialogPopupManager.Instance;
         SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 0, monster = new[] { 102 }, monsterid = 3101 });
         npcs.ShowNpcDialog(102);
         Click(Object.FindObjectOfType<NpcDialog>(), "Item2");
         Assert.Equal("魔兵", ActorManager.Instance.enemyList[0].actorName);
-        ActorManager.Instance.FightingOver(true);
+        // the monsters stand at the player's level: a stronger hero beats them
+        ActorManager.Instance.GetMainPlayer().damage *= 4;
+        Assert.True(Fight().bWin);
+        Logged("request kill monster pos = 102");
+        Back("RegionalMap");
 
         // the region scene marks the player on the map; the fight fatigue has passed
         boss.inRegional = true;
@@ -217,10 +223,11 @@ public class WorldTests
         Assert.Equal(0.45f, boss.bossInfo.bloodItem.sliderValue);
         npcs.ShowNpcDialog(301);
         Click(Object.FindObjectOfType<NpcDialog>(), "Item1");
-        Logged("request kill monster pos = 102");
         Logged("receive pk boss data");
         Assert.True(ActorManager.Instance.IsBattleType);
         Assert.Equal(800, RecordCombat.Instance.combatList[0].hurtDatas[0].damage);
+        Fight();
+        Back("RegionalMap");
 
         Assert.IsType<EnterBoss>(Hud("ShowBoss"));
         SocketClient.Instance.dispatch.DispatchMsg(110008, new BossEnd_Resp());
