@@ -119,6 +119,9 @@ public class WorldTests
         Random.seed = 7;
         PlayerData main = ActorManager.Instance.GetMainPlayer();
         long exp = main.exp;
+        Until(() => TaskManager.Instance.taskDataList.Exists(t => t.curTaskID == 1001));
+        BaseTaskInfo quest = TaskManager.Instance.taskDataList.Find(t => t.curTaskID == 1001);
+        Assert.Equal(0, quest.taskProgress);
         NpcDialogPopupManager npcs = AttackNpc();
         FightingResult result = Fight();
         FightingDataProxy proxy = FightingDataProxy.Instance;
@@ -129,8 +132,15 @@ public class WorldTests
         Assert.Empty(ActorManager.Instance.enemyList);
         Assert.False(npcs.killNormalNpc);
         Until(() => main.exp != exp);
+        // enough for the next level: the level-up screen names what it opens
+        Until(() => Object.FindObjectOfType<UpgradeUI>() != null);
+        Assert.Equal("开放新功能\n", Object.FindObjectOfType<UpgradeUI>().lblLeft.text);
+        // the bandit it beat counts for the first quest
+        Assert.Equal(1, quest.taskProgress);
         Assert.Equal("RegionalMap", result.fsm.FsmVariables.GetFsmString("goLevel").Value);
         Back("RegionalMap");
+        // the HUD buttons the level-up showed in the fight went with it
+        Assert.DoesNotContain(ActivityButton.activityButtonList, b => b == null);
 
         LoginScene.Type("playVideo");
         Until(() => FightingDataProxy.Instance != null && FightingDataProxy.Instance.datas != null);
