@@ -5,6 +5,7 @@ using UnityEngine;
 public class PlayMakerFSM : MonoBehaviour
 {
     private Fsm fsm;
+    private bool restart;
 
     /// <summary>
     /// Called once an FSM is made, where PlayMaker reads its graph from the scene or prefab: the host
@@ -45,6 +46,25 @@ public class PlayMakerFSM : MonoBehaviour
     void Start()
     {
         Fsm.Start();
+    }
+
+    /// <summary>As PlayMaker restarts an FSM on enable: one stopped by a disable (a pooled object) begins again at its start state.</summary>
+    void OnEnable()
+    {
+        if (restart)
+        {
+            restart = false;
+            fsm.Start();
+        }
+    }
+
+    void OnDisable()
+    {
+        if (fsm != null && fsm.Started)
+        {
+            fsm.Stop();
+            restart = true;
+        }
     }
 
     void Update()
