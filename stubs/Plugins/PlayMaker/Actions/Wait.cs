@@ -1,4 +1,4 @@
-// Replacement for PlayMaker's stock Wait action: finishes (or sends its event) after a time.
+// Replacement for PlayMaker's stock Wait action: finishes after a time.
 using UnityEngine;
 
 namespace HutongGames.PlayMaker.Actions
@@ -6,14 +6,12 @@ namespace HutongGames.PlayMaker.Actions
     public class Wait : FsmStateAction
     {
         public FsmFloat time;
-        public FsmEvent finishEvent;
 
         private float startTime;
 
         public override void Reset()
         {
             time = 1f;
-            finishEvent = null;
         }
 
         public override void OnEnter()
@@ -24,11 +22,8 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnUpdate()
         {
-            if (!Active || Time.time - startTime < time.Value)
-                return;
-            Finish();
-            if (finishEvent != null)
-                Fsm.Event(finishEvent);
+            if (Active && Time.time - startTime >= time.Value)
+                Finish();
         }
     }
 }
