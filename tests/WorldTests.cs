@@ -31,30 +31,26 @@ public class WorldTests
     }
 
     /// <summary>
-    /// The fight scene as the region FSM's "GoFighting" state loads it (with its loading bar); the
-    /// scene's FSM then has the proxy place the fighters and simulate the fight. The fighters'
-    /// models wait in the pool as an earlier fight leaves them, since the bundle list names none.
+    /// The fight the scene's graphs run once a fight has been started: FightingZone loads its battle
+    /// map and the fighters' models (bundles of the file server) under its loading bar, simulates the
+    /// fight, plays its rounds and shows the result.
     /// </summary>
-    internal static FightingDataProxy Fight()
+    internal static FightingResult Fight()
     {
-        Random.seed = 7;
-        ActorManager mgr = ActorManager.Instance;
-        GameObject template = (GameObject)UnGfx.Load("Prefabs/PlayerTemplate");
-        foreach (ActorData a in mgr.playerList.Where(p => p.pos >= 0).Concat(mgr.enemyList))
-        {
-            GameObject model = new GameObject("model");
-            new GameObject("Bip001 Head").transform.parent = model.transform;
-            GameObject go = UnGfx.CreateGemini(template, model);
-            GameObjectPool.CacheObject(go, UnGfx.GetFileName(a.prefabPath), 1);
-            GameObjectPool.GcFightActor(go, UnGfx.GetFileName(a.prefabPath));
-        }
-        Application.LoadLevel("FightingZone");
-        Until(() => FightingDataProxy.Instance != null);
-        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading");
-        FightingDataProxy proxy = FightingDataProxy.Instance;
-        proxy.SendMessage("SimulateActor");
-        Logged("GoFighting");
-        return proxy;
+        FileServer.StartAtProxy();
+        Until(() => Object.FindObjectOfType<FightingResult>() != null);
+        EngineHost.RunFrames(2);
+        return Object.FindObjectOfType<FightingResult>();
+    }
+
+    /// <summary>
+    /// Clicks the result's OK and runs until the level it names has loaded.
+    /// </summary>
+    internal static void Back(string level)
+    {
+        LoginScene.Type("click FightResult(Clone)/Ok");
+        Until(() => Application.loadedLevelName == level && Object.FindObjectOfType<FightingResult>() == null);
+        EngineHost.RunFrames(3);
     }
 
     /// <summary>
@@ -126,69 +122,76 @@ public class WorldTests
     }
 
     [Fact]
-    public void FightIsSimulatedFromTableRowsAndItsResultShown()
+    public void FightIsSimulatedPlayedShownSavedAndPlaysBackFromTheConsole()
     {
         Game.Login();
-        NpcDialogPopupManager npcs = AttackNpc();
+        Random.seed = 7;
         PlayerData main = ActorManager.Instance.GetMainPlayer();
         long exp = main.exp;
-        FightingDataProxy proxy = Fight();
-        proxy.SendMessage("SimulateFighting");
+        Until(() => TaskManager.Instance.taskDataList.Exists(t => t.curTaskID == 1001));
+        BaseTaskInfo quest = TaskManager.Instance.taskDataList.Find(t => t.curTaskID == 1001);
+        Assert.Equal(0, quest.taskProgress);
+        NpcDialogPopupManager npcs = AttackNpc();
+        FightingResult result = Fight();
+        FightingDataProxy proxy = FightingDataProxy.Instance;
         Assert.NotEmpty(proxy.datas);
+        Assert.Equal(proxy.datas.Length - 1, proxy.index);
         Assert.True(proxy.IsWin());
+        Assert.False(result.fail.activeSelf);
         Assert.Empty(ActorManager.Instance.enemyList);
         Assert.False(npcs.killNormalNpc);
         Until(() => main.exp != exp);
-        proxy.FightingOver();
-        EngineHost.RunFrames(2);
-        FightingResult result = Object.FindObjectOfType<FightingResult>();
-        Assert.False(result.fail.activeSelf);
+        // enough for the next level: the level-up screen names what it opens
+        Until(() => Object.FindObjectOfType<UpgradeUI>() != null);
+        Assert.Equal("开放新功能\n", Object.FindObjectOfType<UpgradeUI>().lblLeft.text);
+        // the bandit it beat counts for the first quest
+        Assert.Equal(1, quest.taskProgress);
         Assert.Equal("RegionalMap", result.fsm.FsmVariables.GetFsmString("goLevel").Value);
-    }
-
-    [Fact]
-    public void SavedFightPlaysBackFromTheConsole()
-    {
-        Game.Login();
-        AttackNpc();
-        Fight();
-        Combat combat = new Combat();
-        combat.Run();
-        RecordCombat.Instance.Save(combat.combatList.ToArray());
+        Back("RegionalMap");
+        // the HUD buttons the level-up showed in the fight went with it
+        Assert.DoesNotContain(ActivityButton.activityButtonList, b => b == null);
 
         LoginScene.Type("playVideo");
+        Until(() => FightingDataProxy.Instance != null && FightingDataProxy.Instance.datas != null);
         RecordCombat record = RecordCombat.Instance;
-        Assert.True(ActorManager.Instance.IsBattleType);
-        Assert.Equal(combat.combatList.Count, record.combatList.Count);
-        Assert.All(record.combatList, c => Assert.NotNull(c.attack));
+        Assert.Equal(proxy.datas.Length, FightingDataProxy.Instance.datas.Length);
+        Assert.All(FightingDataProxy.Instance.datas, c => Assert.NotNull(c.attack.gameObject));
+        Fight();
+        Back("RegionalMap");
     }
 
     [Fact]
-    public void DungeonIsEnteredItsNpcFoughtAndTheKillReported()
+    public void DungeonIsEnteredItsNpcsFoughtTheKillsReportedAndItsAutoRunOpens()
     {
         Game.Login();
+        FileServer.StartAtProxy();
+        Random.seed = 7;
         Dungeon dungeon = Dungeon.Instance;
         DungeonUI ui = (DungeonUI)Hud("ShowDungeonUI");
         ui.SendMessage("OnClickAdventure", 0);
-        Logged("Resp select dungeon");
-        // the region FSM's "GoDungeon" state: the loading bar loads the dungeon, whose map an
-        // earlier visit left in the pool
-        GameObject map = new GameObject("dungeon_10");
-        GameObject actors = new GameObject("Actor");
-        actors.transform.parent = map.transform;
-        foreach (string id in new[] { "1001", "1002", "1003" })
-            new GameObject(id).AddComponent<BoxCollider>().transform.parent = actors.transform;
-        GameObjectPool.CacheObject(map, map.name, 1024);
-        GameObjectPool.GcMap(map, map.name, true);
-        UIBase.CreateUI<LoadLevelProgress>("Prefabs/UI/Loading").Load("Dungeon");
-        Until(() => dungeon.CurNpcId == 1001);
+        Until(() => Object.FindObjectOfType<UIBubble>() != null);
         Assert.Equal("什么人敢闯我黑风寨！", Object.FindObjectOfType<UIBubble>().lblMsg.text);
+        int bid = dungeon.bid;
+        Assert.False(ActorManager.Instance.CanAutoDungeon(bid));
+        // its quit button leaves it; choosing it again goes on where it was left
+        EngineHost.RunFrames(2);
+        LoginScene.Type("click QuitBtn(Clone)");
+        Until(() => Application.loadedLevelName == "RegionalMap" && WorldMgr.Instance.world != null);
+        ((DungeonUI)Hud("ShowDungeonUI")).SendMessage("OnClickAdventure", 0);
+        Until(() => Object.FindObjectOfType<UIBubble>() != null);
 
-        DungeonWorld.Instance.SendMessage("KillNpc", 1001);
-        Assert.Equal(2, ActorManager.Instance.enemyList.Count);
-        Fight().SendMessage("SimulateFighting");
-        Logged("kill npc 1001 ok");
-        Assert.Equal(1002, dungeon.CurNpcId);
+        foreach (string npc in new[] { "1001", "1002", "1003" })
+        {
+            ActorManager.Instance.killTime -= 12; // the fight fatigue has passed
+            Until(() => GameObject.Find("dungeon_10/Actor/" + npc) != null);
+            EngineHost.RunFrames(2);
+            LoginScene.Type("click dungeon_10/Actor/" + npc);
+            Assert.True(Fight().bWin);
+            Logged("kill npc " + npc + " ok");
+            Assert.Equal(npc == "1003" ? -1 : int.Parse(npc) + 1, dungeon.CurNpcId);
+            Back(npc == "1003" ? "RegionalMap" : "Dungeon");
+        }
+        Until(() => ActorManager.Instance.CanAutoDungeon(bid));
     }
 
     [Fact]
@@ -217,13 +220,19 @@ public class WorldTests
     public void WorldBossMonsterKillIsReportedAndTheBossFoughtUnderItsHpBar()
     {
         Game.Login();
+        FileServer.StartAtProxy();
+        Random.seed = 7;
         BossSystem boss = BossSystem.Instance;
         NpcDialogPopupManager npcs = NpcDialogPopupManager.Instance;
         SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 0, monster = new[] { 102 }, monsterid = 3101 });
         npcs.ShowNpcDialog(102);
         Click(Object.FindObjectOfType<NpcDialog>(), "Item2");
         Assert.Equal("魔兵", ActorManager.Instance.enemyList[0].actorName);
-        ActorManager.Instance.FightingOver(true);
+        // the monsters stand at the player's level: a stronger hero beats them
+        ActorManager.Instance.GetMainPlayer().damage *= 4;
+        Assert.True(Fight().bWin);
+        Logged("request kill monster pos = 102");
+        Back("RegionalMap");
 
         // the region scene marks the player on the map; the fight fatigue has passed
         boss.inRegional = true;
@@ -233,10 +242,11 @@ public class WorldTests
         Assert.Equal(0.45f, boss.bossInfo.bloodItem.sliderValue);
         npcs.ShowNpcDialog(301);
         Click(Object.FindObjectOfType<NpcDialog>(), "Item1");
-        Logged("request kill monster pos = 102");
         Logged("receive pk boss data");
         Assert.True(ActorManager.Instance.IsBattleType);
         Assert.Equal(800, RecordCombat.Instance.combatList[0].hurtDatas[0].damage);
+        Fight();
+        Back("RegionalMap");
 
         Assert.IsType<EnterBoss>(Hud("ShowBoss"));
         SocketClient.Instance.dispatch.DispatchMsg(110008, new BossEnd_Resp());
