@@ -159,6 +159,21 @@ public class PvpTests
         Until(() => !CountryBattleManager.Instance.inBattle);
     }
 
+    [Fact]
+    public void NationWarAndWorldBossOfTheEventsDataBeginAtLogin()
+    {
+        Login();
+        Assert.False(CountryBattleManager.Instance.CanEnterBattle());
+        SelectCountryUI select = Find<SelectCountryUI>();
+        Click(select, "Wei");
+        Click(select, "Enter");
+        Until(() => ActorManager.Instance.nation == 1);
+        Assert.True(CountryBattleManager.Instance.CanEnterBattle());
+        Assert.True(BossSystem.Instance.canStart);
+        Assert.Equal("魔王", NpcDialogPopupManager.Instance.npcMapPosDic[BossSystem.Instance.monsters.bossId].npcPos[0].name);
+        Assert.True(PathSearch.Instance.mapDataDic.ContainsKey(BossSystem.Instance.monsters.bosspos));
+    }
+
     /// <summary>
     /// Logs in, opens the escort, starts the second caravan and searches the first plot, where the hunter waits.
     /// </summary>

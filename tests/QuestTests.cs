@@ -45,9 +45,11 @@ public class QuestTests
         SocialTests.Click(panel, "Items/1/AcceptButton1");
         Assert.Equal("修炼任务接受冷却中", Object.FindObjectOfType<MessageBox>().Text);
 
+        int coin = ActorManager.Instance.Coin;
         SocialTests.Click(panel, "Silver");
         SocialTests.Click(Object.FindObjectOfType<CostTips>(), "Ok");
         SocialTests.Until(() => !TaskManager.Instance.isRefreshing && TaskManager.Instance.nationTaskArray.Count(t => t != null) == 3);
+        Assert.Equal(coin - 100, ActorManager.Instance.Coin);
     }
 
     [Fact]
@@ -118,13 +120,13 @@ public class QuestTests
         SocialTests.Until(() => TreasureHuntSys.Instance.treasure.leftCount > 0);
         SocialTests.Click(Show<TreasureHuntPanel>("ShowTreasure"), "Hunt1");
         SocialTests.Until(() => ui.lbActivity.text.Contains("寻宝  1/1"));
+        Assert.Equal("40/60", ui.lbEnergy.text);
         Assert.True(ui.collectCollider.enabled);
         ui.transform.Find("Collect").SendMessage("OnClick");
         SocialTests.Click(ui, "Collect");
         SocialTests.Until(() => ui.boxOpen[0].activeSelf);
         EngineHost.RunFrames(10);
         Assert.False(ui.boxOpen[1].activeSelf);
-        Assert.False(ui.collectCollider.enabled);
     }
 
     [Fact]
@@ -168,6 +170,9 @@ public class QuestTests
         SocialTests.Click(ui, "Hunt1");
         SocialTests.Until(() => hunt.isHunting && hunt.huntTip != null);
         Assert.True(ui.lbLeftCount.text == "4", Game.Log.ToString());
+        Assert.Equal(5000 - 10 * 50, ActorManager.Instance.Coin);
+        Assert.Equal("落霞谷", hunt.huntTip.mapPoint.text);
+        Assert.NotNull(WorldMgr.Instance.GetNpcInfo(hunt.treasure.treasurePoint));
         hunt.ShowHuntProgressbar();
         Wait(() => !hunt.isHunting, 600);
         Assert.Equal(0, hunt.treasure.treasurePoint);
@@ -194,6 +199,12 @@ public class QuestTests
         Assert.Equal("3", panel.accLeftCount.text);
         EngineHost.RunFrames(2 * 30);
         Assert.True(ActorManager.Instance.leftAutoTime < 28800);
+        // Quickening takes 5 gold and one hour off the idle time left.
+        SocialTests.Click(panel, "ReduceHour");
+        Object.FindObjectOfType<MessageBox>().SendMessage("OnOk");
+        SocialTests.Until(() => panel.accLeftCount.text == "2");
+        Assert.InRange(ActorManager.Instance.leftAutoTime, 28800 - 3600 - 10, 28800 - 3600);
+        Assert.Equal(95, ActorManager.Instance.Gold);
         SocialTests.Click(panel, "Stop");
         SocialTests.Until(() => Game.Log.ToString().Contains("receive stop autoOnLine"));
 

@@ -102,6 +102,11 @@ public class SocialTests
         Assert.Single(ChatDataManager.Instance.msgPlayerList);
     }
 
+    static int Count(int goodId)
+    {
+        return ItemManager.Instance.GetItemData().items.Values.Where(i => i.goodId == goodId).Sum(i => i.num);
+    }
+
     static T Find<T>() where T : Component
     {
         return Object.FindObjectOfType<T>();
@@ -168,8 +173,9 @@ public class SocialTests
         EngineHost.RunFrames(2);
         Assert.Equal("主公，这是给你的礼物。", mail.content.text);
         Assert.Equal(1, mail.itemNode[0].childCount);
+        int stones = Count(4001);
         Click(mail, "Receive");
-        EngineHost.RunFrames(10);
+        Until(() => Count(4001) == stones + 1);
         Click(mail, "Close");
         ui = Find<MailUI>();
         Until(() => ui.GetComponentsInChildren<MailBar>().Length == 2);
@@ -196,8 +202,13 @@ public class SocialTests
         Assert.Equal("2件", ui.lblAllEquip.text);
         Click(ui, "Silver");
         Click(Find<DonateTip>(), "Coin0");
-        Until(() => ui.lblAllSilver.text == "1500");
+        Until(() => ui.lblAllSilver.text == "1500" && ActorManager.Instance.Coin == 4000);
         Assert.False(RankSys.Instance.isWait);
+        // Silver the player does not hold is refused.
+        ActorManager.Instance.Coin = 10000;
+        Click(Find<DonateTip>(), "Coin1");
+        Until(() => !RankSys.Instance.isWait);
+        Assert.Equal("1500", ui.lblAllSilver.text);
         FrameWork.Instance.hudModel.cmds["ShowRank"].handle(false);
         Assert.Null(FrameWork.Instance.hudModel.cmds["ShowRank"].handle(false));
         Assert.Null(RankSys.Instance.rankUI);
@@ -205,6 +216,21 @@ public class SocialTests
         OfficalRank office = (OfficalRank)FrameWork.Instance.hudModel.cmds["ShowOfficalUI"].handle(true);
         Until(() => office.GetComponentsInChildren<RankItem>().Length == 2);
         Assert.Contains(office.GetComponentsInChildren<RankItem>(), i => i.ActorName.text == "桃园客" && i.Wuzi.text == "500");
+    }
+
+    [Fact]
+    public void SuggestedPlayerIsAddedAsAFriend()
+    {
+        Enter();
+        UIFriend ui = (UIFriend)FrameWork.Instance.hudModel.cmds["ShowFriendUI"].handle(true);
+        EngineHost.RunFrames(2);
+        Click(ui, "Tabs/Tab1");
+        FriendItem[] items = ui.GetComponentsInChildren<FriendItem>();
+        Assert.Equal(2, items.Length);
+        Assert.Contains("青锋", items[0].lbinfo.text);
+        Click(items[0], "Buttons/Add");
+        Until(() => ui.friendData.friendlist.Count == 1);
+        Assert.Equal("青锋", ui.friendData.friendlist[0].fname);
     }
 
     [Fact]

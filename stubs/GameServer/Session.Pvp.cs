@@ -1,6 +1,22 @@
-// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests.
+// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests; the timed events' pushes.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
+
+/// <summary>
+/// One push of the Replies/Events.xml data file: the nation war's or the world boss's begin, the
+/// boss's end or a notice; it is sent to a player after seconds after its login, and its time
+/// fields (begtime; a notice's start and end) count from then.
+/// </summary>
+public class TimedPush
+{
+    [XmlAttribute]
+    public int after;
+    [XmlElement(typeof(BattleBeg_Resp)), XmlElement(typeof(BossBegin_Resp)), XmlElement(typeof(BossEnd_Resp)), XmlElement(typeof(PushMsg_Resp))]
+    public object push;
+}
 
 /// <summary>
 /// The arena starts as the ArenaFetch_Resp data file has it: a buff (0-3 for energy, the rest for
@@ -36,6 +52,30 @@ public partial class Session
     bool fameCollected;
     const int ChallengePage = 5;
     long doubleEnd;
+    List<System.Threading.Timer> eventTimers;
+
+    /// <summary>
+    /// Starts the timed events of Replies/Events.xml for the player logged in (once a client).
+    /// </summary>
+    void StartEvents()
+    {
+        string file = Path.Combine(AppContext.BaseDirectory, "Replies", "Events.xml");
+        if (eventTimers != null || !File.Exists(file)) return;
+        TimedPush[] events;
+        using (FileStream f = File.OpenRead(file))
+        {
+            events = (TimedPush[])new XmlSerializer(typeof(TimedPush[]), new XmlRootAttribute("Events")).Deserialize(f);
+        }
+        eventTimers = events.Select(e => new System.Threading.Timer(_ =>
+        {
+            int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            if (e.push is BattleBeg_Resp b) b.begtime = now;
+            if (e.push is BossBegin_Resp o) o.begtime = now;
+            if (e.push is PushMsg_Resp m) { m.start += now; m.end += now; }
+            ((CmdResponse)e.push).uin = uin;
+            Send((CmdResponse)e.push);
+        }, null, e.after * 1000, System.Threading.Timeout.Infinite)).ToList();
+    }
 
     ArenaFetch_Resp Arena()
     {

@@ -121,11 +121,26 @@ public partial class Session
                 if (mails == null || mails.RemoveAll(m => m.id == ((MailDelete_Req)req).id) == 0) resp.errno = 1;
                 break;
             case Req.MAILCOLLECT_REQ:
+            {
                 // The reply lists the mails that failed: those that have nothing left to collect.
-                ((MailCollect_Resp)resp).id = (((MailCollect_Req)req).id ?? new int[0])
-                    .Where(id => id != -1 && (mails == null || !mails.Any(m => m.id == id && !m.empty))).ToArray();
-                if (mails != null) mails.ForEach(m => m.empty = true);
+                // The others' attachments (the MailDetail_Resp data file's items) go into the bag;
+                // -1 collects every mail but wealth mail (type 2).
+                int[] ids = ((MailCollect_Req)req).id ?? new int[0];
+                ((MailCollect_Resp)resp).id = ids.Where(id => id != -1 && (mails == null || !mails.Any(m => m.id == id && !m.empty))).ToArray();
+                if (mails == null) break;
+                LoadBag();
+                foreach (MailHead m in mails.Where(m => !m.empty && (ids.Contains(m.id) || ids.Contains(-1) && m.type != 2)))
+                {
+                    m.empty = true;
+                    foreach (MailItem i in ((MailDetail_Resp)GameServer.Reply(new MailDetail_Req())).detail.items)
+                    {
+                        ItemBase_Resp item = NewItem(i.goodId, i.num);
+                        item.isBind = i.bind;
+                        PushDrop(0, 0, item);
+                    }
+                }
                 break;
+            }
             case Req.TASKLIST_REQ:
                 foreach (TQuestData q in ((TaskList_Resp)resp).quests)
                     if (q.id != 0) quests[q.id] = q.taskid;
@@ -148,6 +163,8 @@ public partial class Session
             case Req.REFNATIONTASK_REQ:
             {
                 RefNationTask_Resp r = (RefNationTask_Resp)resp;
+                // A refresh costs 100 silver, or 10 gold (type 1).
+                if (((RefNationTask_Req)req).type == 1 ? !Pay(1, 10, resp) : !Pay(2, 100, resp)) break;
                 nations = (nations ?? new int[3]).Select(n => random.Next(1, 5)).ToArray();
                 r.nations = nations;
                 break;
@@ -183,6 +200,7 @@ public partial class Session
                 break;
             case Req.DONATE_COIN_OFFICAL_REQ:
                 if (rank == null) { resp.errno = 1; break; }
+                if (!Pay(2, ((DonateMoney_Req)req).coin, resp)) break;
                 rank.wendonate += ((DonateMoney_Req)req).coin;
                 CopyFields(rank, resp);
                 break;
@@ -204,6 +222,9 @@ public partial class Session
                 if (activity == null) { resp.errno = 1; break; }
                 DayActivity day = activity.activity.FirstOrDefault(d => d.mId == q.mId);
                 if (day == null) activity.activity = activity.activity.Concat(new[] { day = new DayActivity { mId = q.mId } }).ToArray();
+                // An activity reaching its daily count (the Activity table's 次数) adds its 活力 once.
+                string[] row = Table("Activity").FirstOrDefault(c => int.Parse(c[0]) == q.mId);
+                if (row != null && day.mNum < int.Parse(row[3]) && q.mNum >= int.Parse(row[3])) activity.energy += int.Parse(row[4]);
                 day.mNum = q.mNum;
                 r.id = q.mId;
                 r.num = q.mNum;
@@ -244,7 +265,10 @@ public partial class Session
                 break;
             case Req.BEGTREASURE_REQ:
             {
+                // A hunt costs 10, 15 or 20 silver (type 1-3) a level of the main hero.
+                int type = ((BeginTreasure_Req)req).type;
                 if (treasure == null || treasure.leftCount <= 0 || treasure.leftTime > 0) { resp.errno = 1; break; }
+                if (!Pay(2, type >= 1 && type <= 3 ? (5 + 5 * type) * Heroes()[0].level : 0, resp)) break;
                 int left = treasure.leftCount;
                 CopyFields(resp, treasure);
                 treasure.leftCount = left - 1;
@@ -281,8 +305,9 @@ public partial class Session
     }
 
     /// <summary>
-    /// The player with uin fuin, or when fuin is 0 the player online under name fname; null when
-    /// there is none or it is this client's own player.
+    /// The player with uin fuin (a known player or one the FetchSuggestFriend_Resp data file
+    /// suggests), or when fuin is 0 the player online under name fname; null when there is none or
+    /// it is this client's own player.
     /// </summary>
     FriendInfo Person(uint fuin, string fname)
     {
@@ -291,7 +316,8 @@ public partial class Session
             Session s = server.Sessions().FirstOrDefault(x => x.uin != 0 && server.Accounts.NameOf(x.uin) == fname);
             fuin = s == null ? 0 : s.uin;
         }
-        string name = server.Accounts.NameOf(fuin);
+        SuggestFriendInfo suggested = ((FetchSuggestFriend_Resp)GameServer.Reply(new FetchSuggestFriend_Req())).friends.FirstOrDefault(p => p.fuin == fuin);
+        string name = server.Accounts.NameOf(fuin) ?? (suggested == null ? null : suggested.fname);
         if (name == null || fuin == uin) return null;
         return new FriendInfo { fuin = fuin, fname = name, res = 1, level = 1, status = 1, nation = 1, intel = 1 };
     }

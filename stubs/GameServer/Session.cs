@@ -217,6 +217,7 @@ public partial class Session
                 PackageData_Resp pr = (PackageData_Resp)resp;
                 pr.resp = accounts.Package(req.uin);
                 if (pr.resp == null) pr.errno = 1;
+                else StartEvents();
                 break;
             }
             case Req.HEATBEAT_REQ:
@@ -238,6 +239,10 @@ public partial class Session
             case Req.GET_ONLINE_REQ: case Req.TREASUREINFO_REQ: case Req.BEGTREASURE_REQ: case Req.DIGTREASURE_REQ:
                 HandleSocial(req, resp);
                 break;
+            case Req.AUTOONLINE_REQ: IdleStart((AutoOnLine_Resp)resp); break;
+            case Req.STOPAUTO_REQ: idleEnd = 0; break;
+            case Req.QUICKEN_ONE_HOUR_REQ: IdleQuicken((AccAnHour_Resp)resp); break;
+            case Req.USE_AUTO_GOODS_REQ: IdleBoost((AccelerateAuto_Req)req, (AccelerateAuto_Resp)resp); break;
             case Req.SUCCINCT_REQ: case Req.DECOM_REQ: case Req.STRONG_REQ: case Req.OPENHOLE_REQ: case Req.ADDSTONE_REQ: case Req.REMOVESTONE_REQ: case Req.FRESHCHIP_REQ: case Req.REFINING_REQ: case Req.MERGE_REQ: HandleItems(req, resp); break;
             case Req.SHOPMSG_REQ: case Req.SHOP_HERO_REQ: case Req.TRADELIST_REQ: case Req.PLAYERSTALL_REQ: case Req.WEAPONDETAIL_REQ: case Req.SELL_REQ: case Req.BUY_REQ:
             case Req.FETCH_VIP_DATA_REQ: case Req.RECHARGE_VIP_REQ: case Req.COLLECT_VIP_CHEST_REQ: case Req.FIRST_RECHARGE_REQ: case Req.CHARGECOLLECT_REQ: case Req.CHARGEEQUIEMENT_REQ: HandleShop(req, resp); break;
