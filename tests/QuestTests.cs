@@ -208,11 +208,10 @@ public class QuestTests
         SocialTests.Click(panel, "Stop");
         SocialTests.Until(() => Game.Log.ToString().Contains("receive stop autoOnLine"));
 
-        SocketClient.Instance.dispatch.DispatchMsg(110016, new RunOffReward_Resp { exp = 500, prac = 20 });
+        // The run-off reward pushed at login is collected once: its exp raises the main hero.
         RunOffPanel runOff = Object.FindObjectOfType<RunOffPanel>();
-        EngineHost.RunFrames(2);
         Assert.Equal("经验值:500", runOff.expLable.text);
         SocialTests.Click(runOff, "Reward");
-        SocialTests.Until(() => Object.FindObjectOfType<RunOffPanel>() == null);
+        SocialTests.Until(() => Object.FindObjectOfType<RunOffPanel>() == null && ActorManager.Instance.GetMainPlayer().level == 51);
     }
 }

@@ -1,22 +1,11 @@
 // Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests; the timed events' pushes.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
-
-/// <summary>
-/// One push of the Replies/Events.xml data file: the nation war's or the world boss's begin, the
-/// boss's end or a notice; it is sent to a player after seconds after its login, and its time
-/// fields (begtime; a notice's start and end) count from then.
-/// </summary>
-public class TimedPush
-{
-    [XmlAttribute]
-    public int after;
-    [XmlElement(typeof(BattleBeg_Resp)), XmlElement(typeof(BossBegin_Resp)), XmlElement(typeof(BossEnd_Resp)), XmlElement(typeof(PushMsg_Resp))]
-    public object push;
-}
+using System.Reflection;
+using System.Xml;
 
 /// <summary>
 /// The arena starts as the ArenaFetch_Resp data file has it: a buff (0-3 for energy, the rest for
@@ -55,26 +44,46 @@ public partial class Session
     List<System.Threading.Timer> eventTimers;
 
     /// <summary>
-    /// Starts the timed events of Replies/Events.xml for the player logged in (once a client).
+    /// Starts the timed events of the Replies/Events.xml data file for the player logged in (once a
+    /// client): each element is a push (the nation war's or the world boss's begin, the boss's end,
+    /// a notice, the run-off reward), named after its reply class with its fields as children, sent "after" seconds
+    /// after the login; its time fields (begtime, a notice's start and end) count from then.
     /// </summary>
     void StartEvents()
     {
         string file = Path.Combine(AppContext.BaseDirectory, "Replies", "Events.xml");
         if (eventTimers != null || !File.Exists(file)) return;
-        TimedPush[] events;
-        using (FileStream f = File.OpenRead(file))
+        XmlDocument doc = new XmlDocument();
+        doc.Load(file);
+        eventTimers = doc.DocumentElement.ChildNodes.OfType<XmlElement>().Select(e => new System.Threading.Timer(
+            _ => Send(TimedPush(e)), null, int.Parse(e.GetAttribute("after")) * 1000, System.Threading.Timeout.Infinite)).ToList();
+    }
+
+    CmdResponse TimedPush(XmlElement e)
+    {
+        Type t = typeof(CmdResponse).Assembly.GetType(e.Name);
+        CmdResponse push = GameServer.NewResponse(t, 0);
+        foreach (XmlElement f in e.ChildNodes.OfType<XmlElement>())
         {
-            events = (TimedPush[])new XmlSerializer(typeof(TimedPush[]), new XmlRootAttribute("Events")).Deserialize(f);
+            FieldInfo field = t.GetField(f.Name);
+            if (!field.FieldType.IsArray)
+            {
+                field.SetValue(push, Convert.ChangeType(f.InnerText, field.FieldType, CultureInfo.InvariantCulture));
+                continue;
+            }
+            XmlElement[] items = f.ChildNodes.OfType<XmlElement>().ToArray();
+            Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++)
+                array.SetValue(Convert.ChangeType(items[i].InnerText, field.FieldType.GetElementType(), CultureInfo.InvariantCulture), i);
+            field.SetValue(push, array);
         }
-        eventTimers = events.Select(e => new System.Threading.Timer(_ =>
-        {
-            int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            if (e.push is BattleBeg_Resp b) b.begtime = now;
-            if (e.push is BossBegin_Resp o) o.begtime = now;
-            if (e.push is PushMsg_Resp m) { m.start += now; m.end += now; }
-            ((CmdResponse)e.push).uin = uin;
-            Send((CmdResponse)e.push);
-        }, null, e.after * 1000, System.Threading.Timeout.Infinite)).ToList();
+        int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        if (push is BattleBeg_Resp b) b.begtime = now;
+        if (push is BossBegin_Resp o) o.begtime = now;
+        if (push is PushMsg_Resp m) { m.start += now; m.end += now; }
+        if (push is RunOffReward_Resp r) runOff = r;
+        push.uin = uin;
+        return push;
     }
 
     ArenaFetch_Resp Arena()

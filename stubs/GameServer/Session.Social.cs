@@ -319,6 +319,7 @@ public partial class Session
         SuggestFriendInfo suggested = ((FetchSuggestFriend_Resp)GameServer.Reply(new FetchSuggestFriend_Req())).friends.FirstOrDefault(p => p.fuin == fuin);
         string name = server.Accounts.NameOf(fuin) ?? (suggested == null ? null : suggested.fname);
         if (name == null || fuin == uin) return null;
+        if (suggested != null) return new FriendInfo { fuin = fuin, fname = name, res = suggested.res, level = suggested.level, status = 1, nation = suggested.nation, intel = 1 };
         return new FriendInfo { fuin = fuin, fname = name, res = 1, level = 1, status = 1, nation = 1, intel = 1 };
     }
 }

@@ -1,5 +1,7 @@
-// Stand-in for the game server: the world part (the list of players on a map, idle play and its boosts).
+// Stand-in for the game server: the world part (the list of players on a map, idle play, its boosts and the run-off reward).
 using System;
+using System.Linq;
+using System.Threading;
 
 public partial class Session
 {
@@ -9,6 +11,7 @@ public partial class Session
     const int BoostSeconds = 3600;
     long idleEnd, boostEnd;
     int boostType, quickens = -1;
+    RunOffReward_Resp runOff;
 
     /// <summary>
     /// The player list names the map it was asked for; the players on it come from the reply's data file.
@@ -73,5 +76,34 @@ public partial class Session
         boostEnd = (type == boostType ? Math.Max(boostEnd, Now()) : Now()) + BoostSeconds;
         boostType = type;
         resp.leftTime = (int)(boostEnd - Now());
+    }
+
+    /// <summary>
+    /// The run-off reward pushed (a timed event) is collected once: its exp goes to every hero (a
+    /// level needs level * 10 exp) as an exp push, its practice to every hero as a drop push.
+    /// </summary>
+    void RunOffCollect(CmdResponse resp)
+    {
+        RunOffReward_Resp reward = Interlocked.Exchange(ref runOff, null);
+        if (reward == null)
+        {
+            resp.errno = 1;
+            return;
+        }
+        foreach (ActorDataResp a in Heroes())
+        {
+            a.exp += reward.exp;
+            for (; a.exp >= a.level * 10; a.level++) a.exp -= a.level * 10;
+            a.exercise += reward.prac;
+        }
+        AddExp_Resp exp = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
+        exp.actors = Heroes().Select(a => new Exp { id = a.id, exp = a.exp, lv = a.level }).ToArray();
+        Send(exp);
+        Drop_Resp drop = (Drop_Resp)GameServer.NewResponse(typeof(Drop_Resp), (int)Resp.DROP_RESP);
+        drop.coin_type = drop.coin_num = new int[0];
+        drop.itemRsp = new ItemDrop[0];
+        drop.equipRsp = new EquiptItem_Resp[0];
+        drop.pracs = Heroes().Select(a => new DropActorPrac { id = a.id, prac = a.exercise }).ToArray();
+        Send(drop);
     }
 }
