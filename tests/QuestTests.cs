@@ -205,6 +205,11 @@ public class QuestTests
         SocialTests.Until(() => panel.accLeftCount.text == "2");
         Assert.InRange(ActorManager.Instance.leftAutoTime, 28800 - 3600 - 10, 28800 - 3600);
         Assert.Equal(95, ActorManager.Instance.Gold);
+        // A boost item is used up for an hour of boost.
+        SocialTests.Click(panel, "UseAcc");
+        SocialTests.Click(Object.FindObjectOfType<AutoPopup>(), "Lower");
+        SocialTests.Until(() => ActorManager.Instance.accAutoTime > 3590 && ActorManager.Instance.accAutoType == 1);
+        Assert.Equal(0, AutoOnLineManager.Instance.GetLowerAccNum());
         SocialTests.Click(panel, "Stop");
         SocialTests.Until(() => Game.Log.ToString().Contains("receive stop autoOnLine"));
 
