@@ -6,7 +6,7 @@ using System.Threading;
 public partial class Session
 {
     /// <summary>
-    /// Seconds of idle time one boost item adds.
+    /// Seconds of boost one boost item gives.
     /// </summary>
     const int BoostSeconds = 3600;
     long idleEnd, boostEnd;
