@@ -1,6 +1,11 @@
-// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests.
+// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests; the timed events' pushes.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml;
 
 /// <summary>
 /// The arena starts as the ArenaFetch_Resp data file has it: a buff (0-3 for energy, the rest for
@@ -36,6 +41,50 @@ public partial class Session
     bool fameCollected;
     const int ChallengePage = 5;
     long doubleEnd;
+    List<System.Threading.Timer> eventTimers;
+
+    /// <summary>
+    /// Starts the timed events of the Replies/Events.xml data file for the player logged in (once a
+    /// client): each element is a push (the nation war's or the world boss's begin, the boss's end,
+    /// a notice, the run-off reward), named after its reply class with its fields as children, sent "after" seconds
+    /// after the login; its time fields (begtime, a notice's start and end) count from then.
+    /// </summary>
+    void StartEvents()
+    {
+        string file = Path.Combine(AppContext.BaseDirectory, "Replies", "Events.xml");
+        if (eventTimers != null || !File.Exists(file)) return;
+        XmlDocument doc = new XmlDocument();
+        doc.Load(file);
+        eventTimers = doc.DocumentElement.ChildNodes.OfType<XmlElement>().Select(e => new System.Threading.Timer(
+            _ => Send(TimedPush(e)), null, int.Parse(e.GetAttribute("after")) * 1000, System.Threading.Timeout.Infinite)).ToList();
+    }
+
+    CmdResponse TimedPush(XmlElement e)
+    {
+        Type t = typeof(CmdResponse).Assembly.GetType(e.Name);
+        CmdResponse push = GameServer.NewResponse(t, 0);
+        foreach (XmlElement f in e.ChildNodes.OfType<XmlElement>())
+        {
+            FieldInfo field = t.GetField(f.Name);
+            if (!field.FieldType.IsArray)
+            {
+                field.SetValue(push, Convert.ChangeType(f.InnerText, field.FieldType, CultureInfo.InvariantCulture));
+                continue;
+            }
+            XmlElement[] items = f.ChildNodes.OfType<XmlElement>().ToArray();
+            Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++)
+                array.SetValue(Convert.ChangeType(items[i].InnerText, field.FieldType.GetElementType(), CultureInfo.InvariantCulture), i);
+            field.SetValue(push, array);
+        }
+        int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        if (push is BattleBeg_Resp b) b.begtime = now;
+        if (push is BossBegin_Resp o) o.begtime = now;
+        if (push is PushMsg_Resp m) { m.start += now; m.end += now; }
+        if (push is RunOffReward_Resp r) runOff = r;
+        push.uin = uin;
+        return push;
+    }
 
     ArenaFetch_Resp Arena()
     {
