@@ -85,14 +85,22 @@ public static partial class Graphs
         }
 
         /// <summary>
-        /// Being on the map: leaving the state returns the map and the role to the pool while the world stands.
+        /// Being on the map: the world boss's bar may show (BossSystem.inRegional); leaving the state returns
+        /// the map and the role to the pool while the world stands.
         /// </summary>
         class OnMap : FsmStateAction
         {
             public FsmGameObject map, role;
 
+            public override void OnEnter()
+            {
+                BossSystem.Instance.inRegional = true;
+                BossSystem.Instance.OnHudCreated();
+            }
+
             public override void OnExit()
             {
+                BossSystem.Instance.inRegional = false;
                 if (WorldMgr.Instance == null || WorldMgr.Instance.world == null)
                     return;
                 WorldMgr.Instance.OnMapDestroy(map.Value);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -74,7 +75,7 @@ public class ItemsTests
         Game.Login();
         ItemSystemUI ui = Open<ItemSystemUI>("ShowBackpack");
         Click(ui, "Tabs/Tab4");
-        ui.tableNode.GetComponentInChildren<ItemBar>().SendMessage("OnClick");
+        ui.tableNode.GetComponentsInChildren<ItemBar>().First(b => b.uid == 11).SendMessage("OnClick");
         EngineHost.RunFrames(3);
         ItemTips tip = Object.FindObjectOfType<ItemTips>();
         tip.SendMessage("OnAddNum");

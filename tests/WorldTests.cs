@@ -234,8 +234,7 @@ public class WorldTests
         Logged("request kill monster pos = 102");
         Back("RegionalMap");
 
-        // the region scene marks the player on the map; the fight fatigue has passed
-        boss.inRegional = true;
+        // the fight fatigue has passed
         ActorManager.Instance.killTime -= 12;
         SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 1, health = 45, bosspos = 301, bossid = 3100, bosslv = 60 });
         Assert.Equal("魔王", boss.bossInfo.bossName.text);

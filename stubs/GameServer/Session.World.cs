@@ -91,13 +91,9 @@ public partial class Session
             return;
         }
         foreach (ActorDataResp a in Heroes())
-        {
-            a.exp += reward.exp;
-            for (; a.exp >= a.level * 10; a.level++) a.exp -= a.level * 10;
             a.exercise += reward.prac;
-        }
         AddExp_Resp exp = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
-        exp.actors = Heroes().Select(a => new Exp { id = a.id, exp = a.exp, lv = a.level }).ToArray();
+        exp.actors = Heroes().Select(a => GiveExp(a, reward.exp)).ToArray();
         Send(exp);
         Drop_Resp drop = (Drop_Resp)GameServer.NewResponse(typeof(Drop_Resp), (int)Resp.DROP_RESP);
         drop.coin_type = drop.coin_num = new int[0];
