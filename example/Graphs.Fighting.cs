@@ -56,7 +56,8 @@ public static partial class Graphs
     /// <summary>
     /// The fight: the battle map under the loading bar, the fighters (the proxy sends "GoFighting"
     /// once they stand), the fight simulated, then each round played until all its fighters are done,
-    /// and the result. "FastJump" (the proxy unloading) ends it wherever it is.
+    /// and the result. UI input is blocked while the map and fighters load; once the fight plays only
+    /// the UI layer (its skip button) gets it. "FastJump" (the proxy unloading) ends it wherever it is.
     /// </summary>
     static void FightingZone(Fsm fsm)
     {
@@ -66,7 +67,7 @@ public static partial class Graphs
         FsmBool ready = v.GetFsmBool("isReady"), finished = v.GetFsmBool("isFinished");
         FsmEvent next = new FsmEvent("Next");
 
-        fsm.AddState("LoadMap", new GetBattleMap { gameObject = map, mapName = v.GetFsmString("mapName") })
+        fsm.AddState("LoadMap", new BlockUIInput { block = true }, new GetBattleMap { gameObject = map, mapName = v.GetFsmString("mapName") })
             .Transitions[Fsm.FinishedEvent] = "MapCreated";
         fsm.AddState("MapCreated", new Do(f => f.Owner.SendMessage("OnMapCreated", map.Value)))
             .Transitions[Fsm.FinishedEvent] = "LoadActors";
@@ -77,7 +78,7 @@ public static partial class Graphs
             f.Owner.SendMessage("OnLoadingClose");
             f.Owner.SendMessage("SimulateFighting");
             index.Value = 0;
-        }), new GetCombatCount { gameObject = new FsmOwnerDefault(), count = count })
+        }), new BlockUIInput { block = false }, new GetCombatCount { gameObject = new FsmOwnerDefault(), count = count })
             .Transitions[Fsm.FinishedEvent] = "WaitReady";
         fsm.AddState("WaitReady", new GetActorReadyFlag { isReady = ready, everyFrame = true },
             new BoolTest { boolVariable = ready, isTrue = next, everyFrame = true })
@@ -111,6 +112,7 @@ public static partial class Graphs
         FsmBool ready = fsm.Variables.GetFsmBool("isReady");
         FsmOwnerDefault self = new FsmOwnerDefault();
         FsmObject pool = new FsmObject();
+        FsmInt health = new FsmInt();
         fsm.AddState("Idle", new Do(f => ready.Value = true));
         fsm.AddState("Attack", new Do(f =>
         {
@@ -140,11 +142,12 @@ public static partial class Graphs
             }),
             new CreatePowerUpText { gameObject = self, prefabObject = (GameObject)UnGfx.Load("Prefabs/UI/PowerUpText"), pool = pool,
                 actor = actor, haveSkill = false, time = 0.5f, type = new FsmInt { UseVariable = true } },
+            new GetActorHealth { gameObject = self, intVariable = health },
             new Do(f =>
             {
                 FightingDataProxy proxy = FightingDataProxy.Instance;
                 HurtData hurt = Array.Find(proxy.datas[proxy.index].hurtDatas, h => h.target.gameObject == actor.gameObject);
-                actor.CurrentHealth = Mathf.Max(0, actor.CurrentHealth - hurt.damage);
+                actor.CurrentHealth = Mathf.Max(0, health.Value - hurt.damage);
                 proxy.SetFinish(actor.gameObject);
                 if (proxy.IsPlayerDead(actor.gameObject))
                 {

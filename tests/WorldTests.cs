@@ -138,6 +138,8 @@ public class WorldTests
         Assert.Equal(proxy.datas.Length - 1, proxy.index);
         Assert.True(proxy.IsWin());
         Assert.False(result.fail.activeSelf);
+        // the fight blocked UI input while it loaded; it plays with the UI layer's input only
+        Assert.Equal(1 << LayerMask.NameToLayer("UILayer"), (int)GameObject.FindGameObjectWithTag("GUI Camera").GetComponent<UICamera>().eventReceiverMask);
         Assert.Empty(ActorManager.Instance.enemyList);
         Assert.False(npcs.killNormalNpc);
         Until(() => main.exp != exp);
