@@ -33,7 +33,8 @@ public class SkillTests
         Click(ui, "Tabs/Tab2");
         Frames(ui, "ClickIcon", 0);
         Click(ui.practiceItem.fwc, "Forget");
-        Until(() => main.equiptBooks[0] == 0);
+        // the reply closes the book's window
+        Until(() => main.equiptBooks[0] == 0 && ui.practiceItem.fwc == null);
 
         Frames(ui, "ClickBookBar", 0);
         Click(ui.practiceItem.fwc, "Forget");
