@@ -17,9 +17,8 @@ namespace HutongGames.PlayMaker.Actions
         public FsmBool ignoreVertical = false;
         [Tooltip("The maximum movement speed.")]
         public FsmFloat maxSpeed = 10f;
-        [Tooltip("Distance at which the move is considered finished, and the Finish Event is sent.")]
+        [Tooltip("Distance at which the move is considered finished.")]
         public FsmFloat finishDistance = 1f;
-        public FsmEvent finishEvent;
 
         public override void OnUpdate()
         {
@@ -33,10 +32,7 @@ namespace HutongGames.PlayMaker.Actions
                 to.y = go.transform.position.y;
             go.transform.position = Vector3.MoveTowards(go.transform.position, to, maxSpeed.Value * Time.deltaTime);
             if ((go.transform.position - to).magnitude < finishDistance.Value)
-            {
-                Fsm.Event(finishEvent);
                 Finish();
-            }
         }
     }
 }
