@@ -99,14 +99,43 @@ public class QuestTests
         SocialTests.Click(sys.signInButton, "Button");
         SocialTests.Click(sys.signInPanel, "SignIn");
         SignRewardPanel cards = sys.signRewardPanel;
+        Dictionary<int, Entry> entries = TableMgr.Instance.GetConfig<Entry>();
+        int[] held = sys.signInfomation.rewards.Select(id => SocialTests.Count(entries[id].good)).ToArray();
         // The cards shuffle for some seconds of real time before one can be picked.
         Wait(() => { cards.transform.Find("Card1").SendMessage("OnClick"); System.Threading.Thread.Sleep(20); return sys.signInfomation.cardId > 0; }, 500);
         Assert.Equal(3, sys.signInfomation.continueCount);
         Assert.Equal(6, sys.signInfomation.totalCount);
         Assert.Contains("X", cards.item1.rewardInfo.text);
+        // The card's goods reach the bag.
+        Entry card = entries[sys.signInfomation.cardId];
+        SocialTests.Until(() => SocialTests.Count(card.good) == held[System.Array.IndexOf(sys.signInfomation.rewards, card.id)] + card.number);
         SocialTests.Click(cards, "Card2");
         EngineHost.RunFrames(10);
         Assert.Equal(string.Empty, cards.item2.rewardInfo.text);
+    }
+
+    [Fact]
+    public void SignInChestsGiveTheirRewardsAndAreClaimedOnce()
+    {
+        SocialTests.Enter();
+        SignInSys sys = SignInSys.Instance;
+        SocialTests.Until(() => sys.signInfomation.signDates != null);
+        SocialTests.Click(sys.signInButton, "Button");
+        // Five days signed in all: the total chest gives its 强化石.
+        int stones = SocialTests.Count(4001);
+        SocialTests.Click(sys.signInPanel, "Total");
+        SocialTests.Until(() => SocialTests.Count(4001) == stones + 1);
+        // Signing makes a streak of three days: the streak chest opens, the total one stays claimed.
+        SocialTests.Click(sys.signInPanel, "SignIn");
+        SignRewardPanel cards = sys.signRewardPanel;
+        Wait(() => { cards.transform.Find("Card1").SendMessage("OnClick"); System.Threading.Thread.Sleep(20); return sys.signInfomation.cardId > 0; }, 500);
+        Assert.True(sys.signInfomation.canContinue);
+        Assert.False(sys.signInfomation.canTotal);
+        int coin = ActorManager.Instance.Coin;
+        long exp = ActorManager.Instance.GetMainPlayer().exp;
+        cards.Close();
+        SocialTests.Click(sys.signInPanel, "Continue");
+        SocialTests.Until(() => ActorManager.Instance.Coin == coin + 1000 && ActorManager.Instance.GetMainPlayer().exp == exp + 1000);
     }
 
     [Fact]
@@ -121,10 +150,26 @@ public class QuestTests
         SocialTests.Until(() => ui.lbActivity.text.Contains("寻宝  1/1"));
         Assert.Equal("40/60", ui.lbEnergy.text);
         Assert.True(ui.collectCollider.enabled);
+        int stones = SocialTests.Count(4001);
         ui.transform.Find("Collect").SendMessage("OnClick");
         SocialTests.Click(ui, "Collect");
-        SocialTests.Until(() => ui.boxOpen[0].activeSelf);
+        SocialTests.Until(() => ui.boxOpen[0].activeSelf && SocialTests.Count(4001) == stones + 1);
         EngineHost.RunFrames(10);
+        Assert.False(ui.boxOpen[1].activeSelf);
+    }
+
+    [Fact]
+    public void ActivityChestIsNotOpenedBelowItsEnergy()
+    {
+        SocialTests.Enter();
+        ActivityUI ui = Show<ActivityUI>("ShowActivity");
+        SocialTests.Until(() => ui.lbEnergy.text == "30/60");
+        SocialTests.Click(ui, "Collect");
+        SocialTests.Until(() => ui.boxOpen[0].activeSelf);
+        // The second chest needs 40 energy.
+        SocialTests.Click(ui, "Collect");
+        SocialTests.Until(() => Object.FindObjectOfType<MessageBox>() != null);
+        Assert.Equal("操作失败", Object.FindObjectOfType<MessageBox>().Text);
         Assert.False(ui.boxOpen[1].activeSelf);
     }
 
@@ -136,9 +181,12 @@ public class QuestTests
         SocialTests.Click(seven.sDayBtn, "Button");
         SevenDaysPanel panel = seven.sevenDaysPanel;
         Assert.True(panel.twoDayCollider.enabled);
+        int pills = SocialTests.Count(4018), drugs = SocialTests.Count(3004);
         SocialTests.Click(panel, "TwoDay");
         SocialTests.Until(() => seven.continueDetail[0] == 0);
         Assert.False(panel.twoDayCollider.enabled);
+        // The second day's goods: two 资质丹 and a 修为丹.
+        SocialTests.Until(() => SocialTests.Count(4018) == pills + 2 && SocialTests.Count(3004) == drugs + 1);
     }
 
     [Fact]
@@ -149,9 +197,13 @@ public class QuestTests
         SocialTests.Click(online.onlineBtn, "Button");
         Assert.Equal("您还未满足领取在线奖励的条件！", Object.FindObjectOfType<MessageBox>().Text);
         EngineHost.RunFrames((5 * 60 + 2) * 30);
+        int stones = SocialTests.Count(4001);
+        long exp = ActorManager.Instance.GetMainPlayer().exp;
         SocialTests.Click(online.onlineBtn, "Button");
         SocialTests.Until(() => ActorManager.Instance.onLineStep == 2);
         Assert.Equal(10 * 60, online.curStepTime);
+        // The first step's 强化石 and 500 exp.
+        SocialTests.Until(() => SocialTests.Count(4001) == stones + 1 && ActorManager.Instance.GetMainPlayer().exp == exp + 500);
     }
 
     [Fact]

@@ -102,7 +102,7 @@ public class SocialTests
         Assert.Single(ChatDataManager.Instance.msgPlayerList);
     }
 
-    static int Count(int goodId)
+    internal static int Count(int goodId)
     {
         return ItemManager.Instance.GetItemData().items.Values.Where(i => i.goodId == goodId).Sum(i => i.num);
     }

@@ -1,4 +1,4 @@
-// Stand-in for the game server: a client's friends and workers, blacklist, mail box, quests, sign-in month, ranks, daily activity, streak chests, online steps and treasure hunt.
+// Stand-in for the game server: a client's friends and workers, blacklist, mail box, quests, sign-in month and chests, ranks, daily activity, streak chests, online steps and treasure hunt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +20,11 @@ public partial class Session
     Activity_Resp activity;
     TreasureInfo_Resp treasure;
     int conDayFlag = -1;
+    int onlineStep = -1;
+    /// <summary>
+    /// Rows claimed of the sign-in chests' tables: the streak's (ContinuousEntry) and the total's (CumulativeEntry).
+    /// </summary>
+    readonly int[] signClaimed = new int[2];
     int[] nations;
     int lastQuestId = 100;
 
@@ -176,8 +181,8 @@ public partial class Session
                 r.signInfo = sign.signInfo;
                 r.continueSign = sign.continueSign;
                 r.totalSignCount = sign.totalSignCount;
-                r.canColConRew = sign.canColConRew;
-                r.canColtotRew = sign.canColtotRew;
+                r.canColConRew = SignChest(0) != null;
+                r.canColtotRew = SignChest(1) != null;
                 r.rewards = sign.rewards;
                 break;
             }
@@ -189,9 +194,26 @@ public partial class Session
                 sign.signInfo[day] = 1;
                 r.continueSign = ++sign.continueSign;
                 r.totalSignCount = ++sign.totalSignCount;
-                r.canColConRew = sign.canColConRew;
-                r.canColtotRew = sign.canColtotRew;
+                r.canColConRew = SignChest(0) != null;
+                r.canColtotRew = SignChest(1) != null;
                 r.cardId = sign.rewards[random.Next(sign.rewards.Length)];
+                // The card's goods (the Entry table).
+                string[] card = Table("Entry").First(c => int.Parse(c[0]) == r.cardId);
+                GiveGoods(card[1], card[2]);
+                break;
+            }
+            case Req.COLLECT_SIGNIN_CHEST_REQ:
+            {
+                // The streak chest (type 0) gives its exp and silver, the total chest (type 1) its goods.
+                int type = ((SignCollect_Req)req).collectType;
+                string[] row = sign == null ? null : SignChest(type);
+                if (row == null) { resp.errno = 1; break; }
+                signClaimed[type]++;
+                if (type == 1) { GiveGoods(row[2], row[3]); break; }
+                LoadMoney();
+                coin += int.Parse(row[3]);
+                PushDrop(2, coin, null);
+                PushExp(int.Parse(row[2]));
                 break;
             }
             case Req.FETCH_OFFICAL_REQ:
@@ -233,11 +255,14 @@ public partial class Session
             }
             case Req.COLLECT_ACTIVITYCHEST_REQ:
             {
-                // Opens the first chest not yet opened.
+                // Opens the first chest not yet opened, when the energy reaches its 活力, and gives its
+                // goods (the ActivityReward table).
                 int bit = 0;
                 while (activity != null && (activity.chest & (1 << bit)) != 0) bit++;
-                if (activity == null || bit >= 3) { resp.errno = 1; break; }
+                string[] row = Table("ActivityReward").ElementAtOrDefault(bit);
+                if (activity == null || row == null || activity.energy < int.Parse(row[1])) { resp.errno = 1; break; }
                 ((CollectActivity_Resp)resp).chest = activity.chest |= 1 << bit;
+                GiveGoods(row[2], row[3]);
                 break;
             }
             case Req.GET_CURRDAY_REWARD_REQ:
@@ -250,13 +275,22 @@ public partial class Session
                 if (conDayFlag < 0) conDayFlag = server.Accounts.ActorList(uin).conDayFlag;
                 if ((conDayFlag & (1 << r.rewardId)) == 0) { resp.errno = 1; break; }
                 r.continueInfo = conDayFlag &= ~(1 << r.rewardId);
+                // Chests 0-3 are those of days 2, 4, 6 and 7: the SevenDay table's row of the day.
+                string[] row = Table("SevenDay").First(c => int.Parse(c[0]) == new[] { 2, 4, 6, 7 }[r.rewardId]);
+                GiveGoods(row[1], row[2]);
                 break;
             }
             case Req.GET_ONLINE_REQ:
             {
-                // Three steps of online time, as the reward table has them; 0 after the last.
+                // Three steps of online time, as the reward table has them; 0 after the last. The
+                // player's step gives its goods and exp (the OnLineReward table).
                 GetOnLineReward_Resp r = (GetOnLineReward_Resp)resp;
-                r.step = r.step < 3 ? r.step + 1 : 0;
+                if (onlineStep < 0) onlineStep = server.Accounts.ActorList(uin).curOnLineStep;
+                string[] row = Table("OnLineReward").FirstOrDefault(c => int.Parse(c[0]) == r.step);
+                if (r.step != onlineStep || row == null) { resp.errno = 1; break; }
+                GiveGoods(row[3], row[4]);
+                PushExp(int.Parse(row[2]));
+                r.step = onlineStep = r.step < 3 ? r.step + 1 : 0;
                 break;
             }
             case Req.TREASUREINFO_REQ:
@@ -294,6 +328,36 @@ public partial class Session
             System.Reflection.FieldInfo g = to.GetType().GetField(f.Name);
             if (f.DeclaringType == from.GetType() && g != null && g.FieldType == f.FieldType) g.SetValue(to, f.GetValue(from));
         }
+    }
+
+    /// <summary>
+    /// The next row of a sign-in chest's table (type 0 the streak, ContinuousEntry; 1 the total,
+    /// CumulativeEntry) when the sign-in count has reached its days; null when it has not.
+    /// </summary>
+    string[] SignChest(int type)
+    {
+        string[] row = Table(type == 0 ? "ContinuousEntry" : "CumulativeEntry").ElementAtOrDefault(signClaimed[type]);
+        return row != null && int.Parse(row[1]) <= (type == 0 ? sign.continueSign : sign.totalSignCount) ? row : null;
+    }
+
+    /// <summary>
+    /// Puts the goods of a table's goods and count columns (lists parted by commas) into the bag, as one drop push.
+    /// </summary>
+    void GiveGoods(string goodIds, string nums)
+    {
+        LoadBag();
+        int[] n = nums.Split(',').Select(int.Parse).ToArray();
+        PushDrop(0, 0, goodIds.Split(',').Select((g, i) => NewItem(int.Parse(g), n[i])).ToArray());
+    }
+
+    /// <summary>
+    /// Gives exp to the main hero, sent as the game's exp push.
+    /// </summary>
+    void PushExp(int exp)
+    {
+        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
+        push.actors = new[] { GiveExp(Heroes()[0], exp) };
+        Send(push);
     }
 
     /// <summary>
