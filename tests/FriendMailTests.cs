@@ -63,6 +63,12 @@ public class FriendMailTests
             add.lbname.text = "同乡";
             SocialTests.Click(add, "Add");
             SocialTests.Until(() => ui.friendData.friendlist.Count == 1);
+            // A player the server suggests and shows on the map is added by name while offline.
+            SocialTests.Click(ui, "AddFriend");
+            add = Object.FindObjectOfType<AddFriendUI>();
+            add.lbname.text = "青锋";
+            SocialTests.Click(add, "Add");
+            SocialTests.Until(() => ui.friendData.friendlist.Count == 2);
         }
     }
 

@@ -231,6 +231,8 @@ public class SocialTests
         Click(items[0], "Buttons/Add");
         Until(() => ui.friendData.friendlist.Count == 1);
         Assert.Equal("青锋", ui.friendData.friendlist[0].fname);
+        Click(ui, "Tabs/Tab0");
+        Assert.Contains("战力1800", ui.GetComponentsInChildren<FriendItem>()[0].lbinfo.text);
     }
 
     [Fact]

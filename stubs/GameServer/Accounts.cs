@@ -128,6 +128,21 @@ public class Accounts
         }
     }
 
+    /// <summary>
+    /// The player id of the player named name, or 0 when there is none.
+    /// </summary>
+    public uint UinOf(string name)
+    {
+        lock (roles)
+        {
+            foreach (Role r in roles.Values)
+            {
+                if (r.name == name) return r.uin;
+            }
+            return 0;
+        }
+    }
+
     public AcotorMgrResp ActorList(uint uin)
     {
         Role role;

@@ -370,20 +370,18 @@ public partial class Session
 
     /// <summary>
     /// The player with uin fuin (a known player or one the FetchSuggestFriend_Resp data file
-    /// suggests), or when fuin is 0 the player online under name fname; null when there is none or
-    /// it is this client's own player.
+    /// suggests), or when fuin is 0 the one of these named fname; null when there is none or it is
+    /// this client's own player.
     /// </summary>
     FriendInfo Person(uint fuin, string fname)
     {
-        if (fuin == 0)
-        {
-            Session s = server.Sessions().FirstOrDefault(x => x.uin != 0 && server.Accounts.NameOf(x.uin) == fname);
-            fuin = s == null ? 0 : s.uin;
-        }
-        SuggestFriendInfo suggested = ((FetchSuggestFriend_Resp)GameServer.Reply(new FetchSuggestFriend_Req())).friends.FirstOrDefault(p => p.fuin == fuin);
+        SuggestFriendInfo[] suggestions = ((FetchSuggestFriend_Resp)GameServer.Reply(new FetchSuggestFriend_Req())).friends;
+        if (fuin == 0) fuin = server.Accounts.UinOf(fname);
+        if (fuin == 0) fuin = suggestions.Where(p => p.fname == fname).Select(p => p.fuin).FirstOrDefault();
+        SuggestFriendInfo suggested = suggestions.FirstOrDefault(p => p.fuin == fuin);
         string name = server.Accounts.NameOf(fuin) ?? (suggested == null ? null : suggested.fname);
         if (name == null || fuin == uin) return null;
-        if (suggested != null) return new FriendInfo { fuin = fuin, fname = name, res = suggested.res, level = suggested.level, status = 1, nation = suggested.nation, intel = 1 };
+        if (suggested != null) return new FriendInfo { fuin = fuin, fname = name, res = suggested.res, level = suggested.level, battle = suggested.battle, status = 1, nation = suggested.nation, intel = 1 };
         return new FriendInfo { fuin = fuin, fname = name, res = 1, level = 1, status = 1, nation = 1, intel = 1 };
     }
 }
