@@ -211,6 +211,12 @@ public class HeroTests
         Click(ui, "Poten");
         Until(() => Hero(2).intelligence > 1f);
         Assert.Equal(1.1f, Hero(2).intelligence, 3);
+        Assert.Equal("0", ui.lblPotenPill.text);
+        // the bag's one pill is spent: the next is refused
+        Click(ui, "Poten");
+        Until(() => GameObject.Find("Messagebox(Clone)") != null);
+        Assert.Equal("物品不足", GameObject.Find("Messagebox(Clone)").GetComponent<MessageBox>().Text);
+        Assert.Equal(1.1f, Hero(2).intelligence, 3);
         Click(ui, "Quali");
         Until(() => Hero(2).practice > 3f);
     }

@@ -1,4 +1,4 @@
-// Stand-in for the game server: the player's heroes kept between requests (exp, gold, tavern, hire and dismiss, pills, practice and exercise, officer training).
+// Stand-in for the game server: the player's heroes kept between requests (exp, gold, tavern, hire and dismiss, pills taken from the bag, practice and exercise, officer training).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -167,6 +167,12 @@ public partial class Session
                     resp.errno = 1;
                     break;
                 }
+                int pill = p != null ? (p.advance == 0 ? 4020 : 4021) : (q.advance == 0 ? 4018 : 4019);
+                if (!TakeGoods(pill, p != null ? p.num : q.num))
+                {
+                    resp.errno = 5;
+                    break;
+                }
                 if (p != null)
                 {
                     a.intel = Math.Min(2.0f, a.intel + 0.1f * p.num);
@@ -268,6 +274,24 @@ public partial class Session
                 break;
             }
         }
+    }
+
+    /// <summary>
+    /// Takes num of a goods id from the bag, bound stacks first as the client does; takes nothing
+    /// and answers false when the bag holds fewer.
+    /// </summary>
+    bool TakeGoods(int goodId, int num)
+    {
+        LoadBag();
+        List<ItemBase_Resp> stacks = goods.Values.Where(g => g.goodId == goodId).OrderBy(g => !g.isBind).ToList();
+        if (stacks.Sum(g => g.num) < num) return false;
+        foreach (ItemBase_Resp g in stacks)
+        {
+            int n = Math.Min(num, g.num);
+            num -= n;
+            if ((g.num -= n) == 0) goods.Remove(g.uId);
+        }
+        return true;
     }
 
     /// <summary>
