@@ -242,7 +242,7 @@ public class ItemsTests
     }
 
     [Fact]
-    public void FragmentsCombineInFivesAndFirstLevelOnesDoNotSplit()
+    public void FragmentsCombineAndSplitInFivesAndFirstLevelOnesDoNotSplit()
     {
         Game.Login();
         ItemSystemUI ui = Open<ItemSystemUI>("ShowBackpack");
@@ -260,5 +260,14 @@ public class ItemsTests
         Game.WaitFor("useItem uid:6,num:10");
         Assert.False(Bag().ContainsKey(6));
         Assert.Equal(4, System.Linq.Enumerable.Sum(Bag().Values, i => i.goodId == 6002 ? i.num : 0));
+        // a second-level one splits into five of the first
+        Cell(ui, 7).SendMessage("OnClick");
+        EngineHost.RunFrames(3);
+        tip = Object.FindObjectOfType<SynthesisTips>();
+        tip.lbnum.text = "1";
+        tip.OnDecompose();
+        Game.WaitFor("useItem uid:7,num:1");
+        Assert.Equal(1, Bag()[7].num);
+        Assert.Equal(5, System.Linq.Enumerable.Sum(Bag().Values, i => i.goodId == 6001 ? i.num : 0));
     }
 }

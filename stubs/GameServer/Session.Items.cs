@@ -177,11 +177,11 @@ public partial class Session
             {
                 ItemUse_Req q = (ItemUse_Req)req;
                 int next = 0;
-                if (q.op == 5)
+                if (q.op == 5 || q.op == 6)
                 {
                     string[] from = Table("Fragment").First(f => f[0] == Table("Goods").First(c => int.Parse(c[0]) == q.goodid)[6]);
-                    string[] up = Table("Fragment").FirstOrDefault(f => int.Parse(f[1]) == int.Parse(from[1]) + 1 && f[2] == from[2]);
-                    next = up == null ? 0 : int.Parse(Table("Goods").First(c => c[4] == "1" && c[5] == "4" && c[6] == up[0])[0]);
+                    string[] to = Table("Fragment").FirstOrDefault(f => int.Parse(f[1]) == int.Parse(from[1]) + (q.op == 5 ? 1 : -1) && f[2] == from[2]);
+                    next = to == null ? 0 : int.Parse(Table("Goods").First(c => c[4] == "1" && c[5] == "4" && c[6] == to[0])[0]);
                     if (next == 0)
                     {
                         resp.errno = 1;
@@ -193,7 +193,7 @@ public partial class Session
                 if (goods.TryGetValue(q.uid, out g) && (g.num -= q.num) <= 0) goods.Remove(q.uid);
                 ((ItemUse_Resp)resp).left = g == null ? 0 : Math.Max(g.num, 0);
                 if (next == 0) break;
-                ItemBase_Resp made = NewItem(next, q.num / 5);
+                ItemBase_Resp made = NewItem(next, q.op == 5 ? q.num / 5 : q.num * 5);
                 made.isBind = g == null || g.isBind;
                 PushDrop(0, 0, made);
                 break;
