@@ -200,12 +200,15 @@ public class WorldTests
     public void AutoDungeonRunsPausesResumesAndIsRewarded()
     {
         Game.Login();
-        Dungeon.Instance.CheckAutoDgnRequest(1);
+        DungeonUI ui = (DungeonUI)Hud("ShowDungeonUI");
+        Assert.Equal("40级副本", ui.ids[0].obj.btnLevel.text);
+        ui.SendMessage("OnClickAutoButton", (object)0);
         EngineHost.RunFrames(2);
         Click(Object.FindObjectOfType<MessageBox>(), "Both/Ok");
         Until(() => Object.FindObjectOfType<AutoDungeonPanel>() != null);
         AutoDungeonPanel panel = Object.FindObjectOfType<AutoDungeonPanel>();
         Assert.Equal("40级副本扫荡中", panel.titleLbl.text);
+        Assert.Equal(4000, ActorManager.Instance.Coin);
         Click(panel, "PauseBtn");
         Until(() => ActorManager.Instance.dgnInfo.status == DungeonStatus.Pause);
 
@@ -216,6 +219,9 @@ public class WorldTests
         Click(panel, "RewardBtn");
         Until(() => ActorManager.Instance.dgnInfo.status == DungeonStatus.None);
         Assert.Equal(-1, Dungeon.Instance.bid);
+        // the resumed run is not paid again; the reward is the exp of the dungeon's three fights
+        Assert.Equal(4000, ActorManager.Instance.Coin);
+        Assert.Equal(12370 + 100 + 120 + 150, ActorManager.Instance.GetMainPlayer().exp);
     }
 
     [Fact]

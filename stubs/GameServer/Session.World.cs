@@ -1,4 +1,4 @@
-// Stand-in for the game server: the world part (the list of players on a map, idle play, its boosts and the run-off reward).
+// Stand-in for the game server: the world part (the list of players on a map, idle play, its boosts, the run-off reward and the auto-dungeon).
 using System;
 using System.Linq;
 using System.Threading;
@@ -12,6 +12,13 @@ public partial class Session
     long idleEnd, boostEnd;
     int boostType, quickens = -1;
     RunOffReward_Resp runOff;
+    /// <summary>
+    /// An auto-dungeon costs 1000 silver; the one swept (0 none) ends at autoDungeonEnd, which is 0
+    /// while it is paused with autoDungeonLeft seconds to go.
+    /// </summary>
+    const int AutoDungeonCoin = 1000;
+    int autoDungeon, autoDungeonLeft;
+    long autoDungeonEnd;
 
     /// <summary>
     /// The player list names the map it was asked for; the players on it come from the reply's data file.
@@ -101,5 +108,71 @@ public partial class Session
         drop.equipRsp = new EquiptItem_Resp[0];
         drop.pracs = Heroes().Select(a => new DropActorPrac { id = a.id, prac = a.exercise }).ToArray();
         Send(drop);
+    }
+
+    /// <summary>
+    /// Exp of sweeping a dungeon: its fights' lineups (NpcMapPos) from its first NPC along their next
+    /// ones (DungeonData); dungeon n is the n-th chain of the table. 0 for a dungeon the table lacks.
+    /// </summary>
+    static int DungeonExp(int id)
+    {
+        string[][] npcs = Table("DungeonData");
+        string[] npc = npcs.Where(c => !npcs.Any(n => n[3] == c[0])).ElementAtOrDefault(id - 1);
+        int exp = 0;
+        for (; npc != null; npc = npcs.FirstOrDefault(n => n[0] == npc[3]))
+            exp += int.Parse(Table("NpcMapPos").First(c => c[0] == npc[1])[1]);
+        return exp;
+    }
+
+    /// <summary>
+    /// A new sweep is paid for and runs for the AutoDungeon_Resp data file's time; a paused one
+    /// goes on, unpaid, with the time it had left. One sweep at a time.
+    /// </summary>
+    void AutoDungeonStart(AutoDungeon_Req req, AutoDungeon_Resp resp)
+    {
+        if (autoDungeon == req.dungeonId && autoDungeonEnd == 0)
+        {
+            autoDungeonEnd = Now() + autoDungeonLeft;
+        }
+        else if (autoDungeon != 0 || DungeonExp(req.dungeonId) == 0)
+        {
+            resp.errno = 1;
+            return;
+        }
+        else
+        {
+            if (!Pay(2, AutoDungeonCoin, resp)) return;
+            autoDungeon = req.dungeonId;
+            autoDungeonEnd = Now() + resp.timeLeft;
+        }
+        resp.timeLeft = (int)(autoDungeonEnd - Now());
+    }
+
+    void AutoDungeonPause(PauseAutoDgn_Resp resp)
+    {
+        if (autoDungeon != resp.dungeonId || autoDungeonEnd == 0)
+        {
+            resp.errno = 1;
+            return;
+        }
+        resp.timeLeft = autoDungeonLeft = (int)Math.Max(0, autoDungeonEnd - Now());
+        autoDungeonEnd = 0;
+    }
+
+    /// <summary>
+    /// A sweep whose time is over is collected once: the dungeon's exp goes to every hero as an exp push.
+    /// </summary>
+    void AutoDungeonCollect(AutoDgnReward_Req req, CmdResponse resp)
+    {
+        if (autoDungeon != req.dugeonId || autoDungeonEnd == 0 || autoDungeonEnd > Now())
+        {
+            resp.errno = 1;
+            return;
+        }
+        int exp = DungeonExp(autoDungeon);
+        autoDungeon = 0;
+        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
+        push.actors = Heroes().Select(a => GiveExp(a, exp)).ToArray();
+        Send(push);
     }
 }

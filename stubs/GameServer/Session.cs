@@ -245,6 +245,9 @@ public partial class Session
             case Req.QUICKEN_ONE_HOUR_REQ: IdleQuicken((AccAnHour_Resp)resp); break;
             case Req.USE_AUTO_GOODS_REQ: IdleBoost((AccelerateAuto_Req)req, (AccelerateAuto_Resp)resp); break;
             case Req.COLLECT_RUNOFF_REQ: RunOffCollect(resp); break;
+            case Req.AUTODUNGEON_REQ: AutoDungeonStart((AutoDungeon_Req)req, (AutoDungeon_Resp)resp); break;
+            case Req.PAUSE_AUTO_DUNGEON_REQ: AutoDungeonPause((PauseAutoDgn_Resp)resp); break;
+            case Req.COLLECT_AUTO_DUNGEON_REQ: AutoDungeonCollect((AutoDgnReward_Req)req, resp); break;
             case Req.SUCCINCT_REQ: case Req.DECOM_REQ: case Req.STRONG_REQ: case Req.OPENHOLE_REQ: case Req.ADDSTONE_REQ: case Req.REMOVESTONE_REQ: case Req.FRESHCHIP_REQ: case Req.REFINING_REQ: case Req.MERGE_REQ: case Req.ITEMUSE_REQ: HandleItems(req, resp); break;
             case Req.SHOPMSG_REQ: case Req.SHOP_HERO_REQ: case Req.TRADELIST_REQ: case Req.PLAYERSTALL_REQ: case Req.WEAPONDETAIL_REQ: case Req.SELL_REQ: case Req.BUY_REQ: case Req.SELLITEM_REQ:
             case Req.FETCH_VIP_DATA_REQ: case Req.RECHARGE_VIP_REQ: case Req.COLLECT_VIP_CHEST_REQ: case Req.FIRST_RECHARGE_REQ: case Req.CHARGECOLLECT_REQ: case Req.CHARGEEQUIEMENT_REQ: HandleShop(req, resp); break;
