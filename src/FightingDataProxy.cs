@@ -77,6 +77,10 @@ public class FightingDataProxy : MonoBehaviour
             bWin = combat.Run();
             bWin = Wizard.Instance.Fight(bWin);
             datas = combat.combatList.ToArray();
+            // The run lowered the fighters' health; the record starts from the health they show
+            // until the rounds play, and keeps the result for the replay.
+            actorList.ForEach(a => a.data.health = a.CurrentHealth);
+            RecordCombat.Instance.bWin = bWin;
             RecordCombat.Instance.Save(datas);
             ActorManager.Instance.FightingOver(bWin);
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -132,9 +133,26 @@ public class WorldTests
         BaseTaskInfo quest = TaskManager.Instance.taskDataList.Find(t => t.curTaskID == 1001);
         Assert.Equal(0, quest.taskProgress);
         NpcDialogPopupManager npcs = AttackNpc();
+        // the damage the fighters show, in the order they show it, until the result
+        System.Func<List<string>> shown = () =>
+        {
+            FileServer.StartAtProxy();
+            List<string> numbers = new List<string>();
+            BloodNum[] up = new BloodNum[0];
+            Until(() =>
+            {
+                BloodNum[] now = Object.FindObjectsOfType<BloodNum>();
+                numbers.AddRange(now.Except(up).Select(b => b.number.text));
+                up = now;
+                return Object.FindObjectOfType<FightingResult>() != null;
+            });
+            return numbers;
+        };
+        List<string> damage = shown();
         FightingResult result = Fight();
         FightingDataProxy proxy = FightingDataProxy.Instance;
         Assert.NotEmpty(proxy.datas);
+        Assert.NotEmpty(damage);
         Assert.Equal(proxy.datas.Length - 1, proxy.index);
         Assert.True(proxy.IsWin());
         Assert.False(result.fail.activeSelf);
@@ -158,7 +176,9 @@ public class WorldTests
         RecordCombat record = RecordCombat.Instance;
         Assert.Equal(proxy.datas.Length, FightingDataProxy.Instance.datas.Length);
         Assert.All(FightingDataProxy.Instance.datas, c => Assert.NotNull(c.attack.gameObject));
-        Fight();
+        // the replay shows the fight as it was fought: the same damage and the same result
+        Assert.Equal(damage, shown());
+        Assert.False(Fight().fail.activeSelf);
         Back("RegionalMap");
     }
 
