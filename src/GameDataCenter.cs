@@ -33,7 +33,7 @@ public class GameDataCenter {
         socket.AddListener(new ActorList_Resp(), OnGetActorList);
         socket.AddListener(new PackageData_Resp(), OnGetPackageData);
         useEncrypt = CVar.GetSafeCvar("encrypt", false);
-        if (FileName == string.Empty) FileName = LoginSystem.uin.ToString();
+        FileName = LoginSystem.uin.ToString();
         LoadFile();
     }
 

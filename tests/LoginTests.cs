@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
@@ -126,6 +127,25 @@ public class LoginTests
         Click("UIServer/Ok");
         Assert.True(Until(() => Application.loadedLevelName == "RegionalMap"), Game.Log.ToString());
         Assert.False(CvarTable.GetWatchVar("music").Boolean);
+    }
+
+    [Fact]
+    public void EachAccountLoadsAndSavesItsOwnProfile()
+    {
+        NewAccountToRegister("20240026");
+        LoginScene.Type("CreatePlayer 后来人");
+        string profile = Path.Combine(Application.persistentDataPath, "20240026.xml");
+        Assert.True(Until(() => Application.loadedLevelName == "RegionalMap" && File.Exists(profile)), Game.Log.ToString());
+        LoginScene.Type("set music 0");
+        LoginSystem.Instance.Logout();
+        Assert.True(Until(AtLogin), Game.Log.ToString());
+        // the known account comes back to its own profile, untouched by the new one's settings
+        LoginScene.Type("Login 12345678 123456");
+        Assert.True(Until(() => GameObject.Find("Advice/Advice1") != null), Game.Log.ToString());
+        Click("Advice/Advice1");
+        Click("UIServer/Ok");
+        Assert.True(Until(() => Application.loadedLevelName == "RegionalMap"), Game.Log.ToString());
+        Assert.True(CvarTable.GetWatchVar("music").Boolean);
     }
 
     [Fact]
