@@ -1,8 +1,8 @@
 // The start: the host's part of the Login scene on the engine stand-in. It creates the scene's root
 // objects, runs frames, hands each line typed on standard input to the game's console (CmdTable) and
-// prints what the console writes, clicks an object on `click <object path>`, types into an input on
-// `type <object path> <text>` and presses the device's back key on `back`. At the end of input it quits
-// through the engine's quit path.
+// prints what the console writes, clicks an object on `click <object path>` as a touch does (an active
+// object with an enabled collider), types into an input on `type <object path> <text>` and presses the
+// device's back key on `back`. At the end of input it quits through the engine's quit path.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -89,9 +89,10 @@ public static class LoginScene
     }
 
     /// <summary>
-    /// Runs one typed line: `click <path>` sends NGUI's OnClick to the object, `type <path> <text>`
-    /// gives the input the text as the keyboard does (select, text, Enter), `back` is the device's
-    /// back key, anything else goes to the game's console.
+    /// Runs one typed line: `click <path>` sends NGUI's OnClick to the object when a touch reaches it
+    /// (active, with an enabled collider), `type <path> <text>` gives the input the text as the
+    /// keyboard does (select, text, Enter), `back` is the device's back key, anything else goes to
+    /// the game's console.
     /// </summary>
     public static void Type(string line)
     {
@@ -100,6 +101,8 @@ public static class LoginScene
             GameObject go = GameObject.Find(line.Substring(6).Trim());
             if (go == null)
                 Console.WriteLine("no object " + line.Substring(6).Trim());
+            else if (!go.activeInHierarchy || go.collider == null || !go.collider.enabled)
+                Console.WriteLine("no touch reaches " + line.Substring(6).Trim());
             else
                 go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
             return;

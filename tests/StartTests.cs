@@ -38,6 +38,22 @@ public class StartTests
     }
 
     [Fact]
+    public void AClickReachesTheLoginButtonOnlyWhileItsColliderIsEnabled()
+    {
+        Game.Boot();
+        LoginScene.Type("Login 12345678 654321");
+        MessageBox refused = Find<MessageBox>();
+        Assert.Equal("帐号或密码错误，请重新输入", refused.Text);
+        LoginScene.Type("click Single/Ok");
+        LoginScene.Type("click UILogin(Clone)/Login");
+        // the request is out and the button's collider off: a second touch sends nothing
+        LoginScene.Type("click UILogin(Clone)/Login");
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType<MessageBox>().Any(b => b != refused), 150), Game.Log.ToString());
+        EngineHost.RunFrames(10);
+        Assert.Single(Object.FindObjectsOfType<MessageBox>());
+    }
+
+    [Fact]
     public void TypedTextIsSentAsAChatLineAndSetsTheSalePrice()
     {
         Game.Login();
