@@ -145,6 +145,22 @@ public class UpdateTests : IDisposable
     }
 
     [Fact]
+    public void AChangedInstalledClientIsReplacedByTheWholeServedClient()
+    {
+        // the low card holds the chain while the installed client is changed
+        Game.Boot("data-old", "GetSDCardFreeSize=1024");
+        byte[] changed = Installed();
+        changed[5] ^= 1;
+        File.WriteAllBytes(Application.dataPath, changed);
+        File.AppendAllLines(Path.Combine(Application.persistentDataPath, "device.txt"), new[] { "GetSDCardFreeSize=1073741824" });
+        LoginScene.Type("click Single/Ok");
+        Assert.True(EngineHost.RunUntil(() => Shows("客户端被非法修改，请下载完整包"), 150), Game.Log.ToString());
+        LoginScene.Type("click Single/Ok");
+        Assert.Contains("<name>c_100_1.apk</name><crc>" + Crc(Install()) + "</crc>",
+            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Files/Unity/Android/crcfile.xml")));
+    }
+
+    [Fact]
     public void AClientWithAWrongCrcIsRefusedAndTheRetryResumesFromItsPartialFile()
     {
         byte[] unused, v101 = Client(new byte[0], 60000, out unused);
