@@ -42,10 +42,12 @@ public class PvpTests
 
     /// <summary>
     /// The fight the challenge started, as the start plays it: FightingZone replays the server's
-    /// rounds and shows the result, whose OK goes back to the regional map.
+    /// rounds, showing their damage over the fighters (the last round's 500), and shows the result,
+    /// whose OK goes back to the regional map.
     /// </summary>
     static void FightAndBack()
     {
+        Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<BloodNum>(), b => b.number.text == "-500"));
         WorldTests.Fight();
         WorldTests.Back("RegionalMap");
     }
@@ -155,10 +157,9 @@ public class PvpTests
         int coin = ActorManager.Instance.Coin;
         Click(Find<CountryBattleUI>(), "Auto");
         Until(() => CountryBattleManager.Instance.GetBattleData().isAutoBattle && ActorManager.Instance.Coin == coin - 5000);
-        FighterInfo[] side = { new FighterInfo { id = 1, resId = 1, name = "关羽" } };
         bool confirmed = false;
         SocketClient.Instance.AddListener(new NationConfirm_Resp(), m => confirmed = true);
-        Push(new NationVideo_Resp { lid = 1, left = side, rid = 1, right = side, win = 1, combat = new NationCombatData[0], end = true });
+        // the server stand-in pushes the player's fight a few seconds after entering
         Until(() => Rival() == "关羽");
         // back from the replay, the battle window opens again and confirms it
         FightAndBack();
@@ -223,10 +224,11 @@ public class PvpTests
         Click(ui, "Tabs/Robbery");
         Until(() => Find<RobberyCar>() != null);
         RobberyCar car = Find<RobberyCar>();
+        int coin = ActorManager.Instance.Coin + car.prey.level * 100;
         car.SendMessage("OnClick");
         Until(() => Rival() == car.prey.name && EscortTempData.Instance.huntleft == 2);
         FightAndBack();
-        Until(() => Find<EscortUI>() != null && Find<EscortUI>().robUI.gameObject.activeSelf);
+        Until(() => Find<EscortUI>() != null && Find<EscortUI>().robUI.gameObject.activeSelf && ActorManager.Instance.Coin == coin);
     }
 
     [Fact]
@@ -263,7 +265,7 @@ public class PvpTests
         FightAndBack();
         Until(() => Find<MonsterTower>() != null);
         ui = Find<MonsterTower>();
-        Until(() => ui.lbfloor.text == "第2层");
+        Until(() => ui.lbfloor.text == "第2层" && ui.lbguard.text.Contains("桃园客"));
     }
 
     static void HeartBeat(int hour, int minute)

@@ -238,9 +238,9 @@ public class WorldTests
 
         // the fight fatigue has passed
         ActorManager.Instance.killTime -= 12;
-        SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 1, health = 45, bosspos = 301, bossid = 3100, bosslv = 60 });
+        SocketClient.Instance.dispatch.DispatchMsg(110007, new BossBegin_Resp { step = 1, health = 100, bosspos = 301, bossid = 3100, bosslv = 60 });
         Assert.Equal("魔王", boss.bossInfo.bossName.text);
-        Assert.Equal(0.45f, boss.bossInfo.bloodItem.sliderValue);
+        Assert.Equal(1f, boss.bossInfo.bloodItem.sliderValue);
         npcs.ShowNpcDialog(301);
         Click(Object.FindObjectOfType<NpcDialog>(), "Item1");
         Logged("receive pk boss data");
@@ -248,6 +248,8 @@ public class WorldTests
         Assert.Equal(800, RecordCombat.Instance.combatList[0].hurtDatas[0].damage);
         Fight();
         Back("RegionalMap");
+        // the boss's 100000 health less the fight's 800
+        Until(() => boss.bossInfo != null && boss.bossInfo.bloodItem.sliderValue == 0.99f);
 
         Assert.IsType<EnterBoss>(Hud("ShowBoss"));
         SocketClient.Instance.dispatch.DispatchMsg(110008, new BossEnd_Resp());

@@ -1,4 +1,4 @@
-// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking and the nation war's auto-battle, kept between requests; the timed events' pushes.
+// Stand-in for the game server: the arena's buffs and rivals, escorts, the tower's floors and cards, the honour ranking, the nation war's auto-battle and fights and the world boss's health, kept between requests; the timed events' pushes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
+using System.Xml.Serialization;
 
 /// <summary>
 /// The arena starts as the ArenaFetch_Resp data file has it: a buff (0-3 for energy, the rest for
@@ -16,10 +17,13 @@ using System.Xml;
 /// the main hero's level times 100, 150 or 200 silver by its type, fleeing keeps it on its plot with
 /// that silver, and the silver is paid on arrival. Each escort started takes one of the EscortCur_Resp
 /// data file's escorts left, and each robbery one of its hunts; a robbery is fought against the prey
-/// chosen among the RobberyCur_Resp data file's (the RobberyFight_Resp data file's fight under its name).
+/// chosen among the RobberyCur_Resp data file's (the RobberyFight_Resp data file's fight under its name),
+/// and a won robbery takes the prey's caravan: its level times 100 silver.
 /// The tower's floor list comes from the Tower_Resp data file: a floor's
 /// detail is its entry there, floors up to the top one are taken (their guard may be challenged, and
-/// holds the floor until the daily reset), and a won attack raises the top floor.
+/// holds the floor until the daily reset), and a won attack raises the top floor. A challenge is fought
+/// against the floor's guard (the TowerPK_Resp data file's fight under the guard's name); the winner
+/// guards the floor at full health and leaves the floor it guarded empty.
 /// Auto-guard, once bought, is reported in every later list. A tower card must be in the bag and is
 /// used up: the double card adds the time of the TowerDoublePoll_Resp data file to the double time
 /// left, the health card adds the points of the TowerHealthPoll_Resp data file (up to 1000).
@@ -28,7 +32,11 @@ using System.Xml;
 /// that stand n pages above the own rank; each page further up than before costs 200 silver. A duel is
 /// fought against the ranked player challenged (the FamePk_Resp data file's fight under the rival's name);
 /// speeding up the duel cooldown costs 10 gold. The daily reward (the FameCol_Resp data file's honour for
-/// the rank settled) is given once. The nation war's auto-battle (service 0) costs 5000 silver.
+/// the rank settled) is given once. The nation war's auto-battle (service 0) costs 5000 silver. A player
+/// who has entered the nation war is pushed a fight (the NationVideo_Resp data file's) WarFightAfter
+/// seconds after entering and after each fight confirmed, until it leaves or the war of the Events data
+/// file ends. A boss fight is fought against the boss less the damage of the fights before; after it
+/// the boss's begin push goes again with the boss's health left, in percent.
 /// </summary>
 public partial class Session
 {
@@ -42,6 +50,12 @@ public partial class Session
     const int ChallengePage = 5;
     long doubleEnd;
     List<System.Threading.Timer> eventTimers;
+    long warEnd;
+    bool inWar;
+    System.Threading.Timer warFight;
+    const int WarFightAfter = 5;
+    BossBegin_Resp bossBegin;
+    int bossDamage;
 
     /// <summary>
     /// Starts the timed events of the Replies/Events.xml data file for the player logged in (once a
@@ -78,8 +92,8 @@ public partial class Session
             field.SetValue(push, array);
         }
         int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        if (push is BattleBeg_Resp b) b.begtime = now;
-        if (push is BossBegin_Resp o) o.begtime = now;
+        if (push is BattleBeg_Resp b) { b.begtime = now; warEnd = now + b.lefttime; }
+        if (push is BossBegin_Resp o) { o.begtime = now; bossBegin = o; }
         if (push is PushMsg_Resp m) { m.start += now; m.end += now; }
         if (push is RunOffReward_Resp r) runOff = r;
         push.uin = uin;
@@ -152,16 +166,23 @@ public partial class Session
         resp.huntleft -= robberies;
     }
 
-    void Rob(RobberyFight_Req req, RobberyFight_Resp resp)
+    /// <summary>
+    /// True when the robbery is won: its silver is added, to be pushed after the fight's reply.
+    /// </summary>
+    bool Rob(RobberyFight_Req req, RobberyFight_Resp resp)
     {
         HunterInfo prey = ((RobberyCur_Resp)GameServer.Reply(new RobberyCur_Req())).preys.FirstOrDefault(p => p.uin == req.attack_uin);
         if (prey == null || ((EscortCur_Resp)GameServer.Reply(new EscortCur_Req())).huntleft <= robberies)
         {
             resp.errno = 1;
-            return;
+            return false;
         }
         robberies++;
         resp.right[0].name = prey.name;
+        if (resp.win != 1) return false;
+        LoadMoney();
+        coin += prey.level * 100;
+        return true;
     }
 
     void EscortStart(EscortStart_Req req, CmdResponse resp)
@@ -198,7 +219,9 @@ public partial class Session
 
     void TowerList(Tower_Resp resp)
     {
+        resp.floors = Tower().floors;
         resp.topfloor = Tower().topfloor;
+        resp.myfloor = Tower().myfloor;
         resp.autodefeat = Tower().autodefeat;
         resp.hppoint = Tower().hppoint;
         resp.doubleleft = DoubleLeft();
@@ -274,6 +297,33 @@ public partial class Session
         }
     }
 
+    void TowerChallenge(TowerPK_Req req, TowerPK_Resp resp)
+    {
+        FloorInfo f = Array.Find(Tower().floors, x => x.floor == req.floor);
+        if (f == null)
+        {
+            resp.errno = 1;
+            return;
+        }
+        resp.right[0].name = f.name;
+        if (resp.win == 1)
+        {
+            FloorInfo mine = Array.Find(Tower().floors, x => x.floor == Tower().myfloor);
+            if (mine != null)
+            {
+                mine.fuin = 0;
+                mine.name = "";
+                mine.lv = 0;
+            }
+            f.fuin = uin;
+            f.name = server.Accounts.NameOf(uin);
+            f.nation = server.Accounts.ActorList(uin).nation;
+            f.lv = Heroes()[0].level;
+            f.health = 100;
+            Tower().myfloor = req.floor;
+        }
+    }
+
     RankInfo[] FameRanks()
     {
         if (fameRanks == null)
@@ -324,6 +374,41 @@ public partial class Session
         fameCollected = true;
         honor += resp.honor;
         PushDrop(3, honor, null);
+    }
+
+    /// <summary>
+    /// Entering the war, or confirming a fight while in it, sets the next fight's timer; leaving ends the fights.
+    /// </summary>
+    void NationWar(CmdRequest req)
+    {
+        inWar = req.cmd == (int)Req.ENTERBATTLE_REQ || inWar && req.cmd == (int)Req.NATIONCONFIRM_REQ;
+        if (inWar)
+        {
+            warFight = new System.Threading.Timer(_ => WarFight(), null, WarFightAfter * 1000, System.Threading.Timeout.Infinite);
+        }
+    }
+
+    void WarFight()
+    {
+        if (!inWar || DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= warEnd) return;
+        using (FileStream f = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Replies", "NationVideo_Resp.xml")))
+        {
+            NationVideo_Resp push = (NationVideo_Resp)new XmlSerializer(typeof(NationVideo_Resp)).Deserialize(f);
+            push.uin = uin;
+            Send(push);
+        }
+    }
+
+    /// <summary>
+    /// The boss's begin push with its health left after this fight, or null without a boss.
+    /// </summary>
+    CmdResponse BossFight(PKBoss_Resp resp)
+    {
+        resp.boss.health -= bossDamage;
+        bossDamage += resp.combat.SelectMany(c => c.hurtDatas).Where(h => h.id == resp.boss.id).Sum(h => h.damage);
+        if (bossBegin == null) return null;
+        bossBegin.health = (resp.boss.maxHealth - bossDamage) * 100 / resp.boss.maxHealth;
+        return bossBegin;
     }
 
     /// <summary>

@@ -253,12 +253,13 @@ public partial class Session
             case Req.FETCHARENA_REQ: ArenaState((ArenaFetch_Resp)resp); break;
             case Req.USEARENABUF_REQ: ArenaBuff((ArenaUseBuf_Req)req, (ArenaUseBuf_Resp)resp); break;
             case Req.PKARENA_REQ: ArenaChallenge((ArenaPK_Req)req, (ArenaPK_Resp)resp); break;
-            case Req.TRY_HUNTING_REQ: Rob((RobberyFight_Req)req, (RobberyFight_Resp)resp); break;
             case Req.TRY_GUARD_REQ: EscortStart((EscortStart_Req)req, resp); break;
             case Req.UPDATE_TRAP_PLOT_REQ: EscortFight((EscortFight_Req)req, (EscortFight_Resp)resp); break;
             case Req.TOWER_REQ: TowerList((Tower_Resp)resp); break;
             case Req.TOWERDL_REQ: TowerDetail((TowerDl_Req)req, (TowerDl_Resp)resp); break;
             case Req.TOWERDF_REQ: TowerAttack((TowerDf_Req)req, (TowerDf_Resp)resp); break;
+            case Req.TOWERPK_REQ: TowerChallenge((TowerPK_Req)req, (TowerPK_Resp)resp); break;
+            case Req.ENTERBATTLE_REQ: case Req.NATIONCONFIRM_REQ: case Req.LEVBATTLE_REQ: NationWar(req); break;
             case Req.FAMEWORD_REQ: FameWorld((FameWord_Req)req, (FameWord_Resp)resp); break;
             case Req.FAMEPK_REQ: FameDuel((FamePk_Req)req, (FamePk_Resp)resp); break;
             case Req.FAMESPEED_REQ: Pay(1, 10, resp); break;
@@ -268,6 +269,20 @@ public partial class Session
             case Req.AUTO_DEFEAT_TOWER_REQ: Tower().autodefeat = 1; break;
             case Req.TOWER_DOUBLE_POLL_REQ: TowerDoubleCard((TowerDoublePoll_Req)req, (TowerDoublePoll_Resp)resp); break;
             case Req.TOWER_HEALTH_POLL_REQ: TowerHealthCard((TowerHealthPoll_Req)req, (TowerHealthPoll_Resp)resp); break;
+            case Req.TRY_HUNTING_REQ:
+            {
+                bool won = Rob((RobberyFight_Req)req, (RobberyFight_Resp)resp);
+                Send(resp);
+                if (won) PushDrop(2, coin, null);
+                return;
+            }
+            case Req.PKBOSS_REQ:
+            {
+                CmdResponse health = BossFight((PKBoss_Resp)resp);
+                Send(resp);
+                if (health != null) Send(health);
+                return;
+            }
             case Req.CHATMSG_REQ:
             {
                 Send(resp);
