@@ -310,7 +310,7 @@ public class GameServer
     /// The reply's starting values from the data file Replies/&lt;reply type&gt;.xml (the reply in
     /// XmlSerializer's form), or null when there is none.
     /// </summary>
-    static CmdResponse FromData(Type t)
+    internal static CmdResponse FromData(Type t)
     {
         string file = t == null ? null : Path.Combine(AppContext.BaseDirectory, "Replies", t.Name + ".xml");
         if (file == null || !File.Exists(file)) return null;

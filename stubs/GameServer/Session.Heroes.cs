@@ -332,9 +332,17 @@ public partial class Session
     {
         trainedFrom.Remove(a.id);
         int exp = (int)Math.Min(seconds, TrainingSeconds) * TrainingExpPerSecond;
-        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
-        push.actors = new[] { GiveExp(a, exp) };
-        Send(push);
+        PushExp(exp, a);
         return exp;
+    }
+
+    /// <summary>
+    /// Gives exp to each hero named, sent as the game's exp push.
+    /// </summary>
+    void PushExp(long exp, params ActorDataResp[] to)
+    {
+        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
+        push.actors = to.Select(a => GiveExp(a, exp)).ToArray();
+        Send(push);
     }
 }

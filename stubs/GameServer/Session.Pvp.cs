@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using System.Xml.Serialization;
 
 /// <summary>
 /// The arena starts as the ArenaFetch_Resp data file has it: a buff (0-3 for energy, the rest for
@@ -391,12 +390,9 @@ public partial class Session
     void WarFight()
     {
         if (!inWar || DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= warEnd) return;
-        using (FileStream f = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Replies", "NationVideo_Resp.xml")))
-        {
-            NationVideo_Resp push = (NationVideo_Resp)new XmlSerializer(typeof(NationVideo_Resp)).Deserialize(f);
-            push.uin = uin;
-            Send(push);
-        }
+        CmdResponse push = GameServer.FromData(typeof(NationVideo_Resp));
+        push.uin = uin;
+        Send(push);
     }
 
     /// <summary>

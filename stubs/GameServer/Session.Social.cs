@@ -213,7 +213,7 @@ public partial class Session
                 LoadMoney();
                 coin += int.Parse(row[3]);
                 PushDrop(2, coin, null);
-                PushExp(int.Parse(row[2]));
+                PushExp(int.Parse(row[2]), Heroes()[0]);
                 break;
             }
             case Req.FETCH_OFFICAL_REQ:
@@ -289,7 +289,7 @@ public partial class Session
                 string[] row = Table("OnLineReward").FirstOrDefault(c => int.Parse(c[0]) == r.step);
                 if (r.step != onlineStep || row == null) { resp.errno = 1; break; }
                 GiveGoods(row[3], row[4]);
-                PushExp(int.Parse(row[2]));
+                PushExp(int.Parse(row[2]), Heroes()[0]);
                 r.step = onlineStep = r.step < 3 ? r.step + 1 : 0;
                 break;
             }
@@ -348,16 +348,6 @@ public partial class Session
         LoadBag();
         int[] n = nums.Split(',').Select(int.Parse).ToArray();
         PushDrop(0, 0, goodIds.Split(',').Select((g, i) => NewItem(int.Parse(g), n[i])).ToArray());
-    }
-
-    /// <summary>
-    /// Gives exp to the main hero, sent as the game's exp push.
-    /// </summary>
-    void PushExp(int exp)
-    {
-        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
-        push.actors = new[] { GiveExp(Heroes()[0], exp) };
-        Send(push);
     }
 
     /// <summary>

@@ -99,9 +99,7 @@ public partial class Session
         }
         foreach (ActorDataResp a in Heroes())
             a.exercise += reward.prac;
-        AddExp_Resp exp = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
-        exp.actors = Heroes().Select(a => GiveExp(a, reward.exp)).ToArray();
-        Send(exp);
+        PushExp(reward.exp, Heroes().ToArray());
         Drop_Resp drop = (Drop_Resp)GameServer.NewResponse(typeof(Drop_Resp), (int)Resp.DROP_RESP);
         drop.coin_type = drop.coin_num = new int[0];
         drop.itemRsp = new ItemDrop[0];
@@ -169,10 +167,7 @@ public partial class Session
             resp.errno = 1;
             return;
         }
-        int exp = DungeonExp(autoDungeon);
+        PushExp(DungeonExp(autoDungeon), Heroes().ToArray());
         autoDungeon = 0;
-        AddExp_Resp push = (AddExp_Resp)GameServer.NewResponse(typeof(AddExp_Resp), (int)Resp.ADDEXP_RESP);
-        push.actors = Heroes().Select(a => GiveExp(a, exp)).ToArray();
-        Send(push);
     }
 }
