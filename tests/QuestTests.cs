@@ -190,6 +190,29 @@ public class QuestTests
     }
 
     [Fact]
+    public void SevenDayTodayIsClaimedOnceAndKeptOnReopening()
+    {
+        SocialTests.Enter();
+        SevenDayReward seven = SevenDayReward.Instance;
+        SocialTests.Click(seven.sDayBtn, "Button");
+        SevenDayItem today = seven.sevenDaysPanel.GetComponentsInChildren<SevenDayItem>().First(i => i.button.data == 1);
+        Assert.Equal("签到", today.buttonName.text);
+        int stones = SocialTests.Count(4001), pills = SocialTests.Count(4018);
+        today.button.gameObject.SendMessage("OnClick");
+        // The first day's goods: a 强化石 and a 资质丹.
+        SocialTests.Until(() => today.buttonName.text == "已签到" && SocialTests.Count(4001) == stones + 1 && SocialTests.Count(4018) == pills + 1);
+        Assert.False(today.buttonCollider.enabled);
+        // A second claim of the day is refused and gives nothing.
+        seven.sevenDaysPanel.rewardBtnClick(1);
+        SocialTests.Until(() => Object.FindObjectOfType<MessageBox>() != null);
+        Assert.Equal(stones + 1, SocialTests.Count(4001));
+        seven.sevenDaysPanel.Close();
+        EngineHost.RunFrames(2);
+        SevenDaysPanel again = (SevenDaysPanel)seven.ShowSevenDaysPanel();
+        Assert.Equal("已签到", again.GetComponentsInChildren<SevenDayItem>().First(i => i.button.data == 1).buttonName.text);
+    }
+
+    [Fact]
     public void OnlineRewardIsClaimedWhenItsTimeIsUp()
     {
         SocialTests.Enter();

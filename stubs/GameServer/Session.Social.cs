@@ -20,6 +20,7 @@ public partial class Session
     Activity_Resp activity;
     TreasureInfo_Resp treasure;
     int conDayFlag = -1;
+    int sevenDayInfo = -1;
     int onlineStep = -1;
     /// <summary>
     /// Rows claimed of the sign-in chests' tables: the streak's (ContinuousEntry) and the total's (CumulativeEntry).
@@ -266,9 +267,18 @@ public partial class Session
                 break;
             }
             case Req.GET_CURRDAY_REWARD_REQ:
-                if (conDayFlag < 0) conDayFlag = server.Accounts.ActorList(uin).conDayFlag;
+            {
+                // Today is the player's registered day: its SevenDay row, once (bit day-1 of sevenDayInfo).
+                AcotorMgrResp a = server.Accounts.ActorList(uin);
+                if (conDayFlag < 0) conDayFlag = a.conDayFlag;
+                if (sevenDayInfo < 0) sevenDayInfo = a.sevenDayInfo;
+                string[] row = Table("SevenDay").FirstOrDefault(c => int.Parse(c[0]) == a.registedDays);
+                if (row == null || (sevenDayInfo & (1 << (a.registedDays - 1))) != 0) { resp.errno = 1; break; }
+                sevenDayInfo |= 1 << (a.registedDays - 1);
+                GiveGoods(row[1], row[2]);
                 ((SevenDayReward_Resp)resp).continueInfo = conDayFlag;
                 break;
+            }
             case Req.GET_CONDAY_REWARD_REQ:
             {
                 SevenDayConReward_Resp r = (SevenDayConReward_Resp)resp;
