@@ -132,7 +132,8 @@ public class ActivityManager : ISystem
         int actId = act.id;
         int activityNum = 0;
 
-        // Assumes activity has already been fetched; Array.Find throws on a null array.
+        // Nothing is counted until activity has been fetched.
+        if (activityData.activity == null) return;
         DayActivity day = Array.Find(activityData.activity, p => p.mId == actId);
         if (day != null)
         {
