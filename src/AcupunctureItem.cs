@@ -110,15 +110,17 @@ public class AcupunctureItem {
         int cave=currentPlayer.cave;
 
         int quo=cave/3;//完整
-        map.sprites[quo].sprite.spriteName = "ui_skill_xuewei_bottom";
-        map.sprites[quo].sprite.transform.localScale=new Vector3(panelJs.caveBSize, panelJs.caveBSize, 1);
-        map.sprites[quo].obj.collider.enabled = true;
+        if(quo<map.sprites.Length) {
+            map.sprites[quo].sprite.spriteName = "ui_skill_xuewei_bottom";
+            map.sprites[quo].sprite.transform.localScale=new Vector3(panelJs.caveBSize, panelJs.caveBSize, 1);
+            map.sprites[quo].obj.collider.enabled = true;
+        }
         for(int i=0;i<quo;i++) {
             map.sprites[i].sprite.spriteName = "ui_skill_xuewei_open";
         }
         // Point quo's own incoming line is highlighted too, so the path up to the active point
         // shows as opened.
-        for(int i=0;i<=quo;i++) {
+        for(int i=0;i<=quo && i<map.sprites.Length;i++) {
             if(map.sprites[i].superior>0) {
                 var scale = lineMap[i].transform.localScale;
                 scale.y = 8;
