@@ -163,6 +163,7 @@ public class AutoOnLineManager : ISystem
                 this.RequestAnHour();
                 anHourCheck = true;
             }
+            anHourAskBox = null;
         }
         yield return null;
     }
@@ -178,6 +179,10 @@ public class AutoOnLineManager : ISystem
         ActorManager.Instance.leftAutoTime = resp.autoLeft;
         ActorManager.Instance.accAutoTime = resp.accLeftTime;
         ActorManager.Instance.accAutoType = resp.type;
+        receiveTotalTime = resp.autoLeft;
+        beginTime = FrameWork.Instance.ServerTime;
+        receiveAcctime = resp.accLeftTime;
+        begainAccSvrTime = FrameWork.Instance.ServerTime;
         // The count is lowered locally; the response carries no new count.
         ActorManager.Instance.accLeftCount--;
 
@@ -220,6 +225,7 @@ public class AutoOnLineManager : ISystem
             {
                 yield return null;
             }
+            askBox = null;
         }
         yield return null;
     }
@@ -399,7 +405,7 @@ public class AutoOnLineManager : ISystem
     {
         if (runOffPanel != null)
         {
-            runOffPanel.Close();
+            runOffPanel = null;
         }
     }
     private void CloseOffLine(UIBase ui)
