@@ -70,14 +70,20 @@ public class BigMapSys : ISystem
     private void DownloadTexture()
     {
         // Only starts a new load when there is no bundle yet; the texture is taken from a finished load only.
-        if (wwwMap == null || wwwMap.assetBundle == null)
+        if (wwwMap == null || (wwwMap.isDone && wwwMap.assetBundle == null))
         {
             Debugger.Log("load map texture");
             wwwMap = DownLoad.Load("map_all");
         }
 
-        if (bigMapUI != null && wwwMap != null && wwwMap.isDone)
+        if (bigMapUI != null && wwwMap != null)
         {
+            // An unfinished load is looked at again on a later frame.
+            if (!wwwMap.isDone)
+            {
+                Timer.Instance.Add(new TimerProc(0, msg => DownloadTexture(), false));
+                return;
+            }
             bigMapUI.SetMap(wwwMap.assetBundle.mainAsset as Texture);
             if (tp != null)
             {
