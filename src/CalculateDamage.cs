@@ -233,7 +233,7 @@ public class CalculateDamage
 
         float curLevel = cbData.attack.level;
         float damage = targetMaker.damage;
-        float defense = targetMaker.defense;
+        float defense = cbData.attack.defense;
         float subNumber = curLevel * 5.5f + curLevel * curLevel / 2;
         float floatNumber = 0.9f + 0.2f * UnityEngine.Random.Range(0f, 1f);
 

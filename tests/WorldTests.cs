@@ -307,7 +307,7 @@ public class WorldTests
     {
         Random.seed = 3;
         // at level 10 a defence of 105 neither lowers nor raises the damage
-        ActorData attack = new ActorData { level = 10, damage = 100, hitsPercent = 1, criPercent = 1, criDamage = 2 };
+        ActorData attack = new ActorData { level = 10, damage = 100, defense = 105, hitsPercent = 1, criPercent = 1, criDamage = 2 };
         ActorData target = new ActorData { defense = 105, damage = 50 };
         CombatData crit = Hit(attack, target);
         Assert.InRange(crit.hurtDatas[0].damage, 180, 220);
@@ -317,6 +317,8 @@ public class WorldTests
         attack.hitsPercent = 0;
         target.dodgePercent = 1;
         target.counterAttackRage = 1;
+        // the counter is lowered by the attacker's defence, not by the target's own
+        target.defense = 1000;
         HurtData dodged = Hit(attack, target).hurtDatas[0];
         Assert.Equal(0, dodged.damage);
         Assert.InRange(dodged.hitBack, 45, 55);
