@@ -239,10 +239,14 @@ public class DungeonWorld : World {
             map = null;
         }
         
-        // ui is set to null when the bubble closes, so this assumes the bubble is still open.
-        ui.Close();
+        // ui is set to null when the bubble closes, so it is closed here only while still open.
+        if (ui) {
+            ui.Close();
+        }
 
-        Destroy(uiQuit, 0.1f);
+        if (uiQuit) {
+            Destroy(uiQuit.gameObject, 0.1f);
+        }
 
         Debugger.Log("DungeonWorld OnUnLoadMap");
         Instance = null;
