@@ -170,6 +170,11 @@ public class EquipmentSys : ISystem
         }
         else
         {
+            if (data.isEquipt)
+            {
+                equipmentData.equiptedMap.Remove(data.equiptItem.uId);
+                ItemManager.Instance.AddItem(data.equiptItem);
+            }
             ErrorTips.Instance.ShowErrorInfo(resp.errno);
         }
         // The entry is removed whether the request succeeded or failed, so each seq is handled
@@ -244,9 +249,16 @@ public class EquipmentSys : ISystem
         }
         Debugger.Log("equip equipment: equipItemUid is {0},equipItemGoodId is {1}, playerName is {2},equiptType is {3}", data.equiptItem.uId, data.equiptItem.goodId, data.equiptPlayer.actorName, data.equiptType);
         // When offline, the request is never stored or sent, and the bag and map changes above
-        // stay in place.
+        // are undone.
         if (!SocketClient.Instance.IsConnected)
+        {
+            if (data.isEquipt)
+            {
+                equipmentData.equiptedMap.Remove(data.equiptItem.uId);
+                ItemManager.Instance.AddItem(data.equiptItem);
+            }
             return;
+        }
         equipmentData.propertyDataMap.Add(request.seq, data);
         SocketClient.Instance.Write(request);
     }
