@@ -281,7 +281,7 @@ public class EscortSys : ISystem
 
         // Cooldowns are measured from the moment this response arrives, so both start times are
         // reset to the current server time.
-        state = EscortState.Begin;
+        state = rsp.inguard ? (rsp.havehunter ? EscortState.Stand : EscortState.FindGo) : EscortState.Begin;
         tempData.start = true;
         tempData.curplot = rsp.curplot;
         tempData.enemy = rsp.hunter;
