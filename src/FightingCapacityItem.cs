@@ -38,7 +38,7 @@ public class FightingCapacityItem : UIBase
         char[] cur = FightingCapacity.Instance.curFCNum.ToString().ToCharArray();
         char[] last = number.ToString().ToCharArray();
         current = new char[cur.Length];
-        this.last = new char[last.Length];
+        this.last = new char[Mathf.Min(last.Length, cur.Length)];
 
         length = this.last.Length - 1;
 
@@ -60,7 +60,7 @@ public class FightingCapacityItem : UIBase
 
         for (int i = 0; i < this.last.Length; i++)
         {
-           this.last[this.last.Length - 1 - i] = last[i];
+           this.last[i] = last[last.Length - 1 - i];
         }
     }
 
