@@ -22,6 +22,7 @@ public class FightingDataProxy : MonoBehaviour
     private CVar maxLoads;
     private float progress;
     private int yieldCount;
+    private HashSet<ActorData> failedActors = new HashSet<ActorData>();
     //UI
     private FightingResult fightUI;
     private SkipUI skip;
@@ -122,6 +123,7 @@ public class FightingDataProxy : MonoBehaviour
         bLoading = true;
         ActorManager mgr = ActorManager.Instance;
         actorList.Clear();
+        failedActors.Clear();
         // At most the first 5 fighters on the player's side are loaded, and undeployed ones among
         // them are skipped. The enemy side is loaded in full.
         int count = Mathf.Min(mgr.fightList.Count, 5);
@@ -164,7 +166,7 @@ public class FightingDataProxy : MonoBehaviour
             noStart = false;
             foreach (var data in startList)
             {
-                if (!data.isStart)
+                if (!data.isStart && !failedActors.Contains(data))
                 {
                     noStart = true;
                     break;
@@ -263,7 +265,14 @@ public class FightingDataProxy : MonoBehaviour
         }
         yieldCount++;
         AssetBundle bundle = www.assetBundle;
-        obj = bundle.mainAsset as GameObject;
+        obj = bundle != null ? bundle.mainAsset as GameObject : null;
+        if (obj == null)
+        {
+            Debugger.LogWarning("FightingDataProxy load actor failed: {0}", name);
+            failedActors.Add(data);
+            progress++;
+            yield break;
+        }
         var go = UnGfx.CreateGemini(template, obj);
         actor = go.GetComponent<Actor>();
         actor.data = data;
