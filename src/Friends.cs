@@ -84,7 +84,7 @@ public class FriendData
         if (info != null)
         {
             friendlist.Remove(info);
-            allfiendList.Remove(info);
+            allfiendList.RemoveAll(p => p.fuin == fuin);
             return true;
         }
         return false;
