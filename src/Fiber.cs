@@ -21,6 +21,7 @@ public class Fiber
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal EngineWait wait;
         internal bool done;
+        internal int frame = -1;
 
         public bool IsDone
         {
@@ -65,7 +66,8 @@ public class Fiber
     }
 
     /// <summary>
-    /// Runs the coroutine at once up to its first yield, then once a frame from Update.
+    /// Runs the coroutine at once up to its first yield, then once a frame from Update; what yields
+    /// for the next frame goes on only in a later frame than the one it yielded in.
     /// </summary>
     public Routine StartCoroutine(IEnumerator routine)
     {
@@ -108,7 +110,7 @@ public class Fiber
         Routine[] list = routines.ToArray();
         foreach (var r in list)
         {
-            if (!r.done)
+            if (!r.done && Time.frameCount > r.frame)
             {
                 Step(r);
             }
@@ -163,6 +165,7 @@ public class Fiber
             object y = top.Current;
             if (y == null || y is ValueType || y is string)
             {
+                r.frame = Time.frameCount;
                 return;
             }
 

@@ -479,7 +479,7 @@ public class GuideManager : ISystem
             GetCurrentGuideInfo();
         }
         guideMaskPanel.ResetColliderPos();
-        // StartGuide is run again only after a 100 second wait.
+        // StartGuide is run again after a one frame wait.
         Fiber.Instance.StartCoroutine(RestartGuide());
     }
 
@@ -581,7 +581,7 @@ public class GuideManager : ISystem
 
         curGuideInfo = null;
         guideNpcTip.Close();
-        GameObject.Destroy(guideMaskPanel);
+        GameObject.Destroy(guideMaskObject);
     }
 
     /// <summary>
@@ -589,8 +589,8 @@ public class GuideManager : ISystem
     /// </summary>
     IEnumerator RestartGuide()
     {
-        // The wait time is in seconds.
-        yield return new WaitForSeconds(100f);
+        // The wait is one frame.
+        yield return null;
 
         StartGuide();
     }

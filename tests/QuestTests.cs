@@ -78,7 +78,6 @@ public class QuestTests
         Assert.Equal("MenuExp", guide.savedObject.name);
         guide.savedObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         Assert.Equal(2, guide.curGuideInfo.guideId);
-        EngineHost.RunFrames(100 * 30 + 5);
         SocialTests.Until(() => guide.savedObject.name == "ShowPractice");
         guide.savedObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         SocialTests.Until(() => Quest(1001) == null);

@@ -332,6 +332,7 @@ namespace UnityEngine
             RunPendingLevel();
             behaviours.RemoveAll(mb => mb.destroyed);
             coroutines.RemoveAll(c => c.done);
+            Time.EndFrame();
         }
 
         static float RealTimeDelta(double now)

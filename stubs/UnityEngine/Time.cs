@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine's Time: frame time advanced by EngineHost.Step; realtimeSinceStartup is real elapsed time.
+// frameCount goes up as a frame ends, so what a host does between frames belongs to the next one.
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -21,10 +22,11 @@ namespace UnityEngine
 
         internal static void Advance(float unscaled)
         {
-            frameCount++;
             deltaTime = unscaled * scale;
             time += deltaTime;
         }
+
+        internal static void EndFrame() { frameCount++; }
 
         internal static void ResetClock()
         {
