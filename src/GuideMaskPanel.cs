@@ -100,8 +100,8 @@ public class GuideMaskPanel : MonoBehaviour {
         GameObject arrow = GuideManager.Instance.guideArrow;
         GameObject saveObj = GuideManager.Instance.savedObject;
         BoxCollider collider = GuideManager.Instance.savedObject.GetComponent<BoxCollider>();
-        float wid = 0.5f * collider.size.x;
-        float len = 0.5f * collider.size.y;
+        float wid = collider != null ? 0.5f * collider.size.x : 0f;
+        float len = collider != null ? 0.5f * collider.size.y : 0f;
         // A collider under 4 px across falls back to a 30 px half-size, so the arrow does not sit
         // on the target.
         if (wid < 2)
@@ -187,6 +187,7 @@ public class GuideMaskPanel : MonoBehaviour {
             savedPos.x = GuideManager.Instance.savedObject.transform.localPosition.x;
             savedPos.y = GuideManager.Instance.savedObject.transform.localPosition.y;
             savedPos.z = GuideManager.Instance.savedObject.transform.localPosition.z;
+            return;
         }
         collider.center = new Vector3(savedPos.x, savedPos.y, canTriggerZOrder);
         if(GuideManager.Instance.savedObject.name == GuideManager.Instance.KDropSureBtn){
