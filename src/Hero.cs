@@ -95,7 +95,7 @@ public class HeroData
     }
 
     /// <summary>
-    /// Gives ql - qr, so List.Sort orders by quality ascending despite the comment; a hero id
+    /// Gives qr - ql, so List.Sort orders by quality descending; a hero id
     /// missing from heroTable throws.
     /// </summary>
     private int SortHeroByQuality(int left, int rigth)
@@ -103,7 +103,7 @@ public class HeroData
         int ql = heroTable[left].quality;
         int qr = heroTable[rigth].quality;
         // 递减顺序
-        return ql - qr;
+        return qr - ql;
     }
 
     /// <summary>
