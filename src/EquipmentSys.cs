@@ -63,7 +63,7 @@ public class EquipmentSys : ISystem
             propertyUI.Close();
             return null;
         }
-        if (propertyUI == null)
+        if (flag && propertyUI == null)
         {
             propertyUI = UIBase.CreateUI<PropertyItem>("Prefabs/UI/PropertyUI");
             propertyUI.OnUIClosed += OnUIClosed;

@@ -56,8 +56,6 @@ public class GemMergeManager : ISystem
     [UICommandHandler("ShowGemStonePanel")]
     UIBase ShowGemStonePanel(bool flag)
     {
-        // A false flag only closes an existing panel; with no panel open it falls through and
-        // creates one.
         if(!flag && mergeGemPanel != null)
         {
             mergeGemPanel.Close();
@@ -65,7 +63,7 @@ public class GemMergeManager : ISystem
             return null;
         }
 
-        if(mergeGemPanel == null)
+        if(flag && mergeGemPanel == null)
         {
             mergeGemPanel = UIBase.CreateUI<MergeGemPanel>("Prefabs/UI/MergeGemPanel");
             mergeGemPanel.OnUIClosed += OnMergeGemPanelClosed;

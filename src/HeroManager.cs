@@ -39,7 +39,7 @@ public class HeroManager : ISystem
             heroUI = null;
             return null;
         }
-        else if (heroUI == null)
+        else if (flag && heroUI == null)
         {
             heroUI = UIBase.CreateUI<HeroSystemUI>("Prefabs/UI/HeroSystemUI");
 

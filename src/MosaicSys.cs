@@ -33,16 +33,14 @@ public class MosaicSys : ISystem
     [UICommandHandler("ShowMosaic")]
     UIBase Show(bool flag)
     {
-        // A false flag with no open UI falls through and creates the UI anyway.
         if (!flag)
         {
             if (MosaicUI != null)
             {
                 MosaicUI.Close();
                 MosaicUI = null;
-                return null;
             }
-
+            return null;
         }
         if (MosaicUI == null)
         {

@@ -62,8 +62,8 @@ public class RefiningSys : ISystem
             {
                 RefiningUI.Close();
                 RefiningUI = null;
-                return null;
             }
+            return null;
         }
         if (RefiningUI == null)
         {

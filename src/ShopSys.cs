@@ -41,7 +41,7 @@ public class ShopSys : ISystem {
 			return null;
 		}
 
-		if (shopUI == null)
+		if (flag && shopUI == null)
 		{
 			shopUI = UIBase.CreateUI<ShopUI>("Prefabs/UI/ShopUI");
 			shopUI.OnUIClosed += OnUIClosed;

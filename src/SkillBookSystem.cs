@@ -89,8 +89,6 @@ public class SkillDataManager : ISystem
     [UICommandHandler("ShowSkillPanel")]
     public UIBase Show(bool flag)
     {
-        // Closing is done only when the panel exists; a call with false and no panel goes on to
-        // create one.
         if (!flag && skillUI != null)
         {
             skillUI.Close();
@@ -98,7 +96,7 @@ public class SkillDataManager : ISystem
             return null;
         }
 
-        if (skillUI == null)
+        if (flag && skillUI == null)
         {
             skillUI = UIBase.CreateUI<SkillPanel>("Prefabs/UI/SkillPanel");
             // The handlers are attached only when the panel is created, so reopening an existing

@@ -31,7 +31,7 @@ public class StrongSys : ISystem
             return null;
         }
 
-        if (StrongUI == null)
+        if (flag && StrongUI == null)
         {
             StrongUI = UIBase.CreateUI<StrongItem>("Prefabs/UI/StrongItemUI");
             StrongUI.OnUIClosed += OnUIClosed;

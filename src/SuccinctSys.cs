@@ -31,7 +31,7 @@ public class SuccinctSys : ISystem
             return null;
         }
 
-        if (SuccinctUI == null)
+        if (flag && SuccinctUI == null)
         {
             SuccinctUI = UIBase.CreateUI<SuccinctItem>("Prefabs/UI/SuccinctItemUI");
             SuccinctUI.OnUIClosed += OnUIClosed;

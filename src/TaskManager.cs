@@ -650,7 +650,7 @@ public class TaskManager : ISystem
             return null;
         }
 
-        if (mainLinePanel == null)
+        if (flag && mainLinePanel == null)
         {
             mainLinePanel = UIBase.CreateUI<MainLineTaskPanel>("Prefabs/UI/TaskPanel");
             mainLinePanel.OnUIClosed += OnMainLinePanelClosed;
@@ -674,7 +674,7 @@ public class TaskManager : ISystem
             return null;
         }
 
-        if (practicePanel == null)
+        if (flag && practicePanel == null)
         {
             practicePanel = UIBase.CreateUI<PracticeTaskPanel>("Prefabs/UI/PracticeTaskPanel");
             practicePanel.OnUIClosed += OnDailyTaskPanelClosed;

@@ -614,7 +614,7 @@ public class TradeCenterManager : ISystem
             tradeCenterPanel = null;
             return null;
         }
-        else if (tradeCenterPanel == null)
+        else if (flag && tradeCenterPanel == null)
         {
             tradeCenterPanel = UIBase.CreateUI<TradeCenterPanel>("Prefabs/UI/TradeCenterPanel");
             tradeCenterPanel.OnUIClosed += CloseTradeCenterPanel;

@@ -257,7 +257,7 @@ public class TrainingManager :ISystem
             trainingPanel.Close();
             return null;
         }
-        else if (trainingPanel == null)
+        else if (flag && trainingPanel == null)
         {
             trainingPanel = UIBase.CreateUI<ActorTrainingPanel>("Prefabs/UI/TrainingPanel");
             //传进来自动闭合的句柄

@@ -305,7 +305,7 @@ public class TreasureHuntSys : ISystem
             treasurePanel = null;
             return null;
         }
-        if (treasurePanel == null)
+        if (flag && treasurePanel == null)
         {
             treasurePanel = UIBase.CreateUI<TreasureHuntPanel>("Prefabs/UI/TreasureHuntPanel");
             treasurePanel.OnUIClosed += new OnUIClose(OnCloseTreasurePanel);

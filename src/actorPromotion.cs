@@ -280,8 +280,8 @@ public class ActorPromotion : ISystem
             {
                 actorProPanel.Close();
                 actorProPanel = null;
-                return null;
             }
+            return null;
         }
 
         if (actorProPanel == null)
