@@ -18,6 +18,7 @@ public class Hud : MonoBehaviour
 
 
     private int lastOrder;
+    private static HudModel scaledPosModel;
     private HudItem[] orders;
     private MainMenu mainMenu;
     public static Hud Instance { get; private set; }
@@ -126,9 +127,10 @@ public class Hud : MonoBehaviour
             Vector4 hudClip = FrameWork.Instance.hudModel.hudCLip;
             if (IsHD())
             {
-                // On screens 1280 or wider, the saved position is scaled by 1.25 and the clip
-                // width by 1.5. An x of 100 becomes 125.
-                hudPos.x = (int)(hudPos.x * 1.25f);
+                // On screens 1280 or wider, the position is scaled by 1.25 unless it was saved
+                // already scaled, and the clip width by 1.5. An x of 100 becomes 125.
+                if (scaledPosModel != FrameWork.Instance.hudModel)
+                    hudPos.x = (int)(hudPos.x * 1.25f);
                 hudClip.x = (int)(hudClip.x * 1.5f);
                 hudClip.z = (int)(hudClip.z * 1.5f);
             }
@@ -181,7 +183,7 @@ public class Hud : MonoBehaviour
         {
             // This adds only entries unlocked exactly at the new level. Skipping a level would
             // miss the entries in between.
-            if (iter.visLv == lv)
+            if (iter.visLv == lv && CanShowItem(iter))
             {
                 if (table == null)
                 {
@@ -392,6 +394,7 @@ public class Hud : MonoBehaviour
             if (panel != null)
             {
                 FrameWork.Instance.hudModel.hudPos = panel.transform.localPosition;
+                scaledPosModel = FrameWork.Instance.hudModel;
             }
         }
     }
