@@ -396,16 +396,29 @@ namespace HutongGames.PlayMaker.Actions
 				int length = 1;
 				request = (HttpWebRequest)WebRequest.Create (loadAddress);
 				request.AddRange ((int)currentZise, (int)filesize);
-				while (length > 0 && !end) {
-					reader = request.GetResponse ().GetResponseStream ();
-					length = reader.Read (buff, 0, 10240);
-					writer.Write (buff, 0, length);
-					writer.Flush ();
-					currentZise += length;
+				try {
+					while (length > 0 && !end) {
+						reader = request.GetResponse ().GetResponseStream ();
+						length = reader.Read (buff, 0, 10240);
+						writer.Write (buff, 0, length);
+						writer.Flush ();
+						currentZise += length;
 
-					Thread.Sleep (1);
+						Thread.Sleep (1);
+					}
+				} catch (ThreadAbortException) {
+					throw;
+				} catch (Exception e) {
+					Debugger.LogError (e.Message);
+					errorType = ErrorType.Net;
+					error = true;
+					return;
+				} finally {
+					if (reader != null) {
+						reader.Close ();
+					}
+					request.Abort ();
 				}
-				request.Abort ();
 			}
 			if (currentZise == filesize) {
 				SaveFile ();
