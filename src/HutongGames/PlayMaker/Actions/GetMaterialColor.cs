@@ -71,7 +71,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				Material[] materials = go.renderer.sharedMaterials;
 				storedColor.Value = go.renderer.sharedMaterials[materialIndex.Value].GetColor(_name);
-				go.renderer.materials = materials;
+				go.renderer.sharedMaterials = materials;
 			}
 			
 		}
