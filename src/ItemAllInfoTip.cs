@@ -26,7 +26,8 @@ public class ItemAllInfoTip : ItemTips
         if (null == item)
             return;
 
-        // This subscribes on every InitUI, and nothing shown here unsubscribes.
+        // Drop any earlier subscription so InitUI never adds the handler twice.
+        ItemManager.Instance.OnPlayerSelectOver -= SetSelectPlayerName;
         ItemManager.Instance.OnPlayerSelectOver += SetSelectPlayerName;
         string career = ActorManager.Instance.GetCareerName((CareerType)careerId);
 
@@ -72,8 +73,8 @@ public class ItemAllInfoTip : ItemTips
             }
             else
             {
-                // This is the live player list itself, not a copy.
-                curPlayerList = ActorManager.Instance.playerList;
+                // A copy of the live player list, so clearing it leaves the roster intact.
+                curPlayerList = new List<PlayerData>(ActorManager.Instance.playerList);
             }
         }
         else
@@ -146,6 +147,13 @@ public class ItemAllInfoTip : ItemTips
     private void OnCancel()
     {
         Close();
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (ItemManager.Instance != null)
+            ItemManager.Instance.OnPlayerSelectOver -= SetSelectPlayerName;
     }
 
     private void SetSelectPlayerName(int pId)
