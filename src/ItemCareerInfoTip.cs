@@ -21,8 +21,9 @@ public class ItemCareerInfoTip : ItemTips
         {
             return;
         }
-		// This subscribes again on every InitUI call, so when the pop-up is reused
-		// SetSelectPlayerName runs once per earlier call.
+		// Any earlier subscription is removed first, so when the pop-up is reused
+		// SetSelectPlayerName runs only once.
+		ItemManager.Instance.OnPlayerSelectOver-=new OnPlayerSelectOver(SetSelectPlayerName);
 		ItemManager.Instance.OnPlayerSelectOver+=new OnPlayerSelectOver(SetSelectPlayerName);
         // The cast throws InvalidCastException if the item is not a SkillBookItemWrap; only the
         // CareerInfo tips type routes here.
@@ -113,6 +114,13 @@ public class ItemCareerInfoTip : ItemTips
     private void OnCancel()
     {
         Close();
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (ItemManager.Instance != null)
+            ItemManager.Instance.OnPlayerSelectOver-=new OnPlayerSelectOver(SetSelectPlayerName);
     }
 
 	private void OnPlayerSelect()
