@@ -342,10 +342,13 @@ public class ItemManager : ISystem
     [UICommandHandlerAttribute("ShowBackpack")]
     public UIBase Show(bool flag)
     {
-        if (!flag && packUI != null)
+        if (!flag)
         {
-            packUI.Close();
-            packUI = null;
+            if (packUI != null)
+            {
+                packUI.Close();
+                packUI = null;
+            }
             return null;
         }
         if (packUI == null)
