@@ -134,6 +134,10 @@ public class ItemSystemUI : UIBase
                                 soldNum = Math.Abs(sa);
                             }
                         }
+                        if (items[uid].num == 0)
+                        {
+                            itemData.RemoveItem(uid);
+                        }
                     }
                     else
                     {
@@ -493,6 +497,8 @@ public class ItemSystemUI : UIBase
     {
         removelist.Clear();
         SetBtnNormalState(6);
+        curMode = ModeState.Normal;
+        clickSoldNum = 0;
     }
 
     void SetItemNode(ref Transform node, ref ItemBar itembar, ItemBase item, int num)
