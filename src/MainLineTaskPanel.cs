@@ -463,8 +463,8 @@ public class MainLineTaskPanel : UIBase {
             return;
         }
 
-        // The next task shown is the one at index num, where num counts the status 2 entries. This
-        // assumes finished tasks come first in the list.
+        // The next task shown is the first one not in status 2, where num counts the status 2
+        // entries. If every task is in status 2, the detail area is cleared.
         int num = 0;
         foreach (BaseTaskInfo task in TaskManager.Instance.taskDataList)
         {
@@ -473,7 +473,13 @@ public class MainLineTaskPanel : UIBase {
             }
         }
 
-        int showid = TaskManager.Instance.taskDataList[num].uniqueId;
+        if (num >= TaskManager.Instance.taskDataList.Count)
+        {
+            ClearDescripInfo();
+            return;
+        }
+
+        int showid = TaskManager.Instance.taskDataList.Find(t => t.taskStatus != 2).uniqueId;
         ShowTaskInformation(showid);
     }
 
