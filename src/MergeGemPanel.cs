@@ -495,11 +495,11 @@ public class MergeGemPanel : UIBase {
 
     //  点击等级按钮时的操作 判定从Backpack中是否需要清除材料即可
     void OnJudgeLevelClick( ) {
-        // Slot items go back into the bag list as is, without touching icons or merging with a
-        // matching bag stack.
+        // Slot items go back into the bag list the same way as a remove click, merging with a
+        // matching bag stack and updating the icons.
         if (mergeStoneList.Count > 0) {            
-            foreach( ItemBase item in mergeStoneList ) {
-                backPackStoneList.Add(item);
+            foreach( ItemBase item in mergeStoneList.ToArray() ) {
+                OnRemoveButtonClick(item.uId);
             }
             mergeStoneList.Clear();
         }
