@@ -134,8 +134,12 @@ public class MessageBox : UIBase {
     }
 
     public static void CloseAll() {
-        foreach (var box in boxList) {
-            UnityEngine.Object.Destroy(box.gameObject);
+        foreach (var box in boxList.ToArray()) {
+            MessageBox msgBox = box.GetComponent<MessageBox>();
+            if (msgBox != null)
+                msgBox.Close();
+            else
+                UnityEngine.Object.Destroy(box.gameObject);
         }
         boxList.Clear();
     }
