@@ -761,7 +761,11 @@ public class MosaicItem : UIBase
                 this.holes[currentIndex].uid = stoneItemWrap.uId;
                 SetUITexIcon(this.holes[currentIndex].stone, stoneItemWrap.icon);
                 this.holes[currentIndex].item = stoneItemWrap;
-                this.stoneTroughs.Find((StoneTrough p) => { return p.uid == n; }).num.text = (stoneItemWrap.num - 1).ToString();
+                StoneTrough stoneTrough = this.stoneTroughs.Find((StoneTrough p) => { return p.uid == n; });
+                if (stoneTrough != null)
+                {
+                    stoneTrough.num.text = (stoneItemWrap.num - 1).ToString();
+                }
                 this.currentHole = this.holes[currentIndex];
             }
 
