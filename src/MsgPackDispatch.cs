@@ -110,9 +110,9 @@ public class MsgPackDispatch: ISocketDispatch
 		if (cmd2Listener.ContainsKey(cmd))
 		{
 			List<MsgDelegate> listeners = cmd2Listener[cmd];
-			// A listener that adds or removes a listener for the same cmd during dispatch makes
-			// this foreach throw.
-			foreach(var vv in listeners)
+			// A copy is walked, so a listener may add or remove a listener for the same cmd
+			// during dispatch.
+			foreach(var vv in listeners.ToArray())
 			{
 				vv(obj);
 			}
