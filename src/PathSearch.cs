@@ -143,6 +143,13 @@ public class PathSearch : ISystem
 		if(startMapId != endMapId)
 		{
 			PathNode startNode = pathNodeList.Find(temp =>{return temp.mapId == startMapId;});
+			// A start map with no teleports is not a node, so no path leads out of it.
+			if(startNode == null)
+			{
+				ifAutoPathSearch = false;
+				Debugger.Log("Path Search Failed!!");
+				return;
+			}
 			for(int i=0;i<startNode.nextNode.Length;i++)
 			{
 				if(startNode.visitedInfo[i] == false)
@@ -152,7 +159,7 @@ public class PathSearch : ISystem
 					PathNode nextPathNode = pathNodeList.Find(next =>{return next.mapId == startNode.nextNode[i];});
 					// Skips a teleport leading to a map already recorded in path, which keeps the
 					// chain from looping back.
-					if(ExistSameMapId(nextPathNode))
+					if(nextPathNode == null ? startNode.nextNode[i] != endMapId : ExistSameMapId(nextPathNode))
 					{
 						path[pathIndex] = null;
 						continue;
@@ -169,8 +176,15 @@ public class PathSearch : ISystem
 			}
 
 			// Dead end: the arrays are cleared and the walk restarts from the original start map,
-			// keeping the visited flags so the next try picks a different exit.
+			// keeping the visited flags so the next try picks a different exit; once the start map
+			// itself has no exit left, the search gives up.
 			ClearPathDataArray();
+			if(startMapId == startNpcPos/100)
+			{
+				ifAutoPathSearch = false;
+				Debugger.Log("Path Search Failed!!");
+				return;
+			}
 			FindPath(startNpcPos/100,endMapId);
 		}
 		else
