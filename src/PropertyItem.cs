@@ -763,7 +763,7 @@ public class PropertyItem : UIBase
         {
             currentActorEquips.Add(oldEquipWrap);
             currentActorEquips.Sort(EquipCommon.SortByLevQty);
-            SetPage();
+            SetAddPage();
             ShowCurrentPage();
         }
         if (currentPlayer.id != data.equiptPlayer.id)
