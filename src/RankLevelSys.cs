@@ -87,9 +87,10 @@ public class RankLevelSys : ISystem
             countryData[index] = new RankWenWu();
 
         int i;
-        countryData[index].rankWen = new RankItemData[resp.wenOfficalRank.Length];
+        int wenCount = resp.wenOfficalRank == null ? 0 : resp.wenOfficalRank.Length;
+        countryData[index].rankWen = new RankItemData[wenCount];
 
-        for (i = 0; i < resp.wenOfficalRank.Length; i++)
+        for (i = 0; i < wenCount; i++)
         {
             // Each official id must exist in RankSys's map or the lookup throws; the rank's
             // quality is passed on as intel.
@@ -101,8 +102,9 @@ public class RankLevelSys : ISystem
             countryData[index].rankWen[i].intel = temp.quality;
         }
 
-        countryData[index].rankWu = new RankItemData[resp.wuOfficalRank.Length];
-        for (i = 0; i < resp.wuOfficalRank.Length; i++)
+        int wuCount = resp.wuOfficalRank == null ? 0 : resp.wuOfficalRank.Length;
+        countryData[index].rankWu = new RankItemData[wuCount];
+        for (i = 0; i < wuCount; i++)
         {
             var temp = RankSys.Instance.wuRankMap[resp.wuOfficalRank[i].officalid];
             countryData[index].rankWu[i] = new RankItemData();
