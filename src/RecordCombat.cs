@@ -54,9 +54,9 @@ public class RecordCombat : ISystem
         RecordData recordData = new RecordData();
         recordData.datas = new CombatData[datas.Length];
 
-        // These hold references to the manager's live lists (no copy), so a later Clear through
-        // ClearComBatData also empties the manager's enemy list.
-        leftRecordActor = ActorManager.Instance.enemyList;
+        // These hold copies of the manager's lists, so a later Clear through
+        // ClearComBatData leaves the manager's enemy list untouched.
+        leftRecordActor = new List<ActorData>(ActorManager.Instance.enemyList);
         rightRecordActor = ActorManager.Instance.playerList.FindAll(P => P.pos >= 0);
 
         recordData.left = ActorManager.Instance.enemyList.ToArray();
