@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.Serialization;
 
@@ -48,13 +49,13 @@ public class Recorder
                 return uint.Parse(str);
 
             if (t.Equals(typeof(float)))
-                return float.Parse(str);
+                return float.Parse(str, CultureInfo.InvariantCulture);
 
             if (t.Equals(typeof(long)))
                 return long.Parse(str);
 
             if (t.Equals(typeof(double)))
-                return double.Parse(str);
+                return double.Parse(str, CultureInfo.InvariantCulture);
 
             if (t.Equals(typeof(bool)))
                 return Convert.ToBoolean(int.Parse(str));
@@ -89,7 +90,7 @@ public class Recorder
 				float[] array = new float[ary.Length];
 				for (int i = 0; i < array.Length; i++)
 				{
-					array[i] = float.Parse(ary[i]);
+					array[i] = float.Parse(ary[i], CultureInfo.InvariantCulture);
 				}
 				return array;
 			}
