@@ -190,8 +190,9 @@ public class RingBuffer
 
 	public string GetRingInfo()
 	{
-		int outbytes = 0, outidx = 0;
-		GetFreeMem(ref outbytes, ref outidx);
+		int outbytes = 0, outidx = writeIndex % size;
+		if (!IsFull())
+			GetFreeMem(ref outbytes, ref outidx);
 		return string.Format("Buff free is {0}, index is {1}, writeIndex {2}, readIndex {3}", outbytes, outidx, writeIndex, readIndex);
 	}
 }
