@@ -64,9 +64,8 @@ public class RingQueue
     {
         if (size >= 3)
         {
-            // Reads buffer[head] and buffer[head+1] directly, so it assumes those two bytes are
-            // not split across the wrap point.
-            short len = BitConverter.ToInt16(buffer, head);
+            // Reads buffer[head] and the byte after it, wrapping to index 0 at the array end.
+            short len = BitConverter.ToInt16(new byte[] { buffer[head], buffer[(head + 1) % buffer.Length] }, 0);
             return (UInt16)IPAddress.NetworkToHostOrder(len);
         }
 
