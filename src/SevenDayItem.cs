@@ -107,14 +107,16 @@ public class SevenDayItem : MonoBehaviour
 
     public void SetUITexIcon(UITexture tex, string iconPath)
     {
-        // Dropping a dynamic material makes the widget fall back to its shared material before the
-        // new texture is set.
+        // A dynamic material is dropped first; the texture then goes on the widget's own copy of
+        // the material, so other widgets sharing it keep theirs.
         if (tex.hasDynamicMaterial)
         {
             tex.material = null; // delete old clone
         }
 
-        SetIcon(tex.material, iconPath);
+        Material ownMaterial = new Material(tex.material);
+        tex.material = ownMaterial;
+        SetIcon(ownMaterial, iconPath);
     }
 
     /// <summary>

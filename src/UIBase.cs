@@ -151,12 +151,15 @@ public class UIBase : MonoBehaviour
     #region icons and colours
     public void SetUITexIcon(UITexture tex, string iconPath)
     {
-        // A dynamic material is dropped so the widget goes back to its shared one first.
+        // A dynamic material is dropped first; the texture then goes on the widget's own copy of
+        // the material, so other widgets sharing it keep theirs.
         if (tex.hasDynamicMaterial)
         {
             tex.material = null;
         }
-        SetIcon(tex.material, iconPath);
+        Material ownMaterial = new Material(tex.material);
+        tex.material = ownMaterial;
+        SetIcon(ownMaterial, iconPath);
     }
 
     /// <summary>

@@ -34,6 +34,13 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material(Shader shader) { shaderValue = shader; }
+        public Material(Material source)
+        {
+            shaderValue = source.shaderValue;
+            mainTextureValue = source.mainTextureValue;
+            renderQueue = source.renderQueue;
+            foreach (var c in source.colors) colors[c.Key] = c.Value;
+        }
         internal Material() { }
 
         public Shader shader
