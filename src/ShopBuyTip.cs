@@ -130,7 +130,7 @@ public class ShopBuyTip : UIBase
             count = int.Parse(text.Trim() == string.Empty ? "1" : lblCount.text.Trim());
         }
 
-        if (count == 0)
+        if (count <= 0)
         {
             count = 1;
 
