@@ -476,9 +476,9 @@ public class SkillDataManager : ISystem
 
         r.op = 2;
         r.id = data.id;
-        // r.books is the player's own equip array, so emptying the slot here already changes the
-        // player's data before the server replies.
-        r.books = data.equiptBooks;
+        // r.books is a copy of the player's equip array, so the player's data changes only when
+        // the server replies.
+        r.books = (int[])data.equiptBooks.Clone();
         r.books[bookIndex] = 0;
 
         SocketClient.Instance.Write(r);
