@@ -121,11 +121,11 @@ public class SkillItem
 		}
 		skillBarTran = pool.prefabs ["SkillBar"].transform;
 
-		// Returning on null leaves bars null and skillList null, so later calls that index them
-		// need a non-null list here.
+		// A null result is replaced by an empty list, since later calls that index skillList and
+		// bars need a non-null list here.
 		skillList = SkillManager.SetSkillInfoList (currentPlayer.skills);
 		if (skillList == null) {
-			return;
+			skillList = new List<SkillInfo> ();
 		}			
 		bars = new SkillBar[skillList.Count];
 		for (int i = 0; i < skillList.Count; i++) {
