@@ -79,6 +79,7 @@ public class StoneTip : UIBase
                 itemName.text = "打孔石";
             }
             num.text = "0";
+            holeItem = null;
         }
       
     }
