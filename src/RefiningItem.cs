@@ -307,8 +307,11 @@ public class RefiningItem : UIBase
                 EquipmentData.Data.equiptedMap.TryGetValue(EquipTempData.TempData.refinningUid, out item);
             }
 
-            // Ready dereferences the item, so refinningUid must still be in one of the two maps.
-            Ready(item);
+            // Ready is called only if one of the maps holds the uid.
+            if (item != null)
+            {
+                Ready(item);
+            }
 
             if (EquipTempData.TempData.waitRef)
             {

@@ -140,7 +140,10 @@ public class StrongItem : UIBase
             {
                 EquipmentData.Data.equiptedMap.TryGetValue(EquipTempData.TempData.strEquipUid, out item);
             }
-            Ready(item);
+            if (item != null)
+            {
+                Ready(item);
+            }
             SetGrayColor(spriteDec);
             SetGrayColor(spriteFont);
             btnBox.enabled = false;

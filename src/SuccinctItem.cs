@@ -189,8 +189,11 @@ public class SuccinctItem : UIBase
 			{
 				EquipmentData.Data.equiptedMap.TryGetValue(EquipTempData.TempData.succinctUid, out item);
 			}
-			// Ready is called even if neither map holds the uid, so item may be null here.
-			Ready(item);
+			// Ready is called only if one of the maps holds the uid.
+			if (item != null)
+			{
+				Ready(item);
+			}
             SetUnEnableState();
         }
     }
