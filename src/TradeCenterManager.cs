@@ -75,8 +75,11 @@ public class TradeCenterManager : ISystem
     {
 		//寄售列表中的信息
         TradeItemInfo itemInfo = tradeItemList.Find(p => p.id == id);
-        // Find returns null when no listing has this id, and itemInfo is dereferenced without a
-        // check.
+        // Find returns null when no listing has this id, and nothing is shown then.
+        if (itemInfo == null)
+        {
+            return;
+        }
         buyingItemId = itemInfo.id;
 		//物品类型
         int type = GetEquipTypeWithID(itemInfo.goodid);
@@ -465,6 +468,10 @@ public class TradeCenterManager : ISystem
     public void RequestBuy()
     {
         TradeItemInfo itemInfo = tradeItemList.Find(p => p.id == buyingItemId);
+        if (itemInfo == null)
+        {
+            return;
+        }
         Buy_Req req = new Buy_Req();
         req.fuin = itemInfo.uin;
         // The seller's uin is compared with req.uin, the default set when the request is built, to
