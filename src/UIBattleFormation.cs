@@ -535,12 +535,11 @@ public class UIBattleFormation : UIBase {
         formationData.SetPlayerPos(playerid, pos);
         // pos is 0-based while activePos holds 1-based numbers.
         activePos.Remove(pos + 1);
-        // The model loads asynchronously. attachid and data are set at once, but posItems role is
-        // assigned only when the load finishes.
-        StartCoroutine(LoadPosPlayer(npos, resPath));
-
+        // The model loads asynchronously. attachid and data are set before the load starts, as a
+        // cached model is placed at once; posItems role is assigned only when the load finishes.
         posItems[npos - 1].attachid = playerid;
         posItems[npos - 1].msgButton.data = playerid;
+        StartCoroutine(LoadPosPlayer(npos, resPath));
         SetSortItemHlight(playerid, true);
 
         SetPosEffect(playerid, npos, true);
@@ -577,6 +576,13 @@ public class UIBattleFormation : UIBase {
 
     void SetPlayerNode(Transform role, int npos, string resName)
     {
+        int attached = posItems[npos - 1].attachid;
+        var owner = playerList.Find((PlayerData p) => { return p.id == attached; });
+        if (owner == null || UnGfx.GetFileName(owner.prefabPath) != resName || posItems[npos - 1].role != null)
+        {
+            GameObjectPool.GcActor(role.gameObject, resName, ObjectFlag.CacheActor);
+            return;
+        }
         DisablePsys(role);
         Transform posNode = posItems[npos - 1].playerNode;
         posItems[npos - 1].role = role;
@@ -657,6 +663,7 @@ public class UIBattleFormation : UIBase {
         }
         Transform node = posItems[index].role;
         posItems[index].msgButton.data = -1;
+        posItems[index].attachid = -1;
         if (node != null)
         {
             foreach (var item in cachPlayer)
