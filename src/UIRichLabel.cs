@@ -220,6 +220,7 @@ public class UIRichLabel : MonoBehaviour
         int index_start = 0;
         int enterCount = 0;
         string tText = text.Trim('\n');
+        text = tText;
         string[] enters = tText.Split('\n');
 
         // No inner newline: the whole trimmed text is one part.
