@@ -188,8 +188,8 @@ public class UIServer : UIBase
     void LoadServerInfo()
     {
         string serverInfoPath = string.Format("{0}/{1}.xml", Application.persistentDataPath, "ServerData");
-        // Without the file, serverInfo.servers stays null and the loops in SetCheck and CreateList
-        // throw.
+        // Without the file, serverInfo.servers is set to an empty array so SetCheck and CreateList
+        // show no servers.
         if (File.Exists(serverInfoPath))
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ServerInfo));
@@ -198,6 +198,8 @@ public class UIServer : UIBase
                 serverInfo = (ServerInfo)serializer.Deserialize(fs);
             }
         }
+        if (serverInfo.servers == null)
+            serverInfo.servers = new ServerItem[0];
     }
 
     void SetStatus(ServerItemScript script)
