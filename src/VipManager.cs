@@ -138,6 +138,7 @@ public class VipManager : ISystem
 			vipUI.RefreshUI();
 		}
 		SetRoundCountCd(resq.viplevel);
+		SetDungeonCount(resq.viplevel);
 		OnVipChangeed(resq.viplevel);
 	}
 
@@ -165,6 +166,8 @@ public class VipManager : ISystem
 	
 	public int GetRoundCD()
 	{
+        if (vipData.vipLv <= 0)
+            return maxRoundCount;
         VipPrivilege vipviplv = UnGfx.GetMapValue<VipPrivilege>(vipData.viplvMap, vipData.vipLv);
 		return maxRoundCount - vipviplv.waitBattleCD;
 	}
