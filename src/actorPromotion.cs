@@ -27,6 +27,7 @@ public class ActorPromotion : ISystem
         public int seqId;
         public int pillId;
         public bool isAuto;
+        public int actorId;
     }
     /// <summary>
     /// 暂存不同的洗髓物品ID和请求序列号
@@ -98,6 +99,7 @@ public class ActorPromotion : ISystem
         // throw.
         SocketClient.Instance.Write(potenReq);
         AddToDic(potenReq.seq, goodId, actorProPanel.autoPoten);
+        sequneceDic[potenReq.seq].actorId = potenReq.id;
     }
 
     private void OnReceivePotenPromotion(object msg)
@@ -111,7 +113,7 @@ public class ActorPromotion : ISystem
 
         //1改变角色信息
         PlayerData player = ActorManager.Instance.playerList.Find(
-            (PlayerData temp) => { return temp.id == curActorId; });
+            (PlayerData temp) => { return temp.id == this.sequneceDic[rsp.seq].actorId; });
 
         player.intelligence = rsp.intel;
         player.InitData();
@@ -173,6 +175,7 @@ public class ActorPromotion : ISystem
 
         SocketClient.Instance.Write(qualReq);
         AddToDic(qualReq.seq, goodId, actorProPanel.autoQulia);
+        sequneceDic[qualReq.seq].actorId = qualReq.id;
         Debugger.Log("zizhi xilian actor id is {0}, advance: {1}", curActorId, qualReq.advance);
     }
 
@@ -187,7 +190,7 @@ public class ActorPromotion : ISystem
 
         //根据服务器通知改变角色信息
         PlayerData player = ActorManager.Instance.playerList.Find(
-            (PlayerData temp) => { return temp.id == curActorId; });
+            (PlayerData temp) => { return temp.id == this.sequneceDic[rsp.seq].actorId; });
 
         player.practice = rsp.prac;
         player.InitData();
