@@ -104,6 +104,22 @@ public class HeroTests
     }
 
     [Fact]
+    public void AnEquipTheServerRefusesLeavesTheGearInTheBag()
+    {
+        Game.Login();
+        PropertyItem ui = Show<PropertyItem>("ShowProperty");
+        ui.OnClickGoods(1);
+        EngineHost.RunFrames(3);
+        FrontWindowsEquipt.Instance.transform.Find("Equip").gameObject.SendMessage("OnClick");
+        // the server says no before its usual answer comes in
+        Equipt_Resp no = new Equipt_Resp { seq = Assert.Single(EquipmentData.Data.propertyDataMap.Keys), errno = 1 };
+        SocketClient.Instance.dispatch.DispatchMsg(no.cmd, no);
+        EngineHost.RunFrames(3);
+        Assert.True(ItemManager.Instance.GetItemData().items.ContainsKey(1));
+        Assert.False(EquipmentData.Data.equiptedMap.ContainsKey(1));
+    }
+
+    [Fact]
     public void EquipASkillThenTakeOffItsBook()
     {
         Game.Login();
@@ -138,6 +154,21 @@ public class HeroTests
         Click(ui, "Upgrade/Btn");
         Until(() => ActorManager.Instance.curFromationid == 2);
         Assert.Equal(5, ItemManager.Instance.GetRemnants());
+    }
+
+    [Fact]
+    public void AHeroTakenOffBeforeItsModelLoadsLeavesTheSlotEmptyAndShowsWhenPlacedAgain()
+    {
+        Game.Login();
+        UIBattleFormation ui = Show<UIBattleFormation>("ShowFormation");
+        ui.transform.Find("Tabs/Tab1").gameObject.SendMessage("OnClick");
+        PosItem slot = Array.Find(ui.posItems, p => p.attachid == 2);
+        Click(slot.msgButton.gameObject); // taken off while its model still loads
+        Assert.Null(slot.role);
+
+        Click(Array.Find(ui.tabNode.GetComponentsInChildren<UIButtonIntProxy>(), b => b.functionName == "OnSortItemClick" && b.data == 2).gameObject);
+        Assert.NotNull(Array.Find(ui.posItems, p => p.attachid == 2).role);
+        Assert.Single(ui.cachPlayer.Values, "hero_xiaowei");
     }
 
     [Fact]

@@ -58,6 +58,21 @@ public class ItemsTests
     }
 
     [Fact]
+    public void ATipForAllHeroesOpenedTwiceLeavesTheRosterWhole()
+    {
+        Game.Login();
+        int heroes = ActorManager.Instance.playerList.Count;
+        ItemSystemUI ui = Open<ItemSystemUI>("ShowBackpack");
+        Click(ui, "Tabs/Tab4");
+        Cell(ui, 2).SendMessage("OnClick");
+        EngineHost.RunFrames(3);
+        Assert.NotNull(Object.FindObjectOfType<ItemAllInfoTip>());
+        Cell(ui, 2).SendMessage("OnClick");
+        EngineHost.RunFrames(3);
+        Assert.Equal(heroes, ActorManager.Instance.playerList.Count);
+    }
+
+    [Fact]
     public void UseItemFromTheConsoleSpendsTheStackOnTheHero()
     {
         Game.Login();

@@ -62,6 +62,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void ShopBuysOneWhenTheTypedCountIsNegative()
+    {
+        Game.Login();
+        ShopUI ui = Open<ShopUI>("ShowShopUI");
+        ui.SendMessage("OnClickTabButton", 2);
+        ShopBuyTip tip = Buy(ui, 4);
+        LoginScene.Type("type ShopBuyTip(Clone)/Count -5");
+        Assert.Equal(new[] { "1", "1000 银币" }, new[] { tip.lblCount.text, tip.lblPrice.text });
+        tip.SendMessage("OnBuyItems");
+        Until(() => ui.lblCoin.text == "4000" && Count(3001) == 1);
+    }
+
+    [Fact]
     public void ShopRefusesTwoOfAHeroAndMoreThanYouCanPay()
     {
         Game.Login();

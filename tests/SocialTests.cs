@@ -236,6 +236,29 @@ public class SocialTests
     }
 
     [Fact]
+    public void AFriendDeletedAfterTheListWasFetchedCanBeAddedAgain()
+    {
+        Enter();
+        UIFriend ui = (UIFriend)FrameWork.Instance.hudModel.cmds["ShowFriendUI"].handle(true);
+        FriendData data = ui.friendData;
+        EngineHost.RunFrames(2);
+        Click(ui, "Tabs/Tab1");
+        Click(ui.GetComponentsInChildren<FriendItem>()[0], "Buttons/Add");
+        Until(() => data.friendlist.Count == 1);
+        uint fuin = data.friendlist[0].fuin;
+        // reopened, the screen fetches its page of friends anew
+        FrameWork.Instance.hudModel.cmds["ShowFriendUI"].handle(false);
+        ui = (UIFriend)FrameWork.Instance.hudModel.cmds["ShowFriendUI"].handle(true);
+        Until(() => ui.GetComponentsInChildren<FriendItem>().Length == 1);
+        ui.OnClickFriend(fuin);
+        Click(Find<FriendUITips>(), "Delete");
+        Until(() => data.friendlist.Count == 0);
+        Assert.DoesNotContain(data.allfiendList, p => p.fuin == fuin);
+        Click(ui, "Tabs/Tab1");
+        Assert.True(ui.GetComponentsInChildren<FriendItem>()[0].buttons[(int)FriendButtonType.F_ADD].collider.enabled);
+    }
+
+    [Fact]
     public void CapturedFriendWorksWithACountdownUntilCollected()
     {
         Enter();

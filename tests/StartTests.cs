@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>
 /// What the start gives its user: the console's commands and answers, typed text, the device's
-/// calls back, and the world map's bundle loaded anew after it was unloaded.
+/// calls back, and the world map's texture shown on its first opening and its bundle loaded anew
+/// after it was unloaded.
 /// </summary>
 public class StartTests
 {
@@ -98,6 +99,16 @@ public class StartTests
         Assert.Equal("您确定要退出游戏吗, 再按一次\n返回键退出当前游戏", Find<MessageBox>().Text);
         LoginScene.Type("back");
         Assert.True(EngineHost.RunUntil(() => EngineHost.HasQuit, 10));
+    }
+
+    [Fact]
+    public void WorldMapShowsItsTextureOnTheFirstOpening()
+    {
+        Game.Login();
+        BigMapUI map = (BigMapUI)FrameWork.Instance.hudModel.cmds["ShowMap"].handle(true);
+        Assert.True(EngineHost.RunUntil(() => DownLoad.IsDown("map_all"), 150), Game.Log.ToString());
+        EngineHost.RunFrames(5);
+        Assert.NotNull(map.texture.material.mainTexture);
     }
 
     [Fact]
