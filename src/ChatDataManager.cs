@@ -182,7 +182,7 @@ public class ChatDataManager : ISystem
                 ChatData msgdata = AddPrivate(privateData.name, data.str, privateData.uin.ToString(), 1, privateData.fpoten);
                 if (chatDialogUI != null)
                 {
-                    chatDialogUI.AddMsg(msgdata, (int)ChatType.MSG_PRIVATE);
+                    chatDialogUI.AddMsg(msgdata, ChatType.MSG_PRIVATE);
                 }
 
                 if (msgdata.str.ToString() != string.Empty)
@@ -216,7 +216,7 @@ public class ChatDataManager : ISystem
         ChatData chatdata = null;
         if (resp.errno == 0)
         {
-            if (resp.type == (int)ChatType.MSG_WORLD)
+            if (resp.type == ChatType.MSG_WORLD)
             {
                 // World messages are dropped when the chat setting is off or the sender is on the
                 // blacklist.
@@ -229,21 +229,21 @@ public class ChatDataManager : ISystem
                 {
                     return;
                 }
-                str = string.Format("{0}{1}{2}[-]:{3}", typeStr[(int)resp.type], QualityColor.GetPlayerColorStr(resp.intelligence), resp.name, resp.content);
+                str = string.Format("{0}{1}{2}[-]:{3}", typeStr[resp.type], QualityColor.GetPlayerColorStr(resp.intelligence), resp.name, resp.content);
                 chatdata = AddCommonMsg(resp.name, resp.content, resp.fuin.ToString(), resp.intelligence);
             }
-            else if (resp.type == (int)ChatType.MSG_SYSTEM)
+            else if (resp.type == ChatType.MSG_SYSTEM)
             {
-                str = string.Format("{0}{1}[-]{2}", typeColor[(int)resp.type], typeStr[(int)resp.type], resp.content);
-                chatdata = AddSysMsg(resp.name, resp.content, (int)resp.type);
+                str = string.Format("{0}{1}[-]{2}", typeColor[resp.type], typeStr[resp.type], resp.content);
+                chatdata = AddSysMsg(resp.name, resp.content, resp.type);
             }
-            else if (resp.type == (int)ChatType.MSG_BROADCAST)
+            else if (resp.type == ChatType.MSG_BROADCAST)
             {
                 NotificationSystem.Instance.ShowNotifyItem(resp.content, resp.start, resp.end);
-                str = string.Format("{0}{1}[-]{2}", typeColor[(int)resp.type], typeStr[(int)resp.type], resp.content);
-                chatdata = AddSysMsg(resp.name, resp.content, (int)resp.type);
+                str = string.Format("{0}{1}[-]{2}", typeColor[resp.type], typeStr[resp.type], resp.content);
+                chatdata = AddSysMsg(resp.name, resp.content, resp.type);
             }
-            else if (resp.type == (int)ChatType.MSG_PRIVATE)
+            else if (resp.type == ChatType.MSG_PRIVATE)
             {
                 FriendInfo blackItem = FriendManager.Instance.GetBlackList().Find(p => p.fuin == resp.fuin);
                 if (blackItem != null)
@@ -253,7 +253,7 @@ public class ChatDataManager : ISystem
                 str = string.Format("{0}{1}[-]{2}{3}[-]{4}对你说:{5}[-]", typeColor[resp.type], typeStr[resp.type], QualityColor.GetPlayerColorStr(resp.intelligence), resp.name, typeColor[resp.type], resp.content);
                 chatdata = AddPrivate(resp.name, resp.content, resp.fuin.ToString(), 0, resp.intelligence);
             }
-            else if (resp.type == (int)ChatType.MSG_ALLIANCE)
+            else if (resp.type == ChatType.MSG_ALLIANCE)
             {
                 str = string.Format("{0}{1}[-]{2}{3}[-]{4}:{5}[-]", typeColor[resp.type], typeStr[resp.type], QualityColor.GetPlayerColorStr(resp.intelligence), resp.name, typeColor[resp.type], resp.content);
                 chatdata = AddAllianceMsg(resp.name, resp.content, resp.fuin.ToString(), resp.intelligence);
@@ -305,7 +305,7 @@ public class ChatDataManager : ISystem
     private ChatData AddAllianceMsg(string name, string content, string uin, float intelligence)
     {
         string str = string.Empty;
-        int type = (int)ChatType.MSG_ALLIANCE;
+        int type = ChatType.MSG_ALLIANCE;
         str = string.Format("{0}{1}[-]{2}{3}[-]{4}:{5}[-]", typeColor[type], typeStr[type], QualityColor.GetPlayerColorStr(intelligence), name, typeColor[type], content);
         ChatData data = new ChatData();
         data.uin = int.Parse(uin);
@@ -335,7 +335,7 @@ public class ChatDataManager : ISystem
     private ChatData AddSysMsg(string name, string content, int type)
     {
         string str = string.Empty;
-        str = string.Format("{0}{1}[-]{2}", typeColor[(int)ChatType.MSG_SYSTEM], typeStr[(int)ChatType.MSG_SYSTEM], content);
+        str = string.Format("{0}{1}[-]{2}", typeColor[ChatType.MSG_SYSTEM], typeStr[ChatType.MSG_SYSTEM], content);
         ChatData data = new ChatData();
         data.str = str;
         data.colortype = type;
@@ -346,7 +346,7 @@ public class ChatDataManager : ISystem
         }
 
         // Broadcasts go into the system list and also into the world list.
-        if (type == ((int)ChatType.MSG_BROADCAST))
+        if (type == ChatType.MSG_BROADCAST)
         {
             if (msgPlayerList.Count > maxLine)
             {
@@ -364,7 +364,7 @@ public class ChatDataManager : ISystem
     private ChatData AddPrivate(string name, string content, string uin, int mode, float intelligence)
     {
         string str = string.Empty;
-        int type = (int)ChatType.MSG_PRIVATE;
+        int type = ChatType.MSG_PRIVATE;
         // mode 1 formats the line as sent by the player; any other mode formats it as received.
         if (mode == 1)
         {
@@ -379,7 +379,7 @@ public class ChatDataManager : ISystem
         data.uin = int.Parse(uin);
         data.str = str;
         data.fpoten = intelligence;
-        data.colortype = (int)ChatType.MSG_PRIVATE;
+        data.colortype = ChatType.MSG_PRIVATE;
         if (msgPriList.Count > maxLine)
         {
             msgPriList.RemoveAt(0);
@@ -432,13 +432,13 @@ public class ChatDataManager : ISystem
         }
 
         // While the cooldown runs, only world chat is blocked; other types are still sent.
-        if (intervalTime == legTime && type == (int)ChatType.MSG_WORLD)
+        if (intervalTime == legTime && type == ChatType.MSG_WORLD)
         {
             WarnLog(type);
             return false;
         }
 
-        if (type == (int)ChatType.MSG_WORLD)
+        if (type == ChatType.MSG_WORLD)
         {
             // A new TimerProc is made on every accepted world send, and Interval only keeps the
             // newest one.
@@ -451,7 +451,7 @@ public class ChatDataManager : ISystem
         ChatData data = new ChatData();
         data.type = type;
         ChatMsg_Req req = new ChatMsg_Req();
-        if (type == (int)ChatType.MSG_SYSTEM)
+        if (type == ChatType.MSG_SYSTEM)
         {
             data.str = content;
         }
@@ -484,21 +484,21 @@ public class ChatDataManager : ISystem
 
             switch (type)
             {
-                case (int)ChatType.MSG_WORLD:
+                case ChatType.MSG_WORLD:
                     if (msgPlayerList.Count > maxLine)
                     {
                         msgPlayerList.RemoveAt(0);
                     }
                     msgPlayerList.Add(tip);
                     break;
-                case (int)ChatType.MSG_PRIVATE:
+                case ChatType.MSG_PRIVATE:
                     if (msgPriList.Count > maxLine)
                     {
                         msgPriList.RemoveAt(0);
                     }
                     msgPriList.Add(tip);
                     break;
-                case (int)ChatType.MSG_ALLIANCE:
+                case ChatType.MSG_ALLIANCE:
                     if (msgAllianceList.Count > maxLine)
                     {
                         msgAllianceList.RemoveAt(0);

@@ -299,8 +299,8 @@ public class ActorPromotion : ISystem
     {
         //在背包中寻找物品
         int num = 0;
-        num += (int)ItemManager.Instance.GetFunItemNumBygoodId(goodId, false);
-        num += (int)ItemManager.Instance.GetFunItemNumBygoodId(goodId, true);
+        num += ItemManager.Instance.GetFunItemNumBygoodId(goodId, false);
+        num += ItemManager.Instance.GetFunItemNumBygoodId(goodId, true);
 
         return num;
     }
