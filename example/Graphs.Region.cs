@@ -66,7 +66,7 @@ public static partial class Graphs
             {
                 map = (GameObject)Object.Instantiate(mgr.LoadMapPrefab(id));
                 map.name = name;
-                GameObjectPool.CacheObject(map, name, 1024);
+                GameObjectPool.CacheObject(map, name, GOPoolType.Map);
             }
             UnGfx.Attach(mgr.world.transform, map.transform);
             return map;

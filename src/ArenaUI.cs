@@ -180,7 +180,7 @@ public class ArenaUI : UIBase {
         
         obj = bundle.mainAsset as GameObject;
         GameObject role = UnityEngine.Object.Instantiate(obj) as GameObject;
-        GameObjectPool.CacheObject(role,resname,16);
+        GameObjectPool.CacheObject(role,resname,GOPoolType.NormalActor);
         SetPlayerNode(role.transform, idx);
     }
 
@@ -281,7 +281,7 @@ public class ArenaUI : UIBase {
     /// </summary>
     public void ClearPlayer() {
         foreach(KeyValuePair<GameObject, string> pr in player) {
-            GameObjectPool.GcActor(pr.Key,pr.Value,16);
+            GameObjectPool.GcActor(pr.Key,pr.Value,GOPoolType.NormalActor);
         }
         ClearUI();
         player.Clear();

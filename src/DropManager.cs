@@ -96,7 +96,7 @@ public class DropManager : ISystem
     /// </summary>
     public void AddExpAnimate(long num)
     {
-        if (Application.loadedLevel == 2 || DelayDrop)
+        if (Application.loadedLevel == (int)GameDefine.GameLevel.Fighting || DelayDrop)
         {
             addExp = addExp + (int)num;
             return;

@@ -117,7 +117,7 @@ public class DungeonWorld : World {
         Dungeon.Instance.mapName = name;
         // The new map is put in the pool at once so that the next visit takes the AllocateMap
         // path.
-        GameObjectPool.CacheObject(map, map.name, 1024);
+        GameObjectPool.CacheObject(map, map.name, GOPoolType.Map);
 
         SetScene(name);
     }

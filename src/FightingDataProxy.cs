@@ -276,7 +276,7 @@ public class FightingDataProxy : MonoBehaviour
         var go = UnGfx.CreateGemini(template, obj);
         actor = go.GetComponent<Actor>();
         actor.data = data;
-        GameObjectPool.CacheObject(go, name, 1);
+        GameObjectPool.CacheObject(go, name, GOPoolType.FightActor);
         AddObj2Name(go, name);
         actorList.Add(actor);
         progress++;

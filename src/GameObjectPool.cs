@@ -98,7 +98,7 @@ public static class GameObjectPool
 
 	public static void GcFightActor(GameObject obj, string key)
 	{
-		GcObject(obj, key, 1);
+		GcObject(obj, key, GOPoolType.FightActor);
 		// Renderer.material gives each renderer its own material instance. Alpha is reset to 1 so
 		// an actor faded out earlier comes back opaque.
 		var renders = obj.GetComponentsInChildren<Renderer>();
@@ -117,7 +117,7 @@ public static class GameObjectPool
 
 	public static void GcMap(GameObject obj, string key,bool scale)
 	{
-		GcObject(obj, key, 1024);
+		GcObject(obj, key, GOPoolType.Map);
 		// true resets the scale to one; false keeps whatever scale the map had.
 		obj.transform.localScale = scale ? Vector3.one : obj.transform.localScale;
 		obj.SetActive(false);
@@ -164,7 +164,7 @@ public static class GameObjectPool
 	public static Actor AllocateFightActor(string name, ActorData data)
 	{
 		Actor actor = null;
-		GameObject obj = AllocateObject(name, 1);
+		GameObject obj = AllocateObject(name, GOPoolType.FightActor);
 		if(obj != null && !obj.activeSelf)
 		{
 			obj.SetActive(true);
@@ -177,7 +177,7 @@ public static class GameObjectPool
 	public static RobotPlayer AllocateRobotActor(string name, MapPlayer data)
 	{
 		RobotPlayer actor = null;
-		GameObject obj = AllocateObject(name, 4);
+		GameObject obj = AllocateObject(name, GOPoolType.RobotActor);
 		if(obj != null && !obj.activeSelf)
 		{
 			obj.SetActive(true);
@@ -192,7 +192,7 @@ public static class GameObjectPool
 
 	public static GameObject AllocateRegionActor(string name)
 	{
-		GameObject obj = AllocateObject(name, 2);
+		GameObject obj = AllocateObject(name, GOPoolType.RegionActor);
 		if(obj != null)
 		{
 			obj.SetActive(true);
@@ -206,7 +206,7 @@ public static class GameObjectPool
 
 	public static EscortRole AllocateEscortActor(string name,bool isPlayer)
 	{
-		GameObject obj = AllocateObject(name, 8);
+		GameObject obj = AllocateObject(name, GOPoolType.EscortActor);
 		EscortRole actor = null;
 		if(obj != null)
 		{
@@ -221,7 +221,7 @@ public static class GameObjectPool
 
 	public static GameObject AllocateNormalActor(string name)
 	{
-		GameObject obj = AllocateObject(name, 16);
+		GameObject obj = AllocateObject(name, GOPoolType.NormalActor);
 		if(obj != null)
 		{
 			obj.SetActive(true);
@@ -232,7 +232,7 @@ public static class GameObjectPool
 
 	public static GameObject AllocateMap(string name)
 	{
-		GameObject obj = AllocateObject(name, 1024);
+		GameObject obj = AllocateObject(name, GOPoolType.Map);
 		if(obj != null && !obj.activeSelf)
 		{
 			obj.SetActive(true);
@@ -345,18 +345,18 @@ public static class GameObjectPool
 						Debugger.LogWarning("Gameobject does not gc key is {0}, name is {1}, type is {2}", item.Key, list.name, list.type);
 						switch(list.type)
 						{
-						    case 2:
-						    case 4:
-						    case 8:
-						    case 16:
+						    case GOPoolType.RegionActor:
+						    case GOPoolType.RobotActor:
+						    case GOPoolType.EscortActor:
+						    case GOPoolType.NormalActor:
 						        GcActor(list.go, item.Key, list.type);
 						        break;
-						    case 1:
+						    case GOPoolType.FightActor:
 						        GcFightActor(list.go, item.Key);
 						        break;
-						    case 1024:
+						    case GOPoolType.Map:
 						    	// scale map's localscale 
-						    	bool scale = (Application.loadedLevel != 2);
+						    	bool scale = (Application.loadedLevel != (int)GameDefine.GameLevel.Fighting);
 						        GcMap(list.go, item.Key, scale);
 						        break;
 						}

@@ -117,7 +117,7 @@ public class RegionWorld : World
         player = go.GetComponent<RobotPlayer>();
         // The pool key is path with the value 4, which ClearPlayers uses again when returning the
         // actor.
-        GameObjectPool.CacheObject(go, path, 4);
+        GameObjectPool.CacheObject(go, path, GOPoolType.RobotActor);
         players.Add(player);
         player.intelligence = data.poten;
         player.actorName = data.name;
@@ -130,7 +130,7 @@ public class RegionWorld : World
         foreach (RobotPlayer p in players)
         {
             p.CloseUI();
-            GameObjectPool.GcActor(p.gameObject, p.path, 4);
+            GameObjectPool.GcActor(p.gameObject, p.path, GOPoolType.RobotActor);
         }
         players.Clear();
     }

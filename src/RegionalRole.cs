@@ -263,7 +263,7 @@ public class RegionalRole : MonoBehaviour {
     public void OnMapDestroy()
     {
 		// The object goes back to the pool under its own name rather than being destroyed.
-		GameObjectPool.GcActor(gameObject, gameObject.name, 2);
+		GameObjectPool.GcActor(gameObject, gameObject.name, GOPoolType.RegionActor);
 
         if (uiName != null) uiName.Close();
     }

@@ -33,7 +33,7 @@ namespace HutongGames.PlayMaker.Actions
             }
 
 
-            GameObjectPool.CacheObject(geminiObj, pathName,2);
+            GameObjectPool.CacheObject(geminiObj, pathName,GOPoolType.RegionActor);
 
             gameObject.Value = geminiObj;
         }
