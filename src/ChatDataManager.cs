@@ -99,12 +99,12 @@ public class ChatDataManager : ISystem
 
         if (chatDialogUI == null)
         {
-            CreateChatDialog(4);
+            CreateChatDialog(ChatType.MSG_PRIVATE);
         }
         else
         {
             chatDialogUI.currentName.text = privateData.name;
-            chatDialogUI.InitBase(msgPriList, 4);
+            chatDialogUI.InitBase(msgPriList, ChatType.MSG_PRIVATE);
         }
     }
 
@@ -129,11 +129,11 @@ public class ChatDataManager : ISystem
             chatDialogUI.OnSendMsg += ReqChatMsg;
             // Only types 0 and 4 load history here; for any other type the dialog is created
             // without InitBase.
-            if (type == 0)
+            if (type == ChatType.MSG_WORLD)
             {
                 chatDialogUI.InitBase(msgPlayerList, type);
             }
-            else if (type == 4)
+            else if (type == ChatType.MSG_PRIVATE)
             {
                 chatDialogUI.InitBase(msgPriList, type);
             }

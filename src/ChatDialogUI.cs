@@ -67,7 +67,7 @@ public class ChatDialogUI : UIBase
     void SetEnableDrag(int type)
     {
         // Private chat (4) has its own input box; every other type uses the main one.
-        if(type == 4)
+        if(type == ChatType.MSG_PRIVATE)
         {
             NGUITools.SetActive(pInput.gameObject, true);
             NGUITools.SetActive(mInput.gameObject, false);
@@ -91,19 +91,19 @@ public class ChatDialogUI : UIBase
 
         currentTabIndex = type;
 
-        if(type == 4)
+        if(type == ChatType.MSG_PRIVATE)
         {
             plist.selection = "私聊";
         }
-        else if(type == 5)
+        else if(type == ChatType.MSG_ALLIANCE)
         {
             plist.selection = "帮派";
         }
-        else if (type == 0)
+        else if (type == ChatType.MSG_WORLD)
         {
             plist.selection = "世界";
         }
-        else if (type == 1)
+        else if (type == ChatType.MSG_SYSTEM)
         {
             plist.selection = "系统";
         }
@@ -122,16 +122,16 @@ public class ChatDialogUI : UIBase
 
         switch (type)
         {
-            case 0:
+            case ChatType.MSG_WORLD:
                 msgDataList = ChatDataManager.Instance.msgPlayerList;
                 break;
-            case 1:
+            case ChatType.MSG_SYSTEM:
                 msgDataList = ChatDataManager.Instance.msgSysList;
                 break;
-            case 4:
+            case ChatType.MSG_PRIVATE:
                 msgDataList = ChatDataManager.Instance.msgPriList;
                 break;
-            case 5:
+            case ChatType.MSG_ALLIANCE:
                 msgDataList = ChatDataManager.Instance.msgAllianceList;
                 break;
             default:
@@ -169,7 +169,7 @@ public class ChatDialogUI : UIBase
 
         // Messages for a tab that is not open are dropped, except on the world tab (0), which gets
         // everything but system messages.
-        if(currentTabIndex != 0 && currentTabIndex != type)
+        if(currentTabIndex != ChatType.MSG_WORLD && currentTabIndex != type)
         {
             if((type == (int)MsgType.Normal) || isOther)
             {
@@ -177,7 +177,7 @@ public class ChatDialogUI : UIBase
             }
             else if(type == (int)MsgType.Alliance)
             {
-                if(currentTabIndex == 0 || isOther)
+                if(currentTabIndex == ChatType.MSG_WORLD || isOther)
                 {
                     return;
                 }
@@ -187,9 +187,9 @@ public class ChatDialogUI : UIBase
         #endregion
 
         // System messages (type 1) appear only on their own tab.
-        if (currentTabIndex == 0)
+        if (currentTabIndex == ChatType.MSG_WORLD)
         {
-            if(type == 1)
+            if(type == ChatType.MSG_SYSTEM)
             {
                 return;
             }
@@ -282,7 +282,7 @@ public class ChatDialogUI : UIBase
 
             // Guild chat is refused here, before the empty-text check, so any guild send shows the
             // message.
-            if(sayType == 5)
+            if(sayType == ChatType.ALLIANCE)
             {
                 MessageBox box = MessageBox.Create(MsgBoxBtn.Single);
                 box.Text = "帮派还未开放";
@@ -327,15 +327,15 @@ public class ChatDialogUI : UIBase
 
            if (item == "私聊")
            {
-               sayType = 4;
+               sayType = ChatType.PRIVATE;
            }
            else if (item == "帮派")
            {
-               sayType = 5;
+               sayType = ChatType.ALLIANCE;
            }
            else if(item == "世界" || item == "系统")
            {
-               sayType = 0;
+               sayType = ChatType.WORD;
            }
 
            // Only changes the tab when the chosen channel is not the one already shown.
