@@ -30,11 +30,11 @@ public static class GameObjectPool
 		foreach(var item in pool)
 		{
 			Debugger.Log("Key Res {0} exists", item.Key);
-			foreach(var list in item.Value)
+			foreach(var entry in item.Value)
 			{
-				if(type == -1 || list.type == type)
+				if(type == -1 || entry.type == type)
 				{
-					Debugger.Log("GameObeject in pool is {0} type is {1} time is {2}", list.go.name, list.type, list.time - FrameWork.Instance.ServerTime);
+					Debugger.Log("GameObeject in pool is {0} type is {1} time is {2}", entry.go.name, entry.type, entry.time - FrameWork.Instance.ServerTime);
 				}
 			}
 		}
@@ -47,9 +47,9 @@ public static class GameObjectPool
 	{
 		foreach(var item in pool)
 		{
-			foreach(var list in item.Value)
+			foreach(var entry in item.Value)
 			{
-				GameObject.Destroy(list.go);
+				GameObject.Destroy(entry.go);
 			}
 			DownLoad.UnLoad(item.Key);
 		}
@@ -66,23 +66,23 @@ public static class GameObjectPool
 		List<GcGameObject> list;
 		if(pool.TryGetValue(key,out list))
 		{
-			var tmpList = list.Find((p)=>{ return p.go == obj; });
-			if(tmpList == null)
+			var pooled = list.Find((p)=>{ return p.go == obj; });
+			if(pooled == null)
 			{
-				GcGameObject list2 = new GcGameObject(obj, type);
-				list.Add(list2);
+				GcGameObject gcObj = new GcGameObject(obj, type);
+				list.Add(gcObj);
 			}
 			else
 			{
-				tmpList.UnUse();
+				pooled.UnUse();
 			}
 		}
 		else if(DownLoad.FileExists(key))
 		{
 			list = new List<GcGameObject>();
-			GcGameObject list2 = new GcGameObject(obj, type);
+			GcGameObject gcObj = new GcGameObject(obj, type);
 			pool[key] = list;
-			list.Add(list2);
+			list.Add(gcObj);
 			Debugger.Log("GameObjectPool Add key {0}, obj {1}, type {2}", key, obj.name, type);
 		}
 		else
@@ -250,8 +250,8 @@ public static class GameObjectPool
 		GcGameObject gcObj = null;
 		if(pool.TryGetValue(key,out list))
 		{
-			var tmpList = list.Find((p)=>{ return p.go == obj; });
-			if(tmpList == null)
+			var pooled = list.Find((p)=>{ return p.go == obj; });
+			if(pooled == null)
 			{
 				gcObj = new GcGameObject(obj, type);
 				gcObj.use = true;
@@ -259,7 +259,7 @@ public static class GameObjectPool
 			}
 			else
 			{
-				tmpList.ReUse();
+				pooled.ReUse();
 			}
 		}
 		else
@@ -286,17 +286,17 @@ public static class GameObjectPool
 		{
 			// recycle resource
 			List<GcGameObject> temp = new List<GcGameObject>();
-			foreach(var list in item.Value)
+			foreach(var entry in item.Value)
 			{
-				if(list.TimeOut())
+				if(entry.TimeOut())
 				{	
-					temp.Add(list);
+					temp.Add(entry);
 				}
 			}
-			foreach(var list in temp)
+			foreach(var entry in temp)
 			{
-				GameObject.Destroy(list.go);
-				item.Value.Remove(list);
+				GameObject.Destroy(entry.go);
+				item.Value.Remove(entry);
 			}
 			if(item.Value.Count == 0)
 			{
@@ -330,34 +330,34 @@ public static class GameObjectPool
 	{
 		foreach(var item in pool)
 		{
-			foreach(var list in item.Value)
+			foreach(var entry in item.Value)
 			{
-				if(list.use)
+				if(entry.use)
 				{
-					list.UnUse();
-					if(list.go == null)
+					entry.UnUse();
+					if(entry.go == null)
 					{
-						Debugger.LogWarning("Gameobject has been destroyed not gc key is {0}, name is {1}, type is {2}", item.Key, list.name, list.type);
-						list.time = 0;
+						Debugger.LogWarning("Gameobject has been destroyed not gc key is {0}, name is {1}, type is {2}", item.Key, entry.name, entry.type);
+						entry.time = 0;
 					}
 					else
 					{
-						Debugger.LogWarning("Gameobject does not gc key is {0}, name is {1}, type is {2}", item.Key, list.name, list.type);
-						switch(list.type)
+						Debugger.LogWarning("Gameobject does not gc key is {0}, name is {1}, type is {2}", item.Key, entry.name, entry.type);
+						switch(entry.type)
 						{
 						    case GOPoolType.RegionActor:
 						    case GOPoolType.RobotActor:
 						    case GOPoolType.EscortActor:
 						    case GOPoolType.NormalActor:
-						        GcActor(list.go, item.Key, list.type);
+						        GcActor(entry.go, item.Key, entry.type);
 						        break;
 						    case GOPoolType.FightActor:
-						        GcFightActor(list.go, item.Key);
+						        GcFightActor(entry.go, item.Key);
 						        break;
 						    case GOPoolType.Map:
 						    	// scale map's localscale 
 						    	bool scale = (Application.loadedLevel != (int)GameDefine.GameLevel.Fighting);
-						        GcMap(list.go, item.Key, scale);
+						        GcMap(entry.go, item.Key, scale);
 						        break;
 						}
 					}
