@@ -667,15 +667,15 @@ public class AutoOnLineManager : ISystem
     }
     private void RefreshAutoOnLineTimeLable()
     {
-        string str = UnixTime.ConvertoStringTime(ActorManager.Instance.leftAutoTime);
+        string leftTimeText = UnixTime.ConvertoStringTime(ActorManager.Instance.leftAutoTime);
 
-        string str2 = MonsterTowerManager.Instance.ConverTime(ActorManager.Instance.accAutoTime);
+        string accTimeText = MonsterTowerManager.Instance.ConverTime(ActorManager.Instance.accAutoTime);
 
         if (autoOnLinePanel != null)
         {
-            autoOnLinePanel.remainTimeLbl.text = str;
+            autoOnLinePanel.remainTimeLbl.text = leftTimeText;
 
-            autoOnLinePanel.accAutoTime.text = str2;
+            autoOnLinePanel.accAutoTime.text = accTimeText;
             if (ActorManager.Instance.accAutoType == 0)
             {
                 autoOnLinePanel.autoSpeed.text = "0%";

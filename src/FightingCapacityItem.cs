@@ -74,11 +74,11 @@ public class FightingCapacityItem : UIBase
 
             last[i]+=(char)1;
 
-            int num = 9;
-            int num2 = 0;
+            int maxDigit = 9;
+            int minDigit = 0;
 
-            char[] c1 = num.ToString().ToCharArray();
-            char[] c2 = num2.ToString().ToCharArray();
+            char[] c1 = maxDigit.ToString().ToCharArray();
+            char[] c2 = minDigit.ToString().ToCharArray();
             if (last[i] > c1[0])
             {
                 last[i] = c2[0];

@@ -284,56 +284,56 @@ public class MosaicItem : UIBase
 
     private int CompareStoneByQty(StoneTrough x, StoneTrough y)
     {
-        int num = x.stoneItem.quality.CompareTo(y.stoneItem.quality);
-        if (num != 0)
+        int byQuality = x.stoneItem.quality.CompareTo(y.stoneItem.quality);
+        if (byQuality != 0)
         {
-            return num;
+            return byQuality;
         }
-        int num2 = x.stoneItem.effect.CompareTo(y.stoneItem.effect);
-        if (num2 != 0)
+        int byEffect = x.stoneItem.effect.CompareTo(y.stoneItem.effect);
+        if (byEffect != 0)
         {
-            return num2;
+            return byEffect;
         }
-        int num3 = x.stoneItem.isBind.CompareTo(y.stoneItem.isBind);
-        if (num3 != 0)
+        int byBind = x.stoneItem.isBind.CompareTo(y.stoneItem.isBind);
+        if (byBind != 0)
         {
-            return num3;
+            return byBind;
         }
-        int num4 = x.stoneItem.level.CompareTo(y.stoneItem.level);
-        if (num4 != 0)
+        int byLevel = x.stoneItem.level.CompareTo(y.stoneItem.level);
+        if (byLevel != 0)
         {
-            return num4;
+            return byLevel;
         }
         // The last tie-break reads the displayed count, which may already reflect tentative
         // placements.
-        int num5 = int.Parse(x.num.text).CompareTo(int.Parse(y.num.text));
-        return num5;
+        int byCount = int.Parse(x.num.text).CompareTo(int.Parse(y.num.text));
+        return byCount;
     }
 
     public int SortStoneByQty(StoneItemWrap x, StoneItemWrap y)
     {
-        int num = x.quality.CompareTo(y.quality);
-        if (num != 0)
+        int byQuality = x.quality.CompareTo(y.quality);
+        if (byQuality != 0)
         {
-            return num;
+            return byQuality;
         }
-        int num2 = x.effect.CompareTo(y.effect);
-        if (num2 != 0)
+        int byEffect = x.effect.CompareTo(y.effect);
+        if (byEffect != 0)
         {
-            return num2;
+            return byEffect;
         }
-        int num3 = x.isBind.CompareTo(y.isBind);
-        if (num3 != 0)
+        int byBind = x.isBind.CompareTo(y.isBind);
+        if (byBind != 0)
         {
-            return num3;
+            return byBind;
         }
-        int num4 = x.level.CompareTo(y.level);
-        if (num4 != 0)
+        int byLevel = x.level.CompareTo(y.level);
+        if (byLevel != 0)
         {
-            return num4;
+            return byLevel;
         }
-        int num5 = x.num.CompareTo(y.num);
-        return num5;
+        int byCount = x.num.CompareTo(y.num);
+        return byCount;
     }
 
     private void SetStoneItemWrap(StoneItemWrap item)
@@ -646,25 +646,25 @@ public class MosaicItem : UIBase
     /// </summary>
     private bool VerificateStone(int n)
     {
-        int num = 0;
-        int num2 = 0;
+        int openCount = 0;
+        int boundCount = 0;
         for (int i = 0; i < 4; i++)
         {
             if (this.holes[i].isOpen)
             {
-                num++;
+                openCount++;
             }
             if (this.holes[i].isBind)
             {
-                num2++;
+                boundCount++;
             }
         }
-        if (num == 4 && num2 == 4)
+        if (openCount == 4 && boundCount == 4)
         {
             EquipCommon.DisplayWarn("孔满了");
             return false;
         }
-        if (num == num2)
+        if (openCount == boundCount)
         {
             EquipCommon.DisplayWarn("没有足够的孔");
             return false;
@@ -968,12 +968,12 @@ public class MosaicItem : UIBase
             }
             this.SetUseItem(this.bLowItem, this.lowItem, out data.mosaTakeOffStone);
         }
-        int num2 = Array.FindIndex<HoleItem>(holes, (HoleItem h) => { return h == currentHole; });
-        data.mosaIndex = num2;
+        int holeIndex = Array.FindIndex<HoleItem>(holes, (HoleItem h) => { return h == currentHole; });
+        data.mosaIndex = holeIndex;
         data.mosaEquiptItem = this.currentItem;
 
         data.mosaGoodId = currentHole.item.goodId;
-        OnTackOff(currentItem.uId, num2, data);
+        OnTackOff(currentItem.uId, holeIndex, data);
         SetUnEnableState();
         EquipTempData.TempData.waitMos = true;
         EquipTempData.TempData.mosEquipUid = currentItem.uId;
@@ -1306,9 +1306,9 @@ public class MosaicItem : UIBase
         // Page count is the ceiling of count / 9, with a floor of 1. Example: 19 items gives 3
         // pages, 18 gives 2, 0 gives 1 so the label reads "1/1".
         bool flag = num % maxItemCount == 0 ? true : false;
-        int num2 = (flag) ? (num / maxItemCount) : (num / maxItemCount + 1);
-        num2 = ((num2 == 0) ? 1 : num2);
-        this.lblPage.text = string.Format("{0}/{1}", mosCurPage, num2);
+        int pageCount = (flag) ? (num / maxItemCount) : (num / maxItemCount + 1);
+        pageCount = ((pageCount == 0) ? 1 : pageCount);
+        this.lblPage.text = string.Format("{0}/{1}", mosCurPage, pageCount);
     }
 
     private void OnDown()
@@ -1325,8 +1325,8 @@ public class MosaicItem : UIBase
             num = this.curEquips.Count;
             mosCurPage = ++EquipTempData.TempData.mosCurPage;
         }
-        int num2 = mosCurPage * maxItemCount;
-        if (num <= num2)
+        int shownCount = mosCurPage * maxItemCount;
+        if (num <= shownCount)
         {
             downBack.spriteName = "ui_main_button_05_00";
             downFont.spriteName = "ui_main_button_05_xiayiye00";
