@@ -645,8 +645,7 @@ public class ActorManager : ISystem
 
     public PlayerData GetPlayer(int id)
     {
-        PlayerData p = playerList.Find((PlayerData player) => { return player.id == id; });
-        return p;
+        return playerList.Find((PlayerData player) => { return player.id == id; });
     }
 
     public void RemovePlayer(int id)

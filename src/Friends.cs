@@ -45,8 +45,7 @@ public class FriendData
 
     public FriendInfo GetFriendInfo(uint fuin)
     {
-        FriendInfo finfo = friendlist.Find(p => p.fuin == fuin);
-        return finfo;
+        return friendlist.Find(p => p.fuin == fuin);
     }
 
     public void AddFriend(FriendInfo info)

@@ -1226,8 +1226,7 @@ public class ItemData
         int res = y.item.quality.CompareTo(x.item.quality);
         if (res == 0)
         {
-            int res1 = y.item.goodId.CompareTo(x.item.goodId);
-            return res1;
+            return y.item.goodId.CompareTo(x.item.goodId);
         }
         else
         {

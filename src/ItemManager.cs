@@ -1038,8 +1038,7 @@ public class ItemManager : ISystem
     public int GetItemNumByuId(int uId)
     {
         ItemBase item = GetItem(uId);
-        int num = item == null ? 0 : item.num;
-        return num;
+        return item == null ? 0 : item.num;
     }
 
     /// <summary>

@@ -327,8 +327,7 @@ public class ItemSystemUI : UIBase
             {
               int bindLeft=leftitem.isBind?1:-1;
               int bindRight=rightitem.isBind?1:-1;
-              int bindresult=bindLeft.CompareTo(bindRight);
-              return bindresult;
+              return bindLeft.CompareTo(bindRight);
             }
             else
             {

@@ -306,8 +306,7 @@ public class MenuHandler : ISystem
     private Vector3 GetMenuPos(string cmd)
     {
         Transform child = Hud.Instance.table.transform.FindChild(cmd);
-        Vector3 position = child.position;
-        return position;
+        return child.position;
     }
     public void ShutDown()
     {

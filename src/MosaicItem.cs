@@ -306,8 +306,7 @@ public class MosaicItem : UIBase
         }
         // The last tie-break reads the displayed count, which may already reflect tentative
         // placements.
-        int byCount = int.Parse(x.num.text).CompareTo(int.Parse(y.num.text));
-        return byCount;
+        return int.Parse(x.num.text).CompareTo(int.Parse(y.num.text));
     }
 
     public int SortStoneByQty(StoneItemWrap x, StoneItemWrap y)
@@ -332,8 +331,7 @@ public class MosaicItem : UIBase
         {
             return byLevel;
         }
-        int byCount = x.num.CompareTo(y.num);
-        return byCount;
+        return x.num.CompareTo(y.num);
     }
 
     private void SetStoneItemWrap(StoneItemWrap item)

@@ -265,8 +265,7 @@ public class PracticeSysPanel : UIBase
 	
 	private int CompareId(ActorItem x,ActorItem y)
 	{
-		int a_id=x.btnMsg.data.CompareTo(y.btnMsg.data);
-		return a_id;
+		return x.btnMsg.data.CompareTo(y.btnMsg.data);
 	}
 
 

@@ -197,8 +197,7 @@ public class UIRichLabel : MonoBehaviour
     int Length(string text)
     {
         Vector2 charNextSize = label.font.CalculatePrintedSize(text, true, UIFont.SymbolStyle.None);
-        int charlength = (int)System.Math.Ceiling(System.Convert.ToDecimal(charNextSize.x * label.font.size));
-        return charlength;
+        return (int)System.Math.Ceiling(System.Convert.ToDecimal(charNextSize.x * label.font.size));
     }
 
     bool IsSpaceString(string str)

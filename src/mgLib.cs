@@ -114,8 +114,7 @@ public static class MgLib {
 		var gb2312 = System.Text.Encoding.GetEncoding (936); // 936
 		var bytes = gb2312.GetBytes(str);
 		var utf8 = System.Text.Encoding.Convert(gb2312, System.Text.Encoding.UTF8, bytes); //将GB2312 编码的字符串转换成　utf8编码
-		var uincodeStr = System.Text.Encoding.UTF8.GetString(utf8);
-		return uincodeStr;
+		return System.Text.Encoding.UTF8.GetString(utf8);
 	}
 
 	private static void Log(string str, int lv)
