@@ -143,11 +143,11 @@ public static class Codec
 
 		foreach (var kvpp in map.abrItems)
 		{
-			// Only logs here; the indexer on the next line still throws for a type name not in the
-			// given list.
+			// A type name not in the given list is logged and skipped.
 			if (!typeMap.ContainsKey (kvpp.type))
 			{
 				Debugger.Log ("type not exists: {0}", kvpp.type);
+				continue;
 			}
 			Type type = typeMap [kvpp.type];
 
@@ -170,7 +170,11 @@ public static class Codec
 
 		foreach (var kvpp in map.unabrItems)
 		{
-			// Unlike abrItems, an unknown type name throws with no log line first.
+			// As for abrItems, a type name not in the given list is skipped.
+			if (!typeMap.ContainsKey (kvpp.type))
+			{
+				continue;
+			}
 			Type type = typeMap [kvpp.type];
 
 			Dictionary<string, string> kvp = new Dictionary<string, string> ();
@@ -358,7 +362,8 @@ public static class Codec
     /// </summary>
     public static void LookUp(Type t, bool flag)
     {
-		if (abrMap.ContainsKey (t) && flag == true)
+		// With flag false a type is coded again, but one still being walked (its table empty) stops.
+		if (abrMap.ContainsKey (t) && (flag == true || abrMap [t].Count == 0))
 			return;
 
 		FieldInfo[] fs = t.GetFields (FieldBindingFlags);

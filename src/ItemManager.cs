@@ -679,7 +679,7 @@ public class ItemManager : ISystem
             AdditionProperty additioal = additonalPyConfig[equipt.additionId];
             for (int j = 0; j < additioal.additionPVs.Length; j++)
             {
-                if (additioal.additionPVs[j].type == resp.extras[i].type)
+                if (additioal.additionPVs[j] != null && additioal.additionPVs[j].type == resp.extras[i].type)
                 {
                     equipt.extraMins[i].value = additioal.additionPVs[j].min;
                     equipt.extraMaxs[i].value = additioal.additionPVs[j].max;

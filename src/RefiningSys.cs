@@ -70,11 +70,9 @@ public class RefiningSys : ISystem
             RefiningUI = UIBase.CreateUI<RefiningItem>("Prefabs/UI/RefiningItemUI");
             RefiningUI.OnUIClosed += OnUIClosed;
             RefiningUI.lblTime.text = UnixTime.ConvertoStringTime(lTime, TimeType.Minute);
+            RefiningUI.OnRefreshChips += ReqFreshChip;
+            RefiningUI.OnRefiningEquip += ReqRefiningEquip;
         }
-        // These handlers are added on every Show call, even when the window already exists, so a
-        // second call attaches them twice.
-        RefiningUI.OnRefreshChips += ReqFreshChip;
-        RefiningUI.OnRefiningEquip += ReqRefiningEquip;
         return RefiningUI;
     }
 

@@ -187,7 +187,7 @@ public class SocketClient
 
         /// <summary>
         /// Rejects the call while a connect is pending or already connected; ip must be a literal
-        /// IPv4 address because it goes through IPAddress.Parse.
+        /// IPv4 address because it goes through IPAddress.Parse, and any other fails the connect.
         /// </summary>
         public void Connect()
         {
@@ -200,8 +200,18 @@ public class SocketClient
             Debugger.Log(String.Format("Begin Connect to: {0}:{1}", ip, port));
             beginConnect = true;
             sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPAddress addr = IPAddress.Parse(ip);
-            sock.BeginConnect(new IPEndPoint(addr, port), OnConnect, null);
+            try
+            {
+                IPAddress addr = IPAddress.Parse(ip);
+                sock.BeginConnect(new IPEndPoint(addr, port), OnConnect, null);
+            }
+            catch (Exception e)
+            {
+                // Fails as OnConnect does, so Update reports it and a later Connect may try again.
+                eventConnFailed = true;
+                beginConnect = false;
+                Log(LogType.Log, "Connect failed: " + e.Message);
+            }
         }
 
         /// <summary>

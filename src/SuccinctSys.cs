@@ -175,8 +175,9 @@ public class SuccinctSys : ISystem
         for (int i = 0; i < r.extras.Length; i++)
         {
             // Each new extra takes its min and max from the addition table entry of the same type;
-            // a type missing from that table leaves apv null.
-            AdditionPV apv = Array.Find(property.additionPVs, a => a.type == r.extras[i].type);
+            // a type missing from that table (whose unused columns are null) gets 0 for both, as
+            // ItemManager.SetAddtionalPy does.
+            AdditionPV apv = Array.Find(property.additionPVs, a => a != null && a.type == r.extras[i].type) ?? new AdditionPV { type = r.extras[i].type };
 
             // extraMaxs and extraMins need at least as many entries as the server returns.
             data.succintEquipment.extraMaxs[i].type = apv.type;

@@ -729,9 +729,10 @@ public class TaskManager : ISystem
         {
             return;
         }
-        // Unlike ShowNationTaskPanel, this path subscribes to neither the close nor the refresh
-        // events.
+        // Unlike ShowNationTaskPanel, this path has no close handler; a closed panel compares
+        // equal to null above.
         practicePanel = UIBase.CreateUI<PracticeTaskPanel>("Prefabs/UI/PracticeTaskPanel");
+        practicePanel.refreshEvent += RequestRefreshNationTask;
     }
 
     private void ShowTaskDetailEvent(int id)

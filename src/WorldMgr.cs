@@ -171,8 +171,7 @@ public class WorldMgr : ISystem
 
 	public void SendMapChange(int id)
     {
-        mapSaveId = id;
-        SpawnPos = id.ToString();
+        SetMapId(id);
 		JumpMap_Req req = new JumpMap_Req(mapSaveId);
 		SocketClient.Instance.Write(req);
     }

@@ -28,6 +28,14 @@ public class CoreTests
         Assert.Equal(new[] { sent.cmd, sent.seq, sent.svr }, new[] { got.cmd, got.seq, got.svr });
         Assert.Equal(new[] { 7, 2 }, new[] { got.equiplist[0].uid, got.equiplist[0].num });
         Assert.Equal(new[] { 9, 5, 11, 1 }, new[] { got.itemlist[0].uid, got.itemlist[0].num, got.itemlist[1].uid, got.itemlist[1].num });
+
+        // the tables loaded for some types skip the file's other types
+        Codec.ShutDown();
+        Codec.Load(new[] { typeof(SellItem_Req) });
+        Assert.Equal(new[] { typeof(SellItem_Req) }, Codec.abrMap.Keys);
+        Assert.Equal(new[] { typeof(SellItem_Req) }, Codec.unabrMap.Keys);
+        Codec.Start();
+        Codec.Load(typeof(FrameWork).Assembly.GetTypes());
     }
 
     [Fact]

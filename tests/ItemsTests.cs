@@ -154,6 +154,20 @@ public class ItemsTests
         Until(() => Bag()[9].num == 4);
         Assert.Equal(10f, sword.extras[0].value);
         Assert.Equal(1, Bag()[10].num);
+
+        // an extra whose type the equipment's addition table lacks gets no range, and the reroll is paid
+        EquipmentItemWrap made = ItemManager.Instance.InitEquiptmentInfo(new EquiptItem_Resp { goodId = 1001, extras = new[] { new AdProperty { type = 3, value = 1 } } });
+        Assert.Equal(0f, made.extraMaxs[0].value);
+        AdditionProperty table = EquipmentData.Data.additionProperty[sword.additionId];
+        AdditionPV[] rows = table.additionPVs;
+        table.additionPVs = rows.Select(a => a != null && a.type == 1 ? null : a).ToArray();
+        try
+        {
+            ui.SendMessage("OnSuccinct");
+            Until(() => Bag()[9].num == 3);
+        }
+        finally { table.additionPVs = rows; }
+        Assert.Equal(0f, sword.extraMaxs[1].value);
     }
 
     [Fact]
@@ -161,6 +175,8 @@ public class ItemsTests
     {
         Game.Login();
         RefiningItem ui = Open<RefiningItem>("ShowRefining");
+        // opened again, as the HUD's item clicked again does: one click still sends one request
+        Assert.Same(ui, Open<RefiningItem>("ShowRefining"));
         ui.SendMessage("OnClickGoods", 1);
         ui.windowsJs.ClickEquipt();
         EquipmentItemWrap sword = EquipmentData.Data.equipmentMap[1];

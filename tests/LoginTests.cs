@@ -110,6 +110,19 @@ public class LoginTests
     }
 
     [Fact]
+    public void AServerNamedByNoLiteralAddressFailsToConnectAndTheLoginConnectsAfter()
+    {
+        Game.Boot();
+        FrameWork.Instance.StartConnect("localhost", Game.Server.Port);
+        Assert.True(Until(() => BoxText() != null), Game.Log.ToString());
+        Assert.Contains("连接服务器失败", BoxText());
+        Click("Single/Ok");
+        LoginScene.Type("Login 12345678 123456");
+        Assert.True(Until(() => GameObject.Find("Advice/Advice1") != null), Game.Log.ToString());
+        Assert.True(SocketClient.Instance.IsConnected);
+    }
+
+    [Fact]
     public void LogoutFromTheSettingsGoesBackToTheLoginScreenAndKeepsTheSettings()
     {
         Game.Login();

@@ -50,6 +50,16 @@ public class QuestTests
         SocialTests.Click(Object.FindObjectOfType<CostTips>(), "Ok");
         SocialTests.Until(() => !TaskManager.Instance.isRefreshing && TaskManager.Instance.nationTaskArray.Count(t => t != null) == 3);
         Assert.Equal(coin - 100, ActorManager.Instance.Coin);
+
+        // the panel that ShowNationPanel opens refreshes the offers too (or asks first, over two 超级 offers)
+        int refreshed = 0;
+        SocketClient.Instance.AddListener(new RefNationTask_Resp(), m => refreshed++);
+        panel.Close();
+        EngineHost.RunFrames(2);
+        TaskManager.Instance.ShowNationPanel();
+        SocialTests.Click(Object.FindObjectOfType<PracticeTaskPanel>(), "Silver");
+        SocialTests.Click(Object.FindObjectOfType<CostTips>(), "Ok");
+        SocialTests.Until(() => refreshed == 1 || Object.FindObjectsOfType<MessageBox>().Any(b => b.Text.Contains("超级修炼任务")));
     }
 
     [Fact]

@@ -105,6 +105,10 @@ public class WorldTests
         Assert.Equal("201", world.SpawnPos);
         Assert.Null(Object.FindObjectOfType<BigMapUI>());
         Until(() => jumps == 6);
+
+        // a teleport sent keeps its spot: the teleport back to the map left
+        world.Teleport(101);
+        Assert.Equal("teleport:1", world.SpawnPos);
     }
 
     [Fact]
