@@ -34,8 +34,6 @@ public class CoreTests
         Codec.Load(new[] { typeof(SellItem_Req) });
         Assert.Equal(new[] { typeof(SellItem_Req) }, Codec.abrMap.Keys);
         Assert.Equal(new[] { typeof(SellItem_Req) }, Codec.unabrMap.Keys);
-        Codec.Start();
-        Codec.Load(typeof(FrameWork).Assembly.GetTypes());
     }
 
     [Fact]
